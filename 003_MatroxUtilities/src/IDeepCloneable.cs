@@ -1,0 +1,7 @@
+namespace Matrox.Utilities
+{
+	public interface IDeepCloneable
+	{
+		object DeepClone();
+	}
+}     

@@ -1,0 +1,12 @@
+namespace QUALETRO.Types.Decoder
+{
+    public enum PixelFormatModeOperation : int
+    {
+        /// <summary>
+        /// Automatic is zero, so a default-initialized value lets the format be picked
+        /// automatically.
+        /// </summary>
+        UseAutomaticPixelFormat = 0,
+        UseExplicitPixelFormat
+    }
+}

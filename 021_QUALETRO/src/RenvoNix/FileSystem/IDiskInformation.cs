@@ -1,0 +1,10 @@
+namespace RenvoNix.FileSystem
+{
+    /// <summary>
+    /// Null when the disk size is unknown.
+    /// </summary>
+    public interface IDiskInformation
+    {
+        (ulong totalSize, ulong usedSize)? DiskMemory { get; }
+    }
+}

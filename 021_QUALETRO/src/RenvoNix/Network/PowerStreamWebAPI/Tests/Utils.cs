@@ -1,0 +1,9 @@
+namespace RenvoNix.Network.PowerStreamWebAPI.Tests
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class Utils
+    {
+    }
+}

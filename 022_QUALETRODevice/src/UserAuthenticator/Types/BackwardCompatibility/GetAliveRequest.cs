@@ -1,0 +1,9 @@
+using ServiceStack;
+
+namespace QUALETRO.Device.UserAuthenticator.Types.BackwardCompatibility
+{
+    [Route("/api/fwAuthenticator/alive", "GET")]
+    public class GetAliveRequest: IReturn<GetAliveResponse>
+    {
+    }
+}
