@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using ValvoRo.Utils;
 
 namespace Utilities.Device
 {
@@ -116,7 +115,7 @@ namespace Utilities.Device
                         if (line.IndexOf('=') != -1)
                         {
                             // Splits on the first '=' only, so values may themselves contain '='.
-                            var parsedValues = line.Split('=', 2);
+                            var parsedValues = line.Split(new[] { '=' }, 2);
                             if (string.IsNullOrWhiteSpace(parsedValues[0]) == false)
                             {
                                 rawPersistentInfo[parsedValues[0].ToUpperInvariant()] = string.IsNullOrWhiteSpace(parsedValues[1]) ? null : parsedValues[1];
