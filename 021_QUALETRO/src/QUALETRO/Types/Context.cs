@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using QUALETRO.Types.Decoder.ContextDetails;
 
 namespace QUALETRO.Types
 {

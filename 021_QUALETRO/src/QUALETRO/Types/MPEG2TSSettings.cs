@@ -159,12 +159,12 @@ namespace QUALETRO.Types
             }
 
             // Encryption and latency matter only with SRT on, and the passphrase only when
-            // encryption is not AES.None.
+            // encryption is not AES.NoAES.
             if (result && EnableSRT)
             {
                 result = Encryption == other.Encryption && Latency == other.Latency;
 
-                if (result && Encryption != AES.None)
+                if (result && Encryption != AES.NoAES)
                 {
                     result = Passphrase == other.Passphrase;
                 }
@@ -211,7 +211,7 @@ namespace QUALETRO.Types
                 result = result.RotateLeft(2) + Encryption.GetHashCode();
                 result = result.RotateLeft(2) + Latency.GetHashCode();
 
-                if (Encryption != AES.None)
+                if (Encryption != AES.NoAES)
                 {
                     result = result.RotateLeft(2) + (Passphrase?.GetHashCode() ?? 0);
                 }
@@ -267,7 +267,7 @@ namespace QUALETRO.Types
                 result += ", AES = " + Encryption.ToString();
                 result += ", Latency = " + Latency.ToString();
 
-                if (Encryption != AES.None)
+                if (Encryption != AES.NoAES)
                 {
                     // Only a mask is printed so logged strings never contain the passphrase.
                     result += ", Passphrase = ****";
@@ -275,6 +275,28 @@ namespace QUALETRO.Types
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// The address the stream is sent to: the multicast group or the unicast target of the
+        /// active IP version, on the base port, with the scheme the decoder's receiver uses. The
+        /// unit address is not part of it. Empty when that address is not set.
+        /// </summary>
+        public override string GetStreamURL(string unitAddress)
+        {
+            var address = RoutingScheme == RoutingScheme.Multicast
+                ? (IsNetworkInterfaceIPv6 ? IPv6MulticastAddress : MulticastAddress)
+                : (IsNetworkInterfaceIPv6 ? IPv6UnicastAddress : UnicastAddress);
+
+            if (string.IsNullOrWhiteSpace(address))
+            {
+                return string.Empty;
+            }
+
+            // IPv6 => "mpeg2ts://[ipv6:address]:basePort", IPv4 => "mpeg2ts://ipv4address:basePort"
+            return address.Contains(":")
+                ? "mpeg2ts://[" + address + "]:" + BasePort.ToString(CultureInfo.InvariantCulture)
+                : "mpeg2ts://" + address + ":" + BasePort.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <inheritdoc />

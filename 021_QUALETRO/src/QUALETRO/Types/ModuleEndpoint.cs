@@ -6,6 +6,7 @@ namespace QUALETRO.Types
     public enum ModuleEndpoint : int
     {
         In = 0,
-        Out = 1
+        Out = 1,
+        None = -1
     }
 }

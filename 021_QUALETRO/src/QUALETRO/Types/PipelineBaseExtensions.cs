@@ -313,7 +313,7 @@ namespace QUALETRO.Types
       Func<IModule, ModuleEndpoint, bool> pruningValidator = null);
 
     internal static void PruneModule(
-      PipelineBase pipeline,
+      this PipelineBase pipeline,
       IModule module,
       Action<IModule> danglingModuleAction = null,
       Func<IModule, ModuleEndpoint, bool> pruningValidator = null,

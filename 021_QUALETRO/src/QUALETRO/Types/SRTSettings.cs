@@ -127,14 +127,14 @@ namespace QUALETRO.Types
                     IPv6UnicastAddress == other.IPv6UnicastAddress;
             }
 
-            // Passphrase only matters when encryption is on; with AES.None two instances with
+            // Passphrase only matters when encryption is on; with AES.NoAES two instances with
             // different passphrases compare equal.
             if (equal)
             {
                 equal = (Encryption == other.Encryption) &&
                 (Latency == other.Latency);
 
-                if (equal && (Encryption != AES.None))
+                if (equal && (Encryption != AES.NoAES))
                 {
                     equal = (Passphrase == other.Passphrase);
                 }
@@ -182,7 +182,7 @@ namespace QUALETRO.Types
             hash += SrtConnectionMode.GetHashCode();
 
 
-            if(Encryption != AES.None)
+            if(Encryption != AES.NoAES)
             {
                 hash = (hash << 2) | (hash >> (32-2));
                 hash += Passphrase?.GetHashCode() ?? 0;
@@ -215,7 +215,7 @@ namespace QUALETRO.Types
             properties += ", Latency = " + Latency.ToString();
 
             // The passphrase appears in the summary text whenever encryption is enabled.
-            if (Encryption != AES.None)
+            if (Encryption != AES.NoAES)
             {
                 properties += ", Passphrase = " + Passphrase;
             }
@@ -223,6 +223,28 @@ namespace QUALETRO.Types
             properties += ", ConnectionMode = " + SrtConnectionMode.ToString();
 
             return properties;
+        }
+
+        /// <summary>
+        /// A listener waits for the receiver on this unit (unitAddress); a caller or rendezvous
+        /// sends to the receiver address of the active IP version. Both use the base port. Empty
+        /// when that address is not set.
+        /// </summary>
+        public override string GetStreamURL(string unitAddress)
+        {
+            var address = SrtConnectionMode == SrtConnectionMode.Listener
+                ? unitAddress
+                : (IsNetworkInterfaceIPv6 ? IPv6UnicastAddress : UnicastAddress);
+
+            if (string.IsNullOrWhiteSpace(address))
+            {
+                return string.Empty;
+            }
+
+            // IPv6 => "srt://[ipv6:address]:basePort", IPv4 => "srt://ipv4address:basePort"
+            return address.Contains(":")
+                ? "srt://[" + address + "]:" + BasePort.ToString(CultureInfo.InvariantCulture)
+                : "srt://" + address + ":" + BasePort.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <inheritdoc />

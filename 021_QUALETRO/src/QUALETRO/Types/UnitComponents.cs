@@ -14,6 +14,8 @@ namespace QUALETRO.Types
         HasLcdDisplay = 0x2,
         HasWakeOnLanHardware = 0x4,
         HasPhysicalButtons = 0x8,
-        SupportHDCP = 0x10
+        SupportHDCP = 0x10,
+        Ethernet = 0x20,
+        Osd = 0x40
     }
 }

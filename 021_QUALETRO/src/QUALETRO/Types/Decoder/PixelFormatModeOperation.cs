@@ -7,6 +7,10 @@ namespace QUALETRO.Types.Decoder
         /// automatically.
         /// </summary>
         UseAutomaticPixelFormat = 0,
-        UseExplicitPixelFormat
+        UseExplicitPixelFormat,
+        /// <summary>
+        /// The output follows the highest pixel format among the streams it shows.
+        /// </summary>
+        EnforceHighest
     }
 }

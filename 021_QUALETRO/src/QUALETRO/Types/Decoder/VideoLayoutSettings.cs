@@ -1,6 +1,4 @@
 using System;
-using DeepComparer = QUALETRO.Types.Utilities.DeepComparer;
-using EqualityComparer = QUALETRO.Types.Utilities.EqualityComparer;
 using HashCodeBuilder = QUALETRO.Types.Utilities.HashCodeBuilder;
 using System.Runtime.Serialization;
 using ServiceStack;

@@ -1,7 +1,5 @@
 using System;
 using System.Reflection;
-using DeepComparer = QUALETRO.Types.Utilities.DeepComparer;
-using EqualityComparer = QUALETRO.Types.Utilities.EqualityComparer;
 using HashCodeBuilder = QUALETRO.Types.Utilities.HashCodeBuilder;
 using System.Runtime.Serialization;
 using ServiceStack;

@@ -54,9 +54,10 @@ namespace QUALETRO.Types.Utilities
         /// </summary>
         /// <param name="obj">object to be added</param>
         /// <param name="hashCodeGen">generator to use on the object to be hashed</param>
-        public void Add(object obj, HashCodeGeneratorDelegate hashCodeGen = null)
+        public HashCodeBuilder Add(object obj, HashCodeGeneratorDelegate hashCodeGen = null)
         {
             UpdateHash((hashCodeGen ?? DefaultHashCodeGenerator)(obj));
+            return this;
         }
 
         /// <summary>
@@ -68,10 +69,11 @@ namespace QUALETRO.Types.Utilities
         /// <remarks>
         /// If the equality comparer is null, the object is hashed as 0.
         /// </remarks>
-        public void Add<T>(T obj, IEqualityComparer<T> equalityComparer)
+        public HashCodeBuilder Add<T>(T obj, IEqualityComparer<T> equalityComparer)
         { 
             // A null comparer adds 0, but it still advances the counter.
             UpdateHash(equalityComparer != null ? equalityComparer.GetHashCode(obj) : 0);
+            return this;
         }
 
         /// <summary>
@@ -82,49 +84,54 @@ namespace QUALETRO.Types.Utilities
         /// </summary>
         /// <param name="objects">the sequence of objects to be added</param>
         /// <param name="hashCodeGen">The hashcode generator to be applied to each object in the collection</param>
-        public void Add<T>(IEnumerable<T> objects, HashCodeGeneratorDelegate hashCodeGen = null)
+        public HashCodeBuilder Add<T>(IEnumerable<T> objects, HashCodeGeneratorDelegate hashCodeGen = null)
         {
             // A null sequence leaves both the hash and the counter unchanged, while an empty one
             // does the same; null items still advance the counter.
             if (objects != null)
                 foreach (var obj in objects)
                     UpdateHash((hashCodeGen ?? DefaultHashCodeGenerator)(obj));
+            return this;
         }
 
         /// <summary>
         /// Add an integer to the hash.
         /// </summary>
         /// <param name="integer">the value to be added</param>
-        public void Add(int integer)
+        public HashCodeBuilder Add(int integer)
         { 
             UpdateHash(integer.GetHashCode());
+            return this;
         }
         
         /// <summary>
         /// Add a long integer to the hash.
         /// </summary>
         /// <param name="longInteger">the value to be added</param>
-        public void Add(long longInteger)
+        public HashCodeBuilder Add(long longInteger)
         { 
             UpdateHash(longInteger.GetHashCode());
+            return this;
         }
         
         /// <summary>
         /// Add a double precision number to the hash.
         /// </summary>
         /// <param name="doubleNumber">the value to be added</param>
-        public void Add(double doubleNumber)
+        public HashCodeBuilder Add(double doubleNumber)
         { 
             UpdateHash(doubleNumber.GetHashCode());
+            return this;
         }
         
         /// <summary>
         /// Add a string to the hash.
         /// </summary>
         /// <param name="stringValue">the value to be added</param>
-        public void Add(string stringValue)
+        public HashCodeBuilder Add(string stringValue)
         { 
             UpdateHash(stringValue != null ? stringValue.GetHashCode() : 0);
+            return this;
         }
 
         private void UpdateHash(int newHash)

@@ -1,5 +1,4 @@
 using Novell.Directory.Ldap;
-using QUALETRO.Types.Security;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,7 +143,7 @@ namespace QUALETRO.WebServiceHost.Utils
         }
 
 
-        private bool SSLHandler(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        private bool SSLHandler(X509Certificate certificate, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             if (certificate is null || sslPolicyErrors != System.Net.Security.SslPolicyErrors.None)
             {

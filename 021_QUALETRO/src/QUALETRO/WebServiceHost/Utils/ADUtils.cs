@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using QUALETRO.Types.Security;
 
 namespace QUALETRO.WebServiceHost.Utils
 {
-    internal static class ADUtils
+    public static class ADUtils
     {
         public static bool IsDomainUser(string name)
         {

@@ -348,8 +348,8 @@ namespace QUALETRO.Types.Decoder.Extensions
                         // Verify if the pixel format in within the black and white pixel format subset
                         else if (localVideoOut.Settings.ForcedVideoOutMode.PixelFormat switch
                         {
-                            PixelFormat._422_8BIT_YCBCR_Y_ONLY_BT_709 => true,
-                            PixelFormat._422_10BIT_YCBCR_Y_ONLY_BT_709 => true,
+                            PixelFormat.YUV400_8bits => true,
+                            PixelFormat.YUV400_10bits => true,
                             _ => false,
                         })
                         {
