@@ -7,7 +7,7 @@ using System.Runtime.Remoting.Channels.Ipc;
 using System.Threading;
 
 using Matrox.Utilities;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 #endregion
 
 namespace Matrox.Watchdog
@@ -102,7 +102,7 @@ namespace Matrox.Watchdog
                 sw.WriteLine(message);
             }
 
-            DeviceHelper.ExecuteProcess("sync", String.Empty, ProcessStartType.WaitForExit);
+            DeviceHelper.ExecuteProcess("sync", String.Empty, ProcessStartType.Wait);
         }
         #endregion Main
     }

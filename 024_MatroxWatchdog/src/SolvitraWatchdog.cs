@@ -5,7 +5,7 @@ namespace Matrox.Watchdog
     using System.Globalization;
     using System.IO;
     using System.Threading;
-    using Matrox.Utilities.Device;
+    using global::Utilities.Device;
 
     /// <summary>
     /// Monitor Matrox processes.
@@ -124,7 +124,7 @@ namespace Matrox.Watchdog
             Process monitoredProcess;
             // No id means the process is not running. If the process exits between this lookup and
             // GetProcessById, the result is also null.
-            var mId = DeviceHelper.GetMonoProcessIdFromName(name);
+            var mId = DeviceHelper.GetProcessIdFromName(name);
             
             if (mId.HasValue)
             {
@@ -176,12 +176,24 @@ namespace Matrox.Watchdog
                     monitoredProcess.StartInfo = processToWatch;
 
                     watchdogStarted = monitoredProcess.Start();
+                    // The redirected output is read and dropped, or a chatty process blocks once
+                    // the pipe is full.
+                    monitoredProcess.BeginOutputReadLine();
                 }
 
                 // RestartProcess calls Start from the monitoring thread while IsRunning is true,
-                // so the thread is not started a second time; a Thread can be started only once.
+                // so the thread is not started a second time. After a Stop (reset) the loop has
+                // ended: a Thread can be started only once, so a new one runs the loop, and the
+                // stop request that ended the previous one is cleared.
                 if (watchdogStarted && !IsRunning)
                 {
+                    if (monitoringThread.ThreadState != System.Threading.ThreadState.Unstarted)
+                    {
+                        monitoringThread = new Thread(new ThreadStart(MonitorProcess));
+                        monitoringThread.IsBackground = true;
+                    }
+
+                    stopRequestWaitHandle.Reset();
                     monitoringThread.Start();
                 }
             }
@@ -215,8 +227,9 @@ namespace Matrox.Watchdog
             bool success = true;
             try
             {
-                // Waits ExitTimeout seconds for the loop to see the stop request.
-                if (!monitoringThread.Join(TimeSpan.FromSeconds(Config.ExitTimeout)))
+                // Waits for the loop to see the stop request (within a Timeout round) and to end
+                // the process (up to ExitTimeout milliseconds); both are in milliseconds.
+                if (!monitoringThread.Join(TimeSpan.FromMilliseconds(Config.Timeout + Config.ExitTimeout)))
                 {
                     SolvitraLog.Write("SolvitraWatchdog.Stop(): monitoringThread.Join() Timed out! Forcing thread abortion");
                     success = false;

@@ -9,6 +9,6 @@ namespace Matrox.Watchdog
         public const string ConfigListSettingsName = "ProcessConfigList";
 
         [XmlArray("Process")]
-        public SolvitraWatchdogConfig[] ProcessConfigurations { get; set; }
+        public SolvitraWatchdogConfig[] ProcessConfigurations { get; set; } = new SolvitraWatchdogConfig[0];
     }
 }

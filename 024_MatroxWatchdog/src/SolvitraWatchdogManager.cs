@@ -4,7 +4,7 @@ namespace Matrox.Watchdog
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
-    using Matrox.Utilities.Device;
+    using global::Utilities.Device;
 
     /// <summary>
     /// Manages all SolvitraWatchdog objects
