@@ -12,9 +12,9 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 		global::Garvevik.Types.RS232StopBitCount result = default;
 		int rawValue = source.ReadInt32();
 		switch (rawValue) {
-			case 0: result = global::Garvevik.Types.RS232StopBitCount.None; break;
-			case 1: result = global::Garvevik.Types.RS232StopBitCount.Two; break;
-			case 2: result = global::Garvevik.Types.RS232StopBitCount.Four; break;
+			case 0: result = global::Garvevik.Types.RS232StopBitCount.Undefined; break;
+			case 1: result = global::Garvevik.Types.RS232StopBitCount.b1; break;
+			case 2: result = global::Garvevik.Types.RS232StopBitCount.b2; break;
 
 			default: source.ThrowEnumException(typeof(global::Garvevik.Types.RS232StopBitCount), rawValue);
 				break;
@@ -82,9 +82,10 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 	private static void Write(global::Garvevik.Types.RS232TcpMode value, global::ProtoBuf.ProtoWriter dest) {
 		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
 		switch (value) {
-			case global::Garvevik.Types.RS232TcpMode.ClientOnly: ProtoWriter.WriteInt32((int)0, dest);break;
-			case global::Garvevik.Types.RS232TcpMode.ServerOnly: ProtoWriter.WriteInt32((int)1, dest);break;
-			case global::Garvevik.Types.RS232TcpMode.Transparent: ProtoWriter.WriteInt32((int)2, dest);break;
+			case global::Garvevik.Types.RS232TcpMode.NotSpecified: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.RS232TcpMode.ClientOnly: ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Garvevik.Types.RS232TcpMode.ServerOnly: ProtoWriter.WriteInt32((int)2, dest);break;
+			case global::Garvevik.Types.RS232TcpMode.Transparent: ProtoWriter.WriteInt32((int)3, dest);break;
 			
 			 default: ProtoWriter.ThrowEnumException(dest, value);
 				break;
@@ -94,9 +95,10 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 		global::Garvevik.Types.RS232TcpMode result = default;
 		int rawValue = source.ReadInt32();
 		switch (rawValue) {
-			case 0: result = global::Garvevik.Types.RS232TcpMode.ClientOnly; break;
-			case 1: result = global::Garvevik.Types.RS232TcpMode.ServerOnly; break;
-			case 2: result = global::Garvevik.Types.RS232TcpMode.Transparent; break;
+			case 0: result = global::Garvevik.Types.RS232TcpMode.NotSpecified; break;
+			case 1: result = global::Garvevik.Types.RS232TcpMode.ClientOnly; break;
+			case 2: result = global::Garvevik.Types.RS232TcpMode.ServerOnly; break;
+			case 3: result = global::Garvevik.Types.RS232TcpMode.Transparent; break;
 
 			default: source.ThrowEnumException(typeof(global::Garvevik.Types.RS232TcpMode), rawValue);
 				break;
@@ -105,21 +107,22 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 		
 	}
 	/// <summary>
-	/// The wire numbers are one lower than the member names: DecodeStream1 is 0 and DecodeStream9
-	/// is 8. The matching Read uses the same table, so both must change together.
+	/// The wire numbers equal the member names: DecodeStream1 is 1 and DecodeStream9 is 9, and 0
+	/// is no stream. The matching Read uses the same table, so both must change together.
 	/// </summary>
 	private static void Write(global::Garvevik.Types.DecodeStreamId value, global::ProtoBuf.ProtoWriter dest) {
 		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
 		switch (value) {
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream1: ProtoWriter.WriteInt32((int)0, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream2: ProtoWriter.WriteInt32((int)1, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream3: ProtoWriter.WriteInt32((int)2, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream4: ProtoWriter.WriteInt32((int)3, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream5: ProtoWriter.WriteInt32((int)4, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream6: ProtoWriter.WriteInt32((int)5, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream7: ProtoWriter.WriteInt32((int)6, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream8: ProtoWriter.WriteInt32((int)7, dest);break;
-			case global::Garvevik.Types.DecodeStreamId.DecodeStream9: ProtoWriter.WriteInt32((int)8, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DECODE_STREAM_NONE: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream1: ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream2: ProtoWriter.WriteInt32((int)2, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream3: ProtoWriter.WriteInt32((int)3, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream4: ProtoWriter.WriteInt32((int)4, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream5: ProtoWriter.WriteInt32((int)5, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream6: ProtoWriter.WriteInt32((int)6, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream7: ProtoWriter.WriteInt32((int)7, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream8: ProtoWriter.WriteInt32((int)8, dest);break;
+			case global::Garvevik.Types.DecodeStreamId.DecodeStream9: ProtoWriter.WriteInt32((int)9, dest);break;
 			
 			 default: ProtoWriter.ThrowEnumException(dest, value);
 				break;
@@ -129,15 +132,16 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 		global::Garvevik.Types.DecodeStreamId result = default;
 		int rawValue = source.ReadInt32();
 		switch (rawValue) {
-			case 0: result = global::Garvevik.Types.DecodeStreamId.DecodeStream1; break;
-			case 1: result = global::Garvevik.Types.DecodeStreamId.DecodeStream2; break;
-			case 2: result = global::Garvevik.Types.DecodeStreamId.DecodeStream3; break;
-			case 3: result = global::Garvevik.Types.DecodeStreamId.DecodeStream4; break;
-			case 4: result = global::Garvevik.Types.DecodeStreamId.DecodeStream5; break;
-			case 5: result = global::Garvevik.Types.DecodeStreamId.DecodeStream6; break;
-			case 6: result = global::Garvevik.Types.DecodeStreamId.DecodeStream7; break;
-			case 7: result = global::Garvevik.Types.DecodeStreamId.DecodeStream8; break;
-			case 8: result = global::Garvevik.Types.DecodeStreamId.DecodeStream9; break;
+			case 0: result = global::Garvevik.Types.DecodeStreamId.DECODE_STREAM_NONE; break;
+			case 1: result = global::Garvevik.Types.DecodeStreamId.DecodeStream1; break;
+			case 2: result = global::Garvevik.Types.DecodeStreamId.DecodeStream2; break;
+			case 3: result = global::Garvevik.Types.DecodeStreamId.DecodeStream3; break;
+			case 4: result = global::Garvevik.Types.DecodeStreamId.DecodeStream4; break;
+			case 5: result = global::Garvevik.Types.DecodeStreamId.DecodeStream5; break;
+			case 6: result = global::Garvevik.Types.DecodeStreamId.DecodeStream6; break;
+			case 7: result = global::Garvevik.Types.DecodeStreamId.DecodeStream7; break;
+			case 8: result = global::Garvevik.Types.DecodeStreamId.DecodeStream8; break;
+			case 9: result = global::Garvevik.Types.DecodeStreamId.DecodeStream9; break;
 
 			default: source.ThrowEnumException(typeof(global::Garvevik.Types.DecodeStreamId), rawValue);
 				break;
@@ -613,7 +617,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 	}
 	/// <summary>
 	/// Wire numbers 0 to 7 map to Off and dividers 1 to 7. Here the wire number equals the number
-	/// in the member name, unlike DecodeStreamId.
+	/// in the member name.
 	/// </summary>
 	private static void Write(global::Garvevik.Types.CaptureFpsDivider value, global::ProtoBuf.ProtoWriter dest) {
 		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
@@ -689,5 +693,684 @@ public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Met
 			 default: ProtoWriter.ThrowEnumException(dest, value);
 				break;
 		}
+	}
+	private static global::Garvevik.Types.FrameSizeOrigin Read(global::Garvevik.Types.FrameSizeOrigin value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.FrameSizeOrigin result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.FrameSizeOrigin.FrameSizeNative; break;
+			case 1: result = global::Garvevik.Types.FrameSizeOrigin.FrameSizeSelect; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.FrameSizeOrigin), rawValue);
+				break;
+		}
+		return result;
+		
+	}
+	private static void Write(global::Garvevik.Types.EncodingPreset value, global::ProtoBuf.ProtoWriter dest) {
+		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+		switch (value) {
+			case global::Garvevik.Types.EncodingPreset.AudioVideoGood: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.EncodingPreset.AudioVideoBest: ProtoWriter.WriteInt32((int)1, dest);break;
+			
+			 default: ProtoWriter.ThrowEnumException(dest, value);
+				break;
+		}
+	}
+	private static global::Garvevik.Types.EncodingPreset Read(global::Garvevik.Types.EncodingPreset value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.EncodingPreset result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.EncodingPreset.AudioVideoGood; break;
+			case 1: result = global::Garvevik.Types.EncodingPreset.AudioVideoBest; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.EncodingPreset), rawValue);
+				break;
+		}
+		return result;
+		
+	}
+	private static void Write(global::Garvevik.Types.GroupOfPictures value, global::ProtoBuf.ProtoWriter dest) {
+		if (value.GetType() != typeof(global::Garvevik.Types.GroupOfPictures)) {
+			ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Garvevik.Types.GroupOfPictures), value.GetType());
+		}
+		int writeTemp901 = value.IFrameInterval;
+		if (writeTemp901 != 0) {
+			ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp901, dest);
+		}
+		
+		int writeTemp902 = value.PFrameInterval;
+		if (writeTemp902 != 0) {
+			ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp902, dest);
+		}
+	}
+	private static global::Garvevik.Types.GroupOfPictures Read(global::Garvevik.Types.GroupOfPictures value, global::ProtoBuf.ProtoReader source) {
+		int num;
+		#pragma warning disable IDE0060
+		while ((num = source.ReadFieldHeader()) > 0) {
+			switch (num) {
+				case 1: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.GroupOfPictures();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.IFrameInterval = newValue_;
+					break;
+				}
+				case 2: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.GroupOfPictures();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.PFrameInterval = newValue_;
+					break;
+				}
+				default: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.GroupOfPictures();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					
+					source.SkipField();
+					break;
+				}
+			}
+		}
+		#pragma warning restore IDE0060
+		if (value == null) {
+			var __newItem = new global::Garvevik.Types.GroupOfPictures();
+			 ProtoReader.NoteObject(__newItem, source);
+			 value = __newItem;
+		}
+		return value;
+	}
+	private static void Write(global::Garvevik.Types.RateControl value, global::ProtoBuf.ProtoWriter dest) {
+		if (value.GetType() != typeof(global::Garvevik.Types.RateControl)) {
+			ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Garvevik.Types.RateControl), value.GetType());
+		}
+		bool writeTemp903 = value.AllowFrameSkipping;
+		if (writeTemp903) {
+			ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteBoolean(writeTemp903, dest);
+		}
+		
+		bool writeTemp904 = value.AllowFillingBits;
+		if (writeTemp904) {
+			ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteBoolean(writeTemp904, dest);
+		}
+		
+		int writeTemp905 = value.QPMinI;
+		if (writeTemp905 != 0) {
+			ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp905, dest);
+		}
+		
+		int writeTemp906 = value.QPMaxI;
+		if (writeTemp906 != 0) {
+			ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp906, dest);
+		}
+		
+		int writeTemp907 = value.QPMinP;
+		if (writeTemp907 != 0) {
+			ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp907, dest);
+		}
+		
+		int writeTemp908 = value.QPMaxP;
+		if (writeTemp908 != 0) {
+			ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp908, dest);
+		}
+		
+		int writeTemp909 = value.QPMinB;
+		if (writeTemp909 != 0) {
+			ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp909, dest);
+		}
+		
+		int writeTemp910 = value.QPMaxB;
+		if (writeTemp910 != 0) {
+			ProtoWriter.WriteFieldHeader(8, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp910, dest);
+		}
+	}
+	private static global::Garvevik.Types.RateControl Read(global::Garvevik.Types.RateControl value, global::ProtoBuf.ProtoReader source) {
+		int num;
+		#pragma warning disable IDE0060
+		while ((num = source.ReadFieldHeader()) > 0) {
+			switch (num) {
+				case 1: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					bool newValue_ = source.ReadBoolean();
+					value.AllowFrameSkipping = newValue_;
+					break;
+				}
+				case 2: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					bool newValue_ = source.ReadBoolean();
+					value.AllowFillingBits = newValue_;
+					break;
+				}
+				case 3: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.QPMinI = newValue_;
+					break;
+				}
+				case 4: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.QPMaxI = newValue_;
+					break;
+				}
+				case 5: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.QPMinP = newValue_;
+					break;
+				}
+				case 6: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.QPMaxP = newValue_;
+					break;
+				}
+				case 7: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.QPMinB = newValue_;
+					break;
+				}
+				case 8: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.QPMaxB = newValue_;
+					break;
+				}
+				default: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.RateControl();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					
+					source.SkipField();
+					break;
+				}
+			}
+		}
+		#pragma warning restore IDE0060
+		if (value == null) {
+			var __newItem = new global::Garvevik.Types.RateControl();
+			 ProtoReader.NoteObject(__newItem, source);
+			 value = __newItem;
+		}
+		return value;
+	}
+	private static void Write(global::Garvevik.Types.SystemTime value, global::ProtoBuf.ProtoWriter dest) {
+		if (value.GetType() != typeof(global::Garvevik.Types.SystemTime)) {
+			ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Garvevik.Types.SystemTime), value.GetType());
+		}
+		int writeTemp911 = value.Year;
+		if (writeTemp911 != 0) {
+			ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp911, dest);
+		}
+		
+		int writeTemp912 = value.Month;
+		if (writeTemp912 != 0) {
+			ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp912, dest);
+		}
+		
+		int writeTemp913 = value.Day;
+		if (writeTemp913 != 0) {
+			ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp913, dest);
+		}
+		
+		int writeTemp914 = value.Hour;
+		if (writeTemp914 != 0) {
+			ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp914, dest);
+		}
+		
+		int writeTemp915 = value.Minute;
+		if (writeTemp915 != 0) {
+			ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp915, dest);
+		}
+		
+		int writeTemp916 = value.Second;
+		if (writeTemp916 != 0) {
+			ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp916, dest);
+		}
+	}
+	private static global::Garvevik.Types.SystemTime Read(global::Garvevik.Types.SystemTime value, global::ProtoBuf.ProtoReader source) {
+		int num;
+		#pragma warning disable IDE0060
+		while ((num = source.ReadFieldHeader()) > 0) {
+			switch (num) {
+				case 1: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Year = newValue_;
+					break;
+				}
+				case 2: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Month = newValue_;
+					break;
+				}
+				case 3: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Day = newValue_;
+					break;
+				}
+				case 4: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Hour = newValue_;
+					break;
+				}
+				case 5: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Minute = newValue_;
+					break;
+				}
+				case 6: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Second = newValue_;
+					break;
+				}
+				default: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.SystemTime();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					
+					source.SkipField();
+					break;
+				}
+			}
+		}
+		#pragma warning restore IDE0060
+		if (value == null) {
+			var __newItem = new global::Garvevik.Types.SystemTime();
+			 ProtoReader.NoteObject(__newItem, source);
+			 value = __newItem;
+		}
+		return value;
+	}
+	private static void Write(global::Garvevik.Types.VideoMode value, global::ProtoBuf.ProtoWriter dest) {
+		if (value.GetType() != typeof(global::Garvevik.Types.VideoMode)) {
+			ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Garvevik.Types.VideoMode), value.GetType());
+		}
+		global::Garvevik.Types.Size writeTemp917 = value.FrameSize;
+		if ((Object)writeTemp917 != null) {
+			ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
+			var t918 = ProtoWriter.StartSubItem(writeTemp917, dest);
+			 Write(writeTemp917, dest);
+			ProtoWriter.EndSubItem(t918, dest);
+		}
+		
+		double writeTemp919 = value.FrameRate;
+		if (writeTemp919 != 0) {
+			ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Fixed64, dest);
+			ProtoWriter.WriteDouble(writeTemp919, dest);
+		}
+		
+		bool writeTemp920 = value.IsInterlaced;
+		if (writeTemp920) {
+			ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteBoolean(writeTemp920, dest);
+		}
+	}
+	private static global::Garvevik.Types.VideoMode Read(global::Garvevik.Types.VideoMode value, global::ProtoBuf.ProtoReader source) {
+		int num;
+		#pragma warning disable IDE0060
+		while ((num = source.ReadFieldHeader()) > 0) {
+			switch (num) {
+				case 1: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.VideoMode();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					var subTemp921 = value.FrameSize;
+					var token_ = ProtoReader.StartSubItem(source);
+					var newSubValue_ = Read(subTemp921, source);
+					ProtoReader.EndSubItem(token_, source);
+					if ((global::System.Object) newSubValue_ != null) value.FrameSize = newSubValue_;
+					break;
+				}
+				case 2: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.VideoMode();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					double newValue_ = source.ReadDouble();
+					value.FrameRate = newValue_;
+					break;
+				}
+				case 3: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.VideoMode();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					bool newValue_ = source.ReadBoolean();
+					value.IsInterlaced = newValue_;
+					break;
+				}
+				default: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.VideoMode();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					
+					source.SkipField();
+					break;
+				}
+			}
+		}
+		#pragma warning restore IDE0060
+		if (value == null) {
+			var __newItem = new global::Garvevik.Types.VideoMode();
+			 ProtoReader.NoteObject(__newItem, source);
+			 value = __newItem;
+		}
+		return value;
+	}
+	private static void Write(global::Garvevik.Types.NetworkLinkConfiguration value, global::ProtoBuf.ProtoWriter dest) {
+		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+		switch (value) {
+			case global::Garvevik.Types.NetworkLinkConfiguration.Undefined: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.NetworkLinkConfiguration.TenT: ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Garvevik.Types.NetworkLinkConfiguration.HundredT: ProtoWriter.WriteInt32((int)2, dest);break;
+			
+			 default: ProtoWriter.ThrowEnumException(dest, value);
+				break;
+		}
+	}
+	private static global::Garvevik.Types.NetworkLinkConfiguration Read(global::Garvevik.Types.NetworkLinkConfiguration value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.NetworkLinkConfiguration result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.NetworkLinkConfiguration.Undefined; break;
+			case 1: result = global::Garvevik.Types.NetworkLinkConfiguration.TenT; break;
+			case 2: result = global::Garvevik.Types.NetworkLinkConfiguration.HundredT; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.NetworkLinkConfiguration), rawValue);
+				break;
+		}
+		return result;
+		
+	}
+	private static void Write(global::Garvevik.Types.Bounds value, global::ProtoBuf.ProtoWriter dest) {
+		if (value.GetType() != typeof(global::Garvevik.Types.Bounds)) {
+			ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Garvevik.Types.Bounds), value.GetType());
+		}
+		int writeTemp922 = value.Left;
+		if (writeTemp922 != 0) {
+			ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp922, dest);
+		}
+		
+		int writeTemp923 = value.Top;
+		if (writeTemp923 != 0) {
+			ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp923, dest);
+		}
+		
+		int writeTemp924 = value.Right;
+		if (writeTemp924 != 0) {
+			ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp924, dest);
+		}
+		
+		int writeTemp925 = value.Bottom;
+		if (writeTemp925 != 0) {
+			ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.Variant, dest);
+			ProtoWriter.WriteInt32(writeTemp925, dest);
+		}
+	}
+	private static global::Garvevik.Types.Bounds Read(global::Garvevik.Types.Bounds value, global::ProtoBuf.ProtoReader source) {
+		int num;
+		#pragma warning disable IDE0060
+		while ((num = source.ReadFieldHeader()) > 0) {
+			switch (num) {
+				case 1: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.Bounds();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Left = newValue_;
+					break;
+				}
+				case 2: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.Bounds();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Top = newValue_;
+					break;
+				}
+				case 3: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.Bounds();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Right = newValue_;
+					break;
+				}
+				case 4: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.Bounds();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					int newValue_ = source.ReadInt32();
+					value.Bottom = newValue_;
+					break;
+				}
+				default: {
+					if (value == null) {
+						var __newItem = new global::Garvevik.Types.Bounds();
+						 ProtoReader.NoteObject(__newItem, source);
+						 value = __newItem;
+					}
+					
+					source.SkipField();
+					break;
+				}
+			}
+		}
+		#pragma warning restore IDE0060
+		if (value == null) {
+			var __newItem = new global::Garvevik.Types.Bounds();
+			 ProtoReader.NoteObject(__newItem, source);
+			 value = __newItem;
+		}
+		return value;
+	}
+	private static void Write(global::Garvevik.Types.StreamingProtocol value, global::ProtoBuf.ProtoWriter dest) {
+		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+		switch (value) {
+			case global::Garvevik.Types.StreamingProtocol.Udp: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.StreamingProtocol.Tcp: ProtoWriter.WriteInt32((int)1, dest);break;
+			
+			 default: ProtoWriter.ThrowEnumException(dest, value);
+				break;
+		}
+	}
+	private static global::Garvevik.Types.StreamingProtocol Read(global::Garvevik.Types.StreamingProtocol value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.StreamingProtocol result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.StreamingProtocol.Udp; break;
+			case 1: result = global::Garvevik.Types.StreamingProtocol.Tcp; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.StreamingProtocol), rawValue);
+				break;
+		}
+		return result;
+		
+	}
+	private static void Write(global::Garvevik.Types.AudioBitrate value, global::ProtoBuf.ProtoWriter dest) {
+		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+		switch (value) {
+			case global::Garvevik.Types.AudioBitrate.AudioBitrate64k: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.AudioBitrate.AudioBitrate128k: ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Garvevik.Types.AudioBitrate.AudioBitrate192k: ProtoWriter.WriteInt32((int)2, dest);break;
+			case global::Garvevik.Types.AudioBitrate.AudioBitrate256k: ProtoWriter.WriteInt32((int)3, dest);break;
+			
+			 default: ProtoWriter.ThrowEnumException(dest, value);
+				break;
+		}
+	}
+	private static global::Garvevik.Types.AudioBitrate Read(global::Garvevik.Types.AudioBitrate value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.AudioBitrate result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.AudioBitrate.AudioBitrate64k; break;
+			case 1: result = global::Garvevik.Types.AudioBitrate.AudioBitrate128k; break;
+			case 2: result = global::Garvevik.Types.AudioBitrate.AudioBitrate192k; break;
+			case 3: result = global::Garvevik.Types.AudioBitrate.AudioBitrate256k; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.AudioBitrate), rawValue);
+				break;
+		}
+		return result;
+		
+	}
+	private static void Write(global::Garvevik.Types.AudioSamplingRate value, global::ProtoBuf.ProtoWriter dest) {
+		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+		switch (value) {
+			case global::Garvevik.Types.AudioSamplingRate.AudioSamplingRate32k: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.AudioSamplingRate.AudioSamplingRate44k: ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Garvevik.Types.AudioSamplingRate.AudioSamplingRate48k: ProtoWriter.WriteInt32((int)2, dest);break;
+			
+			 default: ProtoWriter.ThrowEnumException(dest, value);
+				break;
+		}
+	}
+	private static global::Garvevik.Types.AudioSamplingRate Read(global::Garvevik.Types.AudioSamplingRate value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.AudioSamplingRate result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.AudioSamplingRate.AudioSamplingRate32k; break;
+			case 1: result = global::Garvevik.Types.AudioSamplingRate.AudioSamplingRate44k; break;
+			case 2: result = global::Garvevik.Types.AudioSamplingRate.AudioSamplingRate48k; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.AudioSamplingRate), rawValue);
+				break;
+		}
+		return result;
+		
+	}
+	private static void Write(global::Garvevik.Types.AudioInPort value, global::ProtoBuf.ProtoWriter dest) {
+		ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
+		switch (value) {
+			case global::Garvevik.Types.AudioInPort.AudioEmbedded: ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Garvevik.Types.AudioInPort.AudioAnalog: ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Garvevik.Types.AudioInPort.AudioAes: ProtoWriter.WriteInt32((int)2, dest);break;
+			
+			 default: ProtoWriter.ThrowEnumException(dest, value);
+				break;
+		}
+	}
+	private static global::Garvevik.Types.AudioInPort Read(global::Garvevik.Types.AudioInPort value, global::ProtoBuf.ProtoReader source) {
+		global::Garvevik.Types.AudioInPort result = default;
+		int rawValue = source.ReadInt32();
+		switch (rawValue) {
+			case 0: result = global::Garvevik.Types.AudioInPort.AudioEmbedded; break;
+			case 1: result = global::Garvevik.Types.AudioInPort.AudioAnalog; break;
+			case 2: result = global::Garvevik.Types.AudioInPort.AudioAes; break;
+
+			default: source.ThrowEnumException(typeof(global::Garvevik.Types.AudioInPort), rawValue);
+				break;
+		}
+		return result;
+		
 	}
 }

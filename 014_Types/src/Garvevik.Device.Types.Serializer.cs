@@ -126,7 +126,7 @@ public sealed partial class GarvevikDeviceTypesSerializer: TypeModel
 		// An Id of 0 is not written. On read it stays at whatever a new instance holds.
 		if (tmp0 != default(int))
 		{
-			ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 			var value0 = tmp0;
 			ProtoWriter.WriteInt32(value0, writer);
 		}
@@ -172,7 +172,7 @@ public sealed partial class GarvevikDeviceTypesSerializer: TypeModel
 		// sets it.
 		if (tmp6 != default(global::Garvevik.Types.UserRole))
 		{
-			ProtoWriter.WriteFieldHeader(7, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(7, WireType.Variant, writer);
 			var value6 = tmp6;
 			// The wire numbers 0 to 3 are fixed here and do not follow the enum's own values.
 			// Renumbering the enum must keep this mapping and the one in Read the same.

@@ -18,7 +18,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		bool enable = value.Enable;
 		if(enable)
 		{
-			ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 			ProtoWriter.WriteBoolean(enable, writer);
 		}
 		else
@@ -30,7 +30,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		// numbers back.
 		if(baudRate != global::Garvevik.Types.RS232BaudRate.RS232_BAUD__INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
 			// A member without a case here reaches the default and throws. Adding a member to the
 			// enum also needs a case here and in the matching switch in Read.
 			switch(baudRate)
@@ -110,7 +110,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		// off the wire.
 		if(parity != global::Garvevik.Types.RS232ParityCheck.RS232_PCHK_INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
 			switch(parity)
 			{
 				case global::Garvevik.Types.RS232ParityCheck.RS232_PCHK_INVALID:
@@ -143,7 +143,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		// accepted back by Read.
 		if(dataBits != global::Garvevik.Types.RS232DataBitCount.RS232_DBIT_INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 			switch(dataBits)
 			{
 				case global::Garvevik.Types.RS232DataBitCount.RS232_DBIT_INVALID:
@@ -184,7 +184,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		global::Garvevik.Types.RS232StopBitCount stopBits = value.StopBits;
 		if(stopBits != global::Garvevik.Types.RS232StopBitCount.RS232_SBIT_INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(5, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
 			switch(stopBits)
 			{
 				case global::Garvevik.Types.RS232StopBitCount.RS232_SBIT_INVALID:
@@ -215,7 +215,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		global::Garvevik.Types.RS232FlowControl flowControl = value.FlowControl;
 		if(flowControl != global::Garvevik.Types.RS232FlowControl.RS232_FLCTL_INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(6, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(6, WireType.Variant, writer);
 			switch(flowControl)
 			{
 				case global::Garvevik.Types.RS232FlowControl.RS232_FLCTL_INVALID:
@@ -252,7 +252,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		global::Garvevik.Types.RS232Mode mode = value.Mode;
 		if(mode != global::Garvevik.Types.RS232Mode.RS232_INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(8, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(8, WireType.Variant, writer);
 			switch(mode)
 			{
 				case global::Garvevik.Types.RS232Mode.RS232_INVALID:
@@ -283,7 +283,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		global::Garvevik.Types.RS232TcpMode tcpMode = value.TcpMode;
 		if(tcpMode != global::Garvevik.Types.RS232TcpMode.RS232_TCP_MODE_INVALID)
 		{
-			ProtoWriter.WriteFieldHeader(9, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(9, WireType.Variant, writer);
 			switch(tcpMode)
 			{
 				case global::Garvevik.Types.RS232TcpMode.RS232_TCP_MODE_INVALID:
@@ -316,7 +316,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 		// sign-extends to 10 bytes.
 		if(tcpPort != (Int32)0)
 		{
-			ProtoWriter.WriteFieldHeader(10, WireType.Varint, writer);
+			ProtoWriter.WriteFieldHeader(10, WireType.Variant, writer);
 			ProtoWriter.WriteInt32(tcpPort, writer);
 		}
 		else
@@ -745,7 +745,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 	static void Write(KeyValuePair<global::Garvevik.Types.DecodeStreamId, global::Garvevik.Types.DecodeStreamData> pair, ProtoWriter writer)
 	{
 		global::Garvevik.Types.DecodeStreamId key = pair.Key;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		switch(key)
 		{
 			case global::Garvevik.Types.DecodeStreamId.DECODE_STREAM_NONE:
@@ -1013,7 +1013,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 	static void Write(KeyValuePair<global::Garvevik.Types.DecodeStreamId, global::Garvevik.Types.StreamAction> pair, ProtoWriter writer)
 	{
 		global::Garvevik.Types.DecodeStreamId key = pair.Key;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		switch(key)
 		{
 			case global::Garvevik.Types.DecodeStreamId.DECODE_STREAM_NONE:
@@ -1073,7 +1073,7 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 			}
 		}
 		global::Garvevik.Types.StreamAction action = pair.Value;
-		ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
 		switch(action)
 		{
 			// START is written as 0. A missing field 2 on read therefore keeps the incoming pair's
@@ -1085,12 +1085,12 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 			}
 			case global::Garvevik.Types.StreamAction.STREAM_ACTION_PAUSE:
 			{
-				ProtoWriter.WriteInt32(1, writer);
+				ProtoWriter.WriteInt32(2, writer);
 				break;
 			}
 			case global::Garvevik.Types.StreamAction.STREAM_ACTION_STOP:
 			{
-				ProtoWriter.WriteInt32(2, writer);
+				ProtoWriter.WriteInt32(1, writer);
 				break;
 			}
 			default:
@@ -1194,12 +1194,12 @@ public sealed partial class GarvevikDeviceTypesSerializer:  ProtoBuf.Meta.TypeMo
 						}
 						case 1:
 						{
-							streamAction = global::Garvevik.Types.StreamAction.STREAM_ACTION_PAUSE;
+							streamAction = global::Garvevik.Types.StreamAction.STREAM_ACTION_STOP;
 							break;
 						}
 						case 2:
 						{
-							streamAction = global::Garvevik.Types.StreamAction.STREAM_ACTION_STOP;
+							streamAction = global::Garvevik.Types.StreamAction.STREAM_ACTION_PAUSE;
 							break;
 						}
 						// ThrowEnumException throws, so an unknown action fails the read. The

@@ -28,7 +28,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
         // The enum member whose numeric value is zero is never written, so on the wire it exists
         // only as an absent field 2.
         if (obj.HdmiVideoInFpsDivider != default(Garvevik.Types.CaptureFpsDivider)) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
             // Only the listed members are written; any other value, such as an integer cast to the
             // enum, throws instead of reaching the wire.
             switch(obj.HdmiVideoInFpsDivider) {
@@ -45,11 +45,11 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
         }
         // Zero is omitted. A negative value written as a plain int32 varint takes ten bytes.
         if (obj.NoSignalDelay != 0) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteInt32((int)obj.NoSignalDelay, dest);
         }
         if (obj.StopCaptureOnInputSignalLoss != false) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteBoolean((bool)obj.StopCaptureOnInputSignalLoss, dest);
         }
     }
@@ -124,7 +124,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
     {
         if (obj.GetType() != typeof(Garvevik.Types.EncoderVideoOutData)) ThrowUnexpectedSubtype(typeof(Garvevik.Types.EncoderVideoOutData), obj.GetType());
         if (obj.HdmiSignalPath != default(Garvevik.Types.HdmiSignalPath)) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
             switch(obj.HdmiSignalPath) {
             case global::Garvevik.Types.HdmiSignalPath.Primary : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.HdmiSignalPath.Primary, dest); break;
             case global::Garvevik.Types.HdmiSignalPath.SecondaryLoopThrough : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.HdmiSignalPath.SecondaryLoopThrough, dest); break;
@@ -133,7 +133,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
         }
         // Only true is written; false is represented by the field being absent.
         if (obj.EnableVgaOut != false) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteBoolean((bool)obj.EnableVgaOut, dest);
         }
     }
@@ -177,7 +177,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
             ProtoBuf.ProtoWriter.WriteString((string)obj.MulticastIPAddress, dest);
         }
         if (obj.MulticastTimeToLive != 0) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteInt32((int)obj.MulticastTimeToLive, dest);
         }
     }
@@ -215,7 +215,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
     {
         if (obj.GetType() != typeof(Garvevik.Types.EncodingData)) ThrowUnexpectedSubtype(typeof(Garvevik.Types.EncodingData), obj.GetType());
         if (obj.FrameSizeOrigin != default(Garvevik.Types.FrameSizeOrigin)) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
             switch(obj.FrameSizeOrigin) {
             case global::Garvevik.Types.FrameSizeOrigin.Input : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.FrameSizeOrigin.Input, dest); break;
             case global::Garvevik.Types.FrameSizeOrigin.Manual : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.FrameSizeOrigin.Manual, dest); break;
@@ -231,7 +231,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
             ProtoBuf.ProtoWriter.EndSubItem(tok, dest);
         }
         if (obj.Preset != default(Garvevik.Types.EncodingPreset)) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest);
             switch(obj.Preset) {
             case global::Garvevik.Types.EncodingPreset.AudioVideoGood : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.EncodingPreset.AudioVideoGood, dest); break;
             case global::Garvevik.Types.EncodingPreset.AudioVideoBest : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.EncodingPreset.AudioVideoBest, dest); break;
@@ -254,7 +254,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
         // 5000 as a varint: low seven bits 8 with the continuation bit gives 0x88, and 5000 >> 7 =
         // 39 gives 0x27.
         if (obj.TargetBitrate != 0) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteInt32((int)obj.TargetBitrate, dest);
         }
     }
@@ -330,7 +330,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
             ProtoBuf.ProtoWriter.WriteString((string)obj.Path, dest);
         }
         if (obj.Port != 0) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteInt32((int)obj.Port, dest);
         }
     }
@@ -364,7 +364,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
     /// </summary>
     private static void Write(Garvevik.Types.StreamAction obj, ProtoBuf.ProtoWriter dest)
     {
-        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
         switch(obj) {
         case global::Garvevik.Types.StreamAction.Start : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.StreamAction.Start, dest); break;
         case global::Garvevik.Types.StreamAction.Stop : ProtoBuf.ProtoWriter.WriteInt32((int)Garvevik.Types.StreamAction.Stop, dest); break;
@@ -396,7 +396,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
     {
         if (obj.GetType() != typeof(Garvevik.Types.RecordingData)) ThrowUnexpectedSubtype(typeof(Garvevik.Types.RecordingData), obj.GetType());
         if (obj.Enable != false) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteBoolean((bool)obj.Enable, dest);
         }
         if (obj.BaseName != null) {
@@ -408,7 +408,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
             ProtoBuf.ProtoWriter.WriteString((string)obj.Path, dest);
         }
         if (obj.IsDelayed != false) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteBoolean((bool)obj.IsDelayed, dest);
         }
         // DelayedStartTime is written as a nested length-prefixed message whether or not IsDelayed
@@ -420,11 +420,11 @@ public sealed partial class GarvevikDeviceTypesSerializer : ProtoBuf.Meta.TypeMo
             ProtoBuf.ProtoWriter.EndSubItem(tok, dest);
         }
         if (obj.DelayedDuration != 0) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteInt32((int)obj.DelayedDuration, dest);
         }
         if (obj.MaxFileDuration != 0) {
-            ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Varint, dest);
+            ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Variant, dest);
             ProtoBuf.ProtoWriter.WriteInt32((int)obj.MaxFileDuration, dest);
         }
     }

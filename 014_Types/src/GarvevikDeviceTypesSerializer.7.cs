@@ -82,6 +82,15 @@ public sealed partial class GarvevikDeviceTypesSerializer : TypeModel
     }
 
     /// <summary>
+    /// The key of a known type, or -1 for a type this model does not know.
+    /// </summary>
+    protected override int GetKeyImpl(Type key)
+    {
+        int value;
+        return knownTypes.TryGetValue(key, out value) ? value : -1;
+    }
+
+    /// <summary>
     /// Writes value using the Write overload for the type bound to key. Keys run from 0 to 54. Each
     /// key must name the same type here as in Deserialize, or data written under a key is read back
     /// as a different type.

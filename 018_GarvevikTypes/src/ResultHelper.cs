@@ -6,7 +6,7 @@ namespace Garvevik.Types
    /// </summary>
    public static class ResultHelper
    {
-      public static LowLevelResult NestInLowLevelResult(LowLevelResult innerResult, ResultSource outerSource)
+      public static LowLevelResult NestInLowLevelResult(this LowLevelResult innerResult, ResultSource outerSource)
       {
          // The error is carried over unchanged; only the source changes to the outer layer.
          LowLevelResult outerResult = new LowLevelResult(innerResult.SerialNumber, innerResult.Error, outerSource)
@@ -16,7 +16,7 @@ namespace Garvevik.Types
          return outerResult;
       }
 
-      public static DeviceResult NestInDeviceResult(LowLevelResult innerResult, ResultSource outerSource)
+      public static DeviceResult NestInDeviceResult(this LowLevelResult innerResult, ResultSource outerSource)
       {
          // A low-level result collapses to one of two device values: success maps to no error, any
          // failure to an internal board error, with the detail kept in InnerResult.
@@ -33,7 +33,7 @@ namespace Garvevik.Types
          return outerResult;
       }
 
-      public static DeviceResult NestInDeviceResult(DeviceResult innerResult, ResultSource outerSource)
+      public static DeviceResult NestInDeviceResult(this DeviceResult innerResult, ResultSource outerSource)
       {
          DeviceResult outerResult = new DeviceResult(innerResult.SerialNumber, innerResult.Value, outerSource)
          {

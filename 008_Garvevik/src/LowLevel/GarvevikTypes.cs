@@ -240,6 +240,10 @@ namespace Garvevik.LowLevel
             /// </summary>
             Count,
             Nil = -1,
+            Analog = Vga,
+            DisplayHdmi = Hdmi,
+            DisplayAnalog = Vga,
+            _VIDEO_OUT_PORT_COUNT = Count,
         };
 
         [Serializable]
@@ -504,6 +508,10 @@ namespace Garvevik.LowLevel
             ContrastPresent   = 1 << 1,
             SaturationPresent = 1 << 2,
             HuePresent        = 1 << 3,
+            BrightnessEnable  = BrightnessPresent,
+            ContrastEnable    = ContrastPresent,
+            SaturationEnable  = SaturationPresent,
+            HueEnable         = HuePresent,
         };
 
         [Serializable]
@@ -583,6 +591,7 @@ namespace Garvevik.LowLevel
             By90Degrees = 90,
             By180Degrees = 180,
 			By270Degrees = 270,
+            PivotNone = None,
 		};
 
 		public enum Flip : int
@@ -591,6 +600,7 @@ namespace Garvevik.LowLevel
 			Horizontal,
 			Vertical,
 			BothAxis,
+			FlipNone = None,
 		};
 
 		[Serializable]
@@ -874,6 +884,8 @@ namespace Garvevik.LowLevel
             BetterSpeed     =   0,
             BetterQuality   =   1,
             UserDefined     =   2,
+            LowComplexity   =   BetterSpeed,
+            HighQuality     =   BetterQuality,
         };
 
         public enum EncodingProfile : int
@@ -1283,6 +1295,8 @@ namespace Garvevik.LowLevel
             UdpUnicast    = 1,
             UdpMulticast  = 2,
             Tcp           = 3,
+            Unicast       = UdpUnicast,
+            Multicast     = UdpMulticast,
         };
 
 
@@ -1421,6 +1435,9 @@ namespace Garvevik.LowLevel
             Analog,
             Count,
             Nil = -1,
+            Line1 = Hdmi,
+            Line2 = Analog,
+            None = Nil,
         };
 
 
@@ -1430,6 +1447,9 @@ namespace Garvevik.LowLevel
             Analog,
             Count,
             Nil = -1,
+            AudioOutHdmi = Hdmi,
+            AudioOutAnalog = Analog,
+            _AUDIO_OUT_PORT_COUNT = Count,
         };
         
         /// <summary>
@@ -1441,6 +1461,10 @@ namespace Garvevik.LowLevel
             Bitrate128K = 128000,
             Bitrate192K = 192000,
             Bitrate256K = 256000,
+            Bitrate96 = Bitrate96K,
+            Bitrate128 = Bitrate128K,
+            Bitrate192 = Bitrate192K,
+            Bitrate256 = Bitrate256K,
         };
 
 
@@ -1452,6 +1476,9 @@ namespace Garvevik.LowLevel
             SamplingRate32000HZ = 32000,
             SamplingRate44100HZ = 44100,
             SamplingRate48000HZ = 48000,
+            SR32 = SamplingRate32000HZ,
+            SR44 = SamplingRate44100HZ,
+            SR48 = SamplingRate48000HZ,
         };
 
 
@@ -1724,6 +1751,9 @@ namespace Garvevik.LowLevel
             NetworkDuplex_Unknown = 0,
             NetworkDuplex_Half,
             NetworkDuplex_Full,
+            Unknown = NetworkDuplex_Unknown,
+            Half = NetworkDuplex_Half,
+            Full = NetworkDuplex_Full,
         };
 
 
@@ -1915,6 +1945,7 @@ namespace Garvevik.LowLevel
         public enum TransEffect : int
         {
             None = 0,
+            NONE = None,
         };
 
         [Flags]
@@ -2025,7 +2056,17 @@ namespace Garvevik.LowLevel
             Null    = 0,
             Ready   = 1, 
             Paused  = 2,
-            Playing = 3
+            Playing = 3,
+            Idle        = Null,
+            Closed      = Null,
+            Opened      = Ready,
+            Stopping    = Ready,
+            EndOfStream = Ready,
+            Starting    = Paused,
+            Started     = Paused,
+            Buffering   = Paused,
+            Running     = Playing,
+            Decoding    = Playing,
         };
 
         #endregion
@@ -2069,6 +2110,15 @@ namespace Garvevik.LowLevel
             FailRecordingCannotWrite        = 23,
             FailRecordingStorageFull        = 24,
             NetworkStatusChanged            = 25,
+
+            Success                         = Ok,
+            OK                              = Ok,
+            Failure                         = Fail,
+            DRIVER_ERROR                    = Fail,
+            NOT_SUPPORTED                   = FailNotSupported,
+            HTTP_FORMAT_UNSUPPORTED         = FailNotSupported,
+            AudioInConfigChanged            = VideoInModeChange,
+            NetworkLinkDown                 = NetworkStatusChanged,
         }
 
         #endregion

@@ -1,5 +1,5 @@
 using Garvevik.LowLevel;
-using Garvevik.LowLevel.GarvevikTypes;
+using static Garvevik.LowLevel.GarvevikTypes;
 using System;
 
 namespace Garvevik.Common.LowLevel

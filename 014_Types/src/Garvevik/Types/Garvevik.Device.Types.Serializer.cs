@@ -1,4 +1,5 @@
-namespace Garvevik.Types { 
+using Garvevik.Types;
+
 	public sealed partial class GarvevikDeviceTypesSerializer : global::ProtoBuf.Meta.TypeModel {
 		private static void Write(Garvevik.Types.EncoderSettingsData ___wrapped, global::ProtoBuf.ProtoWriter writer) {
 			// Only the exact type is accepted. A derived class throws here instead of being
@@ -255,11 +256,14 @@ namespace Garvevik.Types {
 				case UserRole.User:
 					global::ProtoBuf.ProtoWriter.WriteInt32(1, writer);
 					break;
-				case UserRole.Admin:
+				case UserRole.Operator:
 					global::ProtoBuf.ProtoWriter.WriteInt32(2, writer);
 					break;
-				case UserRole.FactoryProgrammer:
+				case UserRole.Admin:
 					global::ProtoBuf.ProtoWriter.WriteInt32(3, writer);
+					break;
+				case UserRole.FactoryProgrammer:
+					global::ProtoBuf.ProtoWriter.WriteInt32(4, writer);
 					break;
 				default:
 					global::ProtoBuf.ProtoWriter.ThrowEnumException(writer, ___value); break; // throws
@@ -277,8 +281,10 @@ namespace Garvevik.Types {
 				case 1:
 					return UserRole.User;
 				case 2:
-					return UserRole.Admin;
+					return UserRole.Operator;
 				case 3:
+					return UserRole.Admin;
+				case 4:
 					return UserRole.FactoryProgrammer;
 				default:
 					// ThrowEnumException throws. The return exists only to satisfy the compiler.
@@ -545,4 +551,3 @@ namespace Garvevik.Types {
 		}
 
 	}
-}
