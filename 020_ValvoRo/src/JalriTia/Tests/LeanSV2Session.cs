@@ -15,6 +15,7 @@ namespace ValvoRo.JalriTia.Tests
 
         private static readonly Log4NetExt Log = new Log4NetExt(log4net.LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType));
         private IntPtr sessionHandle;
+        private NativeMethods.Xmsl_EventNotifyCb eventCallback;
 
         #endregion
 
@@ -23,11 +24,12 @@ namespace ValvoRo.JalriTia.Tests
         public LeanSV2Session(uint deviceIndex)
         {
             // The callback is passed as a delegate created from an instance method, tied to this
-            // object.
-            LowLevelReturnCode ret = NativeMethods.Xmsl_CreateSession(out sessionHandle, deviceIndex, this.LowLevelEventCallback, IntPtr.Zero);
+            // object; the field keeps it from being collected while the native session may call it.
+            this.eventCallback = this.LowLevelEventCallback;
+            LowLevelReturnCode ret = NativeMethods.Xmsl_CreateSession(out sessionHandle, deviceIndex, this.eventCallback, IntPtr.Zero);
 
             // On failure no handle is kept, so Dispose later has nothing to destroy.
-            if (ret != LowLevelReturnCode.Success) throw new Exception($"Fail to create a session (return code {ret}).");
+            if (ret != LowLevelReturnCode.Ok) throw new Exception($"Fail to create a session (return code {ret}).");
 
             Log.Debug($"Session created: {sessionHandle} on device index {deviceIndex}");
         }

@@ -4,7 +4,6 @@ using ValvoRo.Device.QUALETRO.JalriTia.Extensions;
 using ValvoRo.Device.QUALETRO.JalriTia.Interfaces;
 using ValvoRo.Utils;
 using ValvoRo.JalriTia;
-using ValvoRo.JalriTia.Collections;
 using ValvoRo.JalriTia.Extensions;
 using ValvoRo.JalriTia.Modules;
 

@@ -30,7 +30,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
             this.Parameters.m_oParamHdr.m_eType = Xmsl_ModuleType.Src_AudioCapture;
 
             Stopwatch stopwatch = null;
-            if (this.XSession.EnableTimingLogging)
+            if (XSession.EnableTimingLogging)
             {
                 stopwatch = new Stopwatch();
                 Log.Debug("[Timing] XAudioCapture.Create | Begins...");

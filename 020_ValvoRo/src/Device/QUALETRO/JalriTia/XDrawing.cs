@@ -170,7 +170,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
         /// Both arguments are passed by ref straight to the native call. Nothing is checked on the
         /// managed side.
         /// </summary>
-        public void DrawSolidRectangle(ref NativeMethods.Xmsl_Rect rect, ref NativeMethods.Xmsl_ArgbPixel color)
+        public void DrawSolidRectangle(ref NativeMethods.Xmsl_Rect rect, in NativeMethods.Xmsl_ArgbPixel color)
         {
             Stopwatch watch = null;
             if (XSession.EnableTimingLogging)
@@ -184,7 +184,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
             {
                 if (!IsSessionStubbed)
                 {
-                    LowLevelReturnCode lowLevelRC = NativeMethods.Xmsl_DrawSolidRectangle(handle, ref rect, ref color);
+                    LowLevelReturnCode lowLevelRC = NativeMethods.Xmsl_DrawSolidRectangle(handle, ref rect, in color);
                     lowLevelRC.ThrowJalriTiaExceptionIfFailed();
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using log4net;
 using ValvoRo.Device.QUALETRO.Native;
@@ -169,7 +170,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
 
                 // The loop also ends without an exception as soon as the stats query fails, so a
                 // return from this method does not prove that data arrived.
-                while ((Xmsl_GetModuleStats(module.Handle, out var stats) == LowLevelReturnCode.Success) && stats.m_uiBufferCount == 0)
+                while ((Xmsl_GetModuleStats(module.Handle, out var stats) == LowLevelReturnCode.Ok) && stats.m_uiBufferCount == 0)
                 {
                     // Polls every 2 ms. WaitOne returns true only when cancellation is signalled,
                     // and the next line then throws OperationCanceledException.
@@ -215,7 +216,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
 
                 // Unlike the wait loop, a failed stats query here is reported as no data rather
                 // than ignored.
-                return (Xmsl_GetModuleStats(module.Handle, out var stats) == LowLevelReturnCode.Success) && (stats.m_uiBufferCount > 0);
+                return (Xmsl_GetModuleStats(module.Handle, out var stats) == LowLevelReturnCode.Ok) && (stats.m_uiBufferCount > 0);
             }
             finally
             {
@@ -255,7 +256,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
                 }
 
                 // As in the video wait, a failed stats query ends the loop with no exception.
-                while ((Xmsl_GetModuleStatsEx(module.Handle, out _, out var audioStats) == LowLevelReturnCode.Success) && audioStats.m_uiBufferCount == 0)
+                while ((Xmsl_GetModuleStatsEx(module.Handle, out _, out var audioStats) == LowLevelReturnCode.Ok) && audioStats.m_uiBufferCount == 0)
                 {
                     if (cancelToken.WaitHandle.WaitOne(2))
                         cancelToken.ThrowIfCancellationRequested();
@@ -297,7 +298,7 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
                              $"h{module.Handle} is paused - no data can come out");
                 }
 
-                return (Xmsl_GetModuleStatsEx(module.Handle, out _, out var audioStats) == LowLevelReturnCode.Success) && (audioStats.m_uiBufferCount > 0);
+                return (Xmsl_GetModuleStatsEx(module.Handle, out _, out var audioStats) == LowLevelReturnCode.Ok) && (audioStats.m_uiBufferCount > 0);
             }
             finally
             {
@@ -331,19 +332,18 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
                 // On failure the code throws ReturnCodeException carrying the raw return code, and
                 // the started flag stays true.
                 LowLevelReturnCode ret = Xmsl_StopSource(module.Handle);
-                if (ret == LowLevelReturnCode.Success)
+                if (ret == LowLevelReturnCode.Ok)
                 {
                     Log.Info($"[JalriTia] {module.GetType().Name} {module.Name ?? JalriTiaConfig.DefaultModuleName} #{module.ID}: " +
                              $"Xmsl_StopSource(h{module.Handle}) succeeded");
-                    // The started flag must be cleared before the unpause call, because
-                    // PauseModule rejects started-state checks on startable modules that are not
-                    // started.
-                    xModuleBaseInternal.IsStartedInternal = false;
-
                     // Clearing the pause after stopping means a later start does not begin in the
                     // paused state. If the module is not IXPausable, the cast yields null.
+                    // PauseModule refuses startable modules that are not started, so the started
+                    // flag is cleared after the unpause call.
                     if (module.IsPaused)
                         PauseModule(module as IXPausable, false);
+
+                    xModuleBaseInternal.IsStartedInternal = false;
                 }
                 else
                 {
@@ -381,6 +381,37 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
             videoInformation = new Xmsl_VideoContentInfo {m_uiActiveParams = VideoContentInfoActiveParams.m_bAll};
             audioInformation = new Xmsl_AudioContentInfo {m_uiActiveParams = AudioContentInfoActiveParams.m_bAll};
             Xmsl_GetNetClientContentInfo(module.Handle, ref videoInformation, ref audioInformation).ThrowJalriTiaExceptionIfFailed();
+        }
+
+        /// <summary>
+        /// Sends the typed extended parameters to the native module, then keeps them on the
+        /// module. The native side applies them when the module starts.
+        /// </summary>
+        public void SetExtendedParametersBeforeStart<TParamEx>(IXHasExtendedParams<TParamEx> module, TParamEx paramEx) where TParamEx : struct
+        {
+            if (!(module is IXModuleBaseInternal xModuleBaseInternal))
+                throw new InvalidOperationException($"{module} isn't a {nameof(JalriTia)} module.");
+
+            if (!xModuleBaseInternal.IsSessionStubbed)
+            {
+                IntPtr paramExPointer = Marshal.AllocHGlobal(Marshal.SizeOf<TParamEx>());
+                try
+                {
+                    Marshal.StructureToPtr(paramEx, paramExPointer, false);
+                    LowLevelReturnCode ret = Xmsl_SetModuleParamEx(module.Handle, paramExPointer);
+
+                    ret.ThrowJalriTiaExceptionIfFailed(
+                        $"[JalriTia] {module.GetType().Name} {module.Name ?? JalriTiaConfig.DefaultModuleName} #{module.ID}: " +
+                        $"Xmsl_SetModuleParamEx(h{module.Handle}) failed with return code {ret}"
+                    );
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(paramExPointer);
+                }
+            }
+
+            module.ExtendedParameters = paramEx;
         }
     }
 }

@@ -854,8 +854,7 @@ namespace ValvoRo.Device.QUALETRO.Native
             {
                 // FormattableString.Invariant keeps the number formatting independent of the
                 // current culture.
-                return FormattableString.Invariant($"m_hNetServerModule = {m_hNetServerModule}" +
-                                                   $", m_szClientIpAddress = {m_szClientIpAddress}");
+                return FormattableString.Invariant($"m_hNetServerModule = {m_hNetServerModule}, m_szClientIpAddress = {m_szClientIpAddress}");
             }
         }
 

@@ -348,7 +348,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 LBoard_ConnectorInfo value = new LBoard_ConnectorInfo
                 {
                     uiSize = (uint) Marshal.SizeOf(default(LBoard_ConnectorInfo)),
-                    szName = new byte[MinFrameSize]
+                    szName = new byte[64]
                 };
                 return value;
             }

@@ -11,14 +11,14 @@ namespace ValvoRo.Device.QUALETRO.JalriTia.Extensions
     public static class LowLevelReturnCodeExtensions
     {
         /// <summary>
-        /// Throws a ReturnCodeException if the code doesn't equal LL_S_OK.
+        /// Throws a ReturnCodeException if the code doesn't equal Ok.
         /// </summary>
         /// <returns>Returns the code for inline expressions.</returns>
         public static LowLevelReturnCode ThrowJalriTiaExceptionIfFailed(this LowLevelReturnCode code, string details = "", [CallerMemberName] string callsite = "")
         {
-            // Only LL_S_OK counts as success; any other code, including other success-like codes,
+            // Only Ok counts as success; any other code, including other success-like codes,
             // throws.
-            if(code != LowLevelReturnCode.LL_S_OK)
+            if(code != LowLevelReturnCode.Ok)
             {
                 string message = $"{callsite}: fails with the error {System.Enum.GetName(code.GetType(), code)}.";
                 // Details go on a new line only when non-empty, so the default call yields a

@@ -1,0 +1,9 @@
+namespace ValvoRo.Device.QUALETRO.JalriTia.Interfaces
+{
+    /// <summary>
+    /// The module interface as the JalriTia module classes see it.
+    /// </summary>
+    internal interface IXAudioCapture : ValvoRo.JalriTia.Modules.IXAudioCapture
+    {
+    }
+}

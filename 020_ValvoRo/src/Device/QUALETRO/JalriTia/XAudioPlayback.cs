@@ -1,0 +1,82 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using log4net;
+using ValvoRo.Device.QUALETRO.Native;
+using static ValvoRo.Device.QUALETRO.Native.NativeMethods;
+using ValvoRo.Device.QUALETRO.JalriTia.Extensions;
+using ValvoRo.Utils;
+using ValvoRo.JalriTia;
+using ValvoRo.JalriTia.Modules;
+
+namespace ValvoRo.Device.QUALETRO.JalriTia
+{
+    /// <inheritdoc cref="IXAudioPlayback" />
+    internal class XAudioPlayback : XModuleBase<Xmsl_AudioPlaybackParam>, IXAudioPlayback
+    {
+
+        #region Consts, Statics and Fields.
+        private static readonly Log4NetExt Log = new Log4NetExt(LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType));
+        
+        #endregion
+
+
+        #region Properties
+        /// <summary>
+        /// The output port whose volume the volume extensions control.
+        /// </summary>
+        public uint PortIndex => Parameters.m_uiPortIndex;
+
+        /// <summary>
+        /// Preset with the audio playback type so the extended parameters match the module type that
+        /// Create sends.
+        /// </summary>
+        public Xmsl_AudioPlaybackParamExTyped ExtendedParameters { get; set; } = new Xmsl_AudioPlaybackParamExTyped
+        {
+                        m_eType = Xmsl_ModuleType.Dst_AudioPlayback
+        };
+        #endregion
+
+
+        #region Constructor and Finalizer
+        public XAudioPlayback(IXSession session) : base(session) { }
+        #endregion
+
+
+        #region Methods
+        public override void Create()
+        {
+            Parameters.m_oParamHdr.m_eType = Xmsl_ModuleType.Dst_AudioPlayback;
+
+            Stopwatch stopwatch = null;
+            if (XSession.EnableTimingLogging)
+            {
+                stopwatch = new Stopwatch();
+                Log.Debug("[Timing] XAudioPlayback.Create | Begins...");
+                stopwatch.Start();
+            }
+
+            try
+            {
+                if (!IsSessionStubbed)
+                {
+                    LowLevelReturnCode ret = Xmsl_CreateModule(Session.Handle, ref Parameters, out handle);
+                    LogOutcomeOfCreateModule(ret);
+                    ret.ThrowJalriTiaExceptionIfFailed();
+                }
+            }
+            finally
+            {
+                if (stopwatch != null)
+                {
+                    stopwatch.Stop();
+                    Log.Debug($"[Timing] {nameof(XAudioPlayback)}.{nameof(Create)} | " +
+                              $"Ends in {(stopwatch.ElapsedTicks / (double)TimeSpan.TicksPerMillisecond):N3}ms");
+
+                }
+            }
+        }
+        #endregion
+
+    }
+}
