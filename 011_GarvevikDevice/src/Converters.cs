@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Garvevik.LowLevel.GarvevikTypes;
+using static Garvevik.LowLevel.GarvevikTypes;
 using Garvevik.Types;
 
 namespace Garvevik.Device 

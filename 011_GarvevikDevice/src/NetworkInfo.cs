@@ -9,7 +9,7 @@ using System.IO;
 using Garvevik.LowLevel;
 using Garvevik.Types;
 using System.Globalization;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 namespace Garvevik.Device
 {
@@ -348,7 +348,7 @@ namespace Garvevik.Device
                 NetworkInfo.SaveNewInterfaceFile(newInterfaceFileContent);
                 // sync is run after the write so the new interfaces file reaches storage before a
                 // possible reboot.
-                DeviceHelper.ExecuteProcess("sync", string.Empty, ProcessStartType.Synch);
+                DeviceHelper.ExecuteProcess("sync", string.Empty, ProcessStartType.Wait);
                 return true;
             }
 

@@ -350,7 +350,7 @@ namespace Garvevik.Encoder
         /// Expects at least four bytes holding the address as a host-order integer, the layout
         /// produced by IPAddressStringToBytes. Fewer than four bytes makes ToInt32 throw.
         /// </summary>
-        public static string BytesToIPAddressString(byte[] addressBytes)
+        public static string BytesToIPAddressString(this byte[] addressBytes)
         {
             int address = BitConverter.ToInt32(addressBytes, 0);
             // Swaps to network order so IPAddress, which reads its long constructor argument as

@@ -5,7 +5,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 
-using Matrox.Utilities.Device;
+using Utilities.Device;
 using Garvevik.Device;
 using Garvevik.Device.Types;
 
@@ -33,7 +33,10 @@ namespace Garvevik.Encoder
         {
             // Detach comes before the streaming control is disposed, the reverse of startup order
             // in Main.
-            RemoteEncoder.Detach();
+            if (RemoteEncoder != null)
+            {
+                RemoteEncoder.Detach();
+            }
             
             StreamingControl.Instance.Dispose();
 

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text;
 using Garvevik.Device;
 using Garvevik.Device.Types;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 /// \file
 ///\brief Encoder process - remote server.

@@ -1,12 +1,12 @@
 #region Using Directives
 
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 using Garvevik.Common.LowLevel;
 using Garvevik.Device;
 using Garvevik.Device.Types;
 using Garvevik.LowLevel;
-using Garvevik.LowLevel.GarvevikTypes;
+using static Garvevik.LowLevel.GarvevikTypes;
 using Garvevik.Types;
 
 using System;
@@ -55,6 +55,9 @@ namespace Garvevik.Encoder
         private Garvevik.Types.Size canvasSize;
         private bool startShouldWaitCPUNotBusy;
         private LowLevelEncoder lowLevelEncoder;
+        // The board calls back through this delegate for the life of the encoder, so it is kept
+        // referenced here; a delegate made on the fly could be collected while still in use.
+        private static readonly StateChangeCB stateChangedCallback = OnStateChanged;
 
         #endregion
 
@@ -150,7 +153,7 @@ namespace Garvevik.Encoder
             // LowLevelEncoder queues entries that this thread consumes.
             StartDeviceStateProcessingThread();
 
-            lowLevelEncoder = new LowLevelEncoder(OnStateChanged);
+            lowLevelEncoder = new LowLevelEncoder(stateChangedCallback);
 
             InitDeviceBase(lowLevelEncoder);
             // These serial defaults are set before settings load. If the stored file carries no
@@ -1600,7 +1603,7 @@ namespace Garvevik.Encoder
                             var message = String.Format("{0} Encoder Apply() caused reboot.", DateTime.Now);
                             File.WriteAllLines("/rw/logs/reboot.log", new string[] { message });
                             // Flushes the log to storage before the reboot.
-                            DeviceHelper.ExecuteProcess("sync", String.Empty, ProcessStartType.Synchronous);
+                            DeviceHelper.ExecuteProcess("sync", String.Empty, ProcessStartType.Wait);
                         }
                         catch (Exception)
                         {
@@ -2211,11 +2214,11 @@ namespace Garvevik.Encoder
                             // becomes LowLatency.
                             if (xmlEncodingPreset.InnerText.Equals("BetterQuality"))
                             {
-                                result.EncodingData.Preset = EncodingPreset.BetterQuality;
+                                result.EncodingData.Preset = Garvevik.Types.EncodingPreset.BetterQuality;
                             }
                             else
                             {
-                                result.EncodingData.Preset = EncodingPreset.LowLatency;
+                                result.EncodingData.Preset = Garvevik.Types.EncodingPreset.LowLatency;
                             }
                         }
                         else
@@ -2435,19 +2438,19 @@ namespace Garvevik.Encoder
                             switch (xmlBitrate.InnerText)
                             {
                                 case "Bitrate96K":
-                                    result.CaptureData.AudioIn.Bitrate = AudioBitrate.Bitrate96K;
+                                    result.CaptureData.AudioIn.Bitrate = Garvevik.Types.AudioBitrate.Bitrate96K;
                                     break;
                                 case "Bitrate128K":
-                                    result.CaptureData.AudioIn.Bitrate = AudioBitrate.Bitrate128K;
+                                    result.CaptureData.AudioIn.Bitrate = Garvevik.Types.AudioBitrate.Bitrate128K;
                                     break;
                                 case "Bitrate192K":
-                                    result.CaptureData.AudioIn.Bitrate = AudioBitrate.Bitrate192K;
+                                    result.CaptureData.AudioIn.Bitrate = Garvevik.Types.AudioBitrate.Bitrate192K;
                                     break;
                                 case "Bitrate256K":
-                                    result.CaptureData.AudioIn.Bitrate = AudioBitrate.Bitrate256K;
+                                    result.CaptureData.AudioIn.Bitrate = Garvevik.Types.AudioBitrate.Bitrate256K;
                                     break;
                                 default:
-                                    result.CaptureData.AudioIn.Bitrate = AudioBitrate.Bitrate128K;
+                                    result.CaptureData.AudioIn.Bitrate = Garvevik.Types.AudioBitrate.Bitrate128K;
                                     if (textWriter != null)
                                     {
                                         textWriter.WriteLine("AudioCaptureParameters - Bitrate default value");
@@ -2465,16 +2468,16 @@ namespace Garvevik.Encoder
                             switch (xmlSamplingRate.InnerText)
                             {
                                 case "SamplingRate32000HZ":
-                                    result.CaptureData.AudioIn.SamplingRate = AudioSamplingRate.SamplingRate32000Hz;
+                                    result.CaptureData.AudioIn.SamplingRate = Garvevik.Types.AudioSamplingRate.SamplingRate32000Hz;
                                     break;
                                 case "SamplingRate44100HZ":
-                                    result.CaptureData.AudioIn.SamplingRate = AudioSamplingRate.SamplingRate44100Hz;
+                                    result.CaptureData.AudioIn.SamplingRate = Garvevik.Types.AudioSamplingRate.SamplingRate44100Hz;
                                     break;
                                 case "SamplingRate48000HZ":
-                                    result.CaptureData.AudioIn.SamplingRate = AudioSamplingRate.SamplingRate48000Hz;
+                                    result.CaptureData.AudioIn.SamplingRate = Garvevik.Types.AudioSamplingRate.SamplingRate48000Hz;
                                     break;
                                 default:
-                                    result.CaptureData.AudioIn.SamplingRate = AudioSamplingRate.SamplingRate48000Hz;
+                                    result.CaptureData.AudioIn.SamplingRate = Garvevik.Types.AudioSamplingRate.SamplingRate48000Hz;
                                     if (textWriter != null)
                                     {
                                         textWriter.WriteLine("AudioCaptureParameters - SamplingRate default value");
@@ -2603,7 +2606,7 @@ namespace Garvevik.Encoder
             // 10 times 300 ms, about 3 seconds.
             Task.Factory.StartNew(() =>
             {
-                DeviceHelper.ExecuteProcess(RemoteSerialProcessFullPath, args.ToString(), ProcessStartType.Asynchronous);
+                DeviceHelper.ExecuteProcess(RemoteSerialProcessFullPath, args.ToString(), ProcessStartType.Launch);
             });
 
             var running = false;
@@ -2772,7 +2775,7 @@ namespace Garvevik.Encoder
 
                 var captureSignalPresent = false;
                 var captureAudioDectected = false;
-                var mode = default(VideoMode);
+                var mode = default(Garvevik.LowLevel.GarvevikTypes.VideoMode);
 
                 if (lowLevelEncoder != null)
                 {
@@ -2996,7 +2999,7 @@ namespace Garvevik.Encoder
                     bool hdmiSourcePresent = false;
                     bool captureAudioDectected = false;
                     bool captureSignalInfosRetrieved = false;
-                    var videoMode = default(VideoMode);
+                    var videoMode = default(Garvevik.LowLevel.GarvevikTypes.VideoMode);
                     var audioCaptureParam = default(AudioCaptureParam);
 
                     if (lowLevelEncoder != null)
@@ -3288,7 +3291,7 @@ namespace Garvevik.Encoder
         {
             Result result = new DeviceResult(SerialNumber, ResultValue.Failure, ResultSource.NetworkPorts);
             // Only one network port is queried, and its status is stored as Network1.
-            NetworkStatus[] networkInfoStructure = new NetworkStatus[1];
+            Garvevik.LowLevel.GarvevikTypes.NetworkStatus[] networkInfoStructure = new Garvevik.LowLevel.GarvevikTypes.NetworkStatus[1];
 
             //Get current network information
             ReturnCode returnCode = lowLevelEncoder.GetNetworkStatus(ref networkInfoStructure);

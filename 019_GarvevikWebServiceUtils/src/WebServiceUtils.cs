@@ -6,7 +6,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 using Garvevik.Device.Types;
 using Garvevik.Types;
@@ -169,7 +169,7 @@ namespace Garvevik.WebServiceUtils
             }
 
             // Flush Files
-            DeviceHelper.ExecuteProcess("sync", string.Empty, ProcessStartType.Waiting);
+            DeviceHelper.ExecuteProcess("sync", string.Empty, ProcessStartType.Wait);
         }
         #endregion
     }
