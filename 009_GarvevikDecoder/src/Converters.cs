@@ -3,7 +3,7 @@ using System.Text;
 using Utilities.Device;
 
 using GarvevikTypes=Garvevik.LowLevel.GarvevikTypes;
-using Garvevik.LowLevel.GarvevikTypes;
+using static Garvevik.LowLevel.GarvevikTypes;
 
 using Garvevik.Types;
 
@@ -26,7 +26,7 @@ namespace Garvevik.Decoder
 			decoderParam.Viewport = new LowLevel.GarvevikTypes.Rect()
 			{
 				Position = new Pos(decodeStreamData.Viewport.Left, decodeStreamData.Viewport.Top),
-				Size = new Size((uint)(decodeStreamData.Viewport.Right-decodeStreamData.Viewport.Left),(uint)(decodeStreamData.Viewport.Bottom-decodeStreamData.Viewport.Top)),
+				Size = new LowLevel.GarvevikTypes.Size((uint)(decodeStreamData.Viewport.Right-decodeStreamData.Viewport.Left),(uint)(decodeStreamData.Viewport.Bottom-decodeStreamData.Viewport.Top)),
 			};
 			switch (decodeStreamData.StreamingProtocol)
 			{
@@ -37,7 +37,7 @@ namespace Garvevik.Decoder
 				default: decoderParam.StreamProtocol = default(LowLevel.GarvevikTypes.StreamingProtocol); break;
 			}
 			decoderParam.UseDispWindow = decodeStreamData.UseDisplayWindow;
-			decoderParam.DispWindowSize = new Size((uint) (decodeStreamData.DisplayWindow.Right - decodeStreamData.DisplayWindow.Left),(uint) (decodeStreamData.DisplayWindow.Bottom - decodeStreamData.DisplayWindow.Top));
+			decoderParam.DispWindowSize = new LowLevel.GarvevikTypes.Size((uint) (decodeStreamData.DisplayWindow.Right - decodeStreamData.DisplayWindow.Left),(uint) (decodeStreamData.DisplayWindow.Bottom - decodeStreamData.DisplayWindow.Top));
 			decoderParam.DispWindowPos.Position = new Pos(decodeStreamData.DisplayWindow.Left,decodeStreamData.DisplayWindow.Top);
 			// The display window is always marked visible, whatever the application data says. The
 			// reverse conversion does not read this flag back.

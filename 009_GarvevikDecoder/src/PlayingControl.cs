@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 using Garvevik.Common.LowLevel;
 using Garvevik.Device;
 using Garvevik.LowLevel;
-using Garvevik.LowLevel.GarvevikTypes;
+using static Garvevik.LowLevel.GarvevikTypes;
 using Garvevik.Types;
-using Garvevik.Device.Converters;
+using static Garvevik.Device.Converters;
 
 
 namespace Garvevik.Decoder
@@ -55,6 +55,12 @@ namespace Garvevik.Decoder
         public string[] AvailableMediaFiles { get; set; }
 
         private LowLevelPlayer lowLevelPlayer = null;
+
+        // The board calls back through these delegates from a thread of its own while the player
+        // lives, so they are kept referenced here; delegates made on the fly could be collected
+        // while still in use.
+        private static readonly StateChangeCB stateChangedCallback = OnStateChanged;
+        private static readonly TrackEosCB trackEosCallback = OnTrackEos;
 
         [XmlIgnore]
         private State CurrentState { get; set; }
@@ -113,6 +119,7 @@ namespace Garvevik.Decoder
         public static void StartPlayerThread()
         {
             Thread playerThread = new Thread(PlayerThreadProc);
+            playerThread.IsBackground = true; // It loops for ever: it must not keep the process alive after cleanup
             playerThread.Start(); // At the end local player paylist playning will start
         }
         #endregion //Public methods of class
@@ -190,7 +197,7 @@ namespace Garvevik.Decoder
         {
             lock (this.SyncDeviceControl)
             {
-                this.lowLevelPlayer = new LowLevelPlayer(OnStateChanged, OnTrackEos);
+                this.lowLevelPlayer = new LowLevelPlayer(stateChangedCallback, trackEosCallback);
 
                 lock (this.SyncSettings)
                 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 using Garvevik.Device;
 
 namespace Garvevik.Decoder
@@ -124,7 +124,7 @@ namespace Garvevik.Decoder
                 writer.WriteLine(unhandledException);
             }
 
-            DeviceHelper.ExecuteProcess("sync", String.Empty, ProcessStartType.Current);
+            DeviceHelper.ExecuteProcess("sync", String.Empty, ProcessStartType.Wait);
         }
     }
 }

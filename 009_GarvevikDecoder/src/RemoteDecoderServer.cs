@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 using Garvevik.Device;
 using Garvevik.Device.Types;
 using Garvevik.Types;
