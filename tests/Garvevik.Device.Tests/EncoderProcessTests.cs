@@ -14,11 +14,16 @@ namespace Garvevik.Device.Tests
 	/// pid file, the IPC channel name and the settings file, so they run one at a time.
 	/// </summary>
 	[Collection("Encoder process")]
-	public class EncoderProcessTests
+	public class EncoderProcessTests : IDisposable
 	{
 		const string DecoderSettingsFile = "/rw/config/Decoder.Settings.bin";
 
 		public EncoderProcessTests()
+		{
+			File.Delete(Encoder.SettingsFile);
+		}
+
+		public void Dispose()
 		{
 			File.Delete(Encoder.SettingsFile);
 		}
