@@ -80,7 +80,7 @@ namespace Garvevik.Decoder.WebServiceHost
 			}
             
             // Flush file system buffers so the log reaches the disk
-			Matrox.Utilities.Device.DeviceHelper.ExecuteProcess("sync", String.Empty, Matrox.Utilities.Device.ProcessStartType.kRequireSuccess);
+			Utilities.Device.DeviceHelper.ExecuteProcess("sync", String.Empty, Utilities.Device.ProcessStartType.Wait);
 		}
     }
 }

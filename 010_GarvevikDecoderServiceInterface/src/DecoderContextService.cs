@@ -11,7 +11,7 @@ using ServiceStack.ServiceInterface;
 
 using WebServiceModel = Garvevik.WebServiceModel;
 
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 namespace Garvevik.Decoder.ServiceInterface
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 namespace Garvevik.Decoder.ServiceInterface
 {

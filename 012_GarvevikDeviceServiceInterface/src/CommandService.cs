@@ -5,7 +5,7 @@ using ServiceStack.ServiceInterface;
 
 using Garvevik.Types;
 using Garvevik.WebServiceModel;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 
 namespace Garvevik.Device.ServiceInterface
@@ -30,12 +30,12 @@ namespace Garvevik.Device.ServiceInterface
           var text = string.Format("{0} reboot requested by a remote web service client.", DateTime.Now);
           File.WriteAllLines(@"/rw/logs/reboot.log", new[] { text });
 
-          DeviceHelper.ExecuteProcess("sync");
+          DeviceHelper.ExecuteProcess("sync", string.Empty);
 
           ThreadPool.QueueUserWorkItem(o =>
                                        {
                                          Thread.Sleep(1000);
-                                         DeviceHelper.ExecuteProcess(@"/usr/local/bin/SolvitraReboot");
+                                         DeviceHelper.ExecuteProcess(@"/usr/local/bin/SolvitraReboot", string.Empty);
                                        });
 
           value = ResultValue.Ok;

@@ -5,7 +5,7 @@ using ServiceStack.ServiceInterface;
 
 using Garvevik.Types;
 using Garvevik.WebServiceModel;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 using Garvevik.WebServiceUtils;
 
 

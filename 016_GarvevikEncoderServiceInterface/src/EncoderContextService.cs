@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Matrox.Utilities.Device;
+using Utilities.Device;
 using Garvevik.WebServiceModel;
 
 namespace Garvevik.Encoder.ServiceInterface

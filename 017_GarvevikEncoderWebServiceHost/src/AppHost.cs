@@ -1,5 +1,4 @@
 using System.Text;
-using System.Configuration;
 using System.Reflection;
 
 using Funq;

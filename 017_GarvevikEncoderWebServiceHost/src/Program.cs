@@ -12,7 +12,7 @@ using Garvevik.Device.ServiceInterface;
 using Garvevik.Types;
 using Garvevik.WebServiceUtils;
 
-using Matrox.Utilities.Device;
+using Utilities.Device;
 
 using Mono.Unix;
 using Mono.Unix.Native;
@@ -106,7 +106,7 @@ namespace Garvevik.Encoder.WebServiceHost
             }
             // Flushes the log to storage, since the process may be torn down right after this
             // handler.
-            DeviceHelper.ExecuteProcess( "sync", string.Empty, ProcessStartType.Scheduled );
+            DeviceHelper.ExecuteProcess( "sync", string.Empty, ProcessStartType.Launch );
         }
     }
 }

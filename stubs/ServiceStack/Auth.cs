@@ -46,7 +46,7 @@ namespace ServiceStack
     }
 
     /// <summary>The session of a user.</summary>
-    public class AuthUserSession : IAuthSession
+    public class AuthUserSession : IAuthSession, ServiceStack.ServiceInterface.Auth.IAuthSession
     {
         public AuthUserSession()
         {
@@ -586,7 +586,7 @@ namespace ServiceStack.Auth
             return true;
         }
 
-        private static void SetPassword(UserAuth userAuth, string password)
+        internal static void SetPassword(UserAuth userAuth, string password)
         {
             var salt = new byte[SaltSize];
             using (var random = RandomNumberGenerator.Create())
@@ -597,7 +597,7 @@ namespace ServiceStack.Auth
             userAuth.PasswordHash = Convert.ToBase64String(Hash(password, salt));
         }
 
-        private static byte[] Hash(string password, byte[] salt)
+        internal static byte[] Hash(string password, byte[] salt)
         {
             using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, Iterations))
             {

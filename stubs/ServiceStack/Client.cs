@@ -9,6 +9,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using ServiceStack.Text;
 
@@ -24,6 +25,12 @@ namespace ServiceStack
 
         public string BaseUri { get; }
 
+        /// <summary>Called with each request before it is sent.</summary>
+        public Action<HttpWebRequest> RequestFilter { get; set; }
+
+        /// <summary>How long a request may take; the default of HttpWebRequest when null.</summary>
+        public TimeSpan? Timeout { get; set; }
+
         public TResponse Get<TResponse>(IReturn<TResponse> requestDto)
         {
             return Send<TResponse>(HttpMethods.Get, requestDto);
@@ -34,11 +41,31 @@ namespace ServiceStack
             return Task.Run(() => Get(requestDto));
         }
 
+        /// <summary>Sends the request by GET when its type is marked IGet, else by POST with the request as JSON body.</summary>
+        public Task<TResponse> SendAsync<TResponse>(object requestDto, CancellationToken token = default(CancellationToken))
+        {
+            var verb = requestDto is IGet ? HttpMethods.Get : HttpMethods.Post;
+            return Task.Run(() => Send<TResponse>(verb, requestDto), token);
+        }
+
         private TResponse Send<TResponse>(string verb, object requestDto)
         {
             var webRequest = (HttpWebRequest)WebRequest.Create(BaseUri + ToUrl(verb, requestDto));
             webRequest.Method = verb;
             webRequest.Accept = MimeTypes.Json;
+            if (Timeout.HasValue)
+            {
+                webRequest.Timeout = (int)Timeout.Value.TotalMilliseconds;
+            }
+            RequestFilter?.Invoke(webRequest);
+            if (verb != HttpMethods.Get)
+            {
+                webRequest.ContentType = MimeTypes.Json;
+                using (var writer = new StreamWriter(webRequest.GetRequestStream(), new UTF8Encoding(false)))
+                {
+                    writer.Write(JsonSerializer.SerializeToString(requestDto, requestDto.GetType()));
+                }
+            }
             try
             {
                 using (var webResponse = (HttpWebResponse)webRequest.GetResponse())

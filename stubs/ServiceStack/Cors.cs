@@ -1,7 +1,11 @@
 // Stands in for the ServiceStack framework (not served): the CORS feature. It adds the CORS headers
-// to every answer, echoes an Origin of the whitelist, and ends preflight (OPTIONS) requests. Only
-// the members the device code uses.
+// to every answer, echoes an Origin of the whitelist, and ends preflight (OPTIONS) requests. Given
+// allowed origins as one string (e.g. "*"), its headers are global ones instead: they are added
+// before the host's own pre-request filters, which may override them, and the host answers the
+// preflight itself. Only the members the device code uses.
+using System;
 using System.Collections.Generic;
+using ServiceStack.Web;
 
 namespace ServiceStack
 {
@@ -17,6 +21,7 @@ namespace ServiceStack
         private readonly bool allowCredentials;
         private readonly string exposeHeaders;
         private readonly int? maxAge;
+        private readonly string allowedOrigins;
 
         public CorsFeature(ICollection<string> allowOriginWhitelist, string allowedMethods = DefaultMethods, string allowedHeaders = DefaultHeaders,
             bool allowCredentials = false, string exposeHeaders = null, int? maxAge = null)
@@ -29,14 +34,25 @@ namespace ServiceStack
             this.maxAge = maxAge;
         }
 
+        public CorsFeature(string allowedOrigins, string allowedMethods = DefaultMethods, string allowedHeaders = DefaultHeaders,
+            bool allowCredentials = false, string exposeHeaders = null, int? maxAge = null)
+            : this((ICollection<string>)null, allowedMethods, allowedHeaders, allowCredentials, exposeHeaders, maxAge)
+        {
+            this.allowedOrigins = allowedOrigins;
+        }
+
         public void Register(ServiceStackHost appHost)
         {
-            appHost.PreRequestFilters.Add((req, res) =>
+            Action<IRequest, IResponse> filter = (req, res) =>
             {
                 var origin = req.Headers[HttpHeaders.Origin];
                 if (origin != null && allowOriginWhitelist != null && allowOriginWhitelist.Contains(origin))
                 {
                     res.AddHeader(HttpHeaders.AllowOrigin, origin);
+                }
+                if (allowedOrigins != null)
+                {
+                    res.AddHeader(HttpHeaders.AllowOrigin, allowedOrigins);
                 }
                 if (allowedMethods != null)
                 {
@@ -58,11 +74,19 @@ namespace ServiceStack
                 {
                     res.AddHeader(HttpHeaders.AccessControlMaxAge, maxAge.Value.ToString());
                 }
-                if (req.Verb == HttpMethods.Options)
+                if (req.Verb == HttpMethods.Options && allowedOrigins == null)
                 {
                     res.EndRequest();
                 }
-            });
+            };
+            if (allowedOrigins != null)
+            {
+                appHost.PreRequestFilters.Insert(0, filter);
+            }
+            else
+            {
+                appHost.PreRequestFilters.Add(filter);
+            }
         }
     }
 }

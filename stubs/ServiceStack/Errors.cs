@@ -60,6 +60,10 @@ namespace ServiceStack
             {
                 return withStatus.StatusCode;
             }
+            if (ex is FileNotFoundException)
+            {
+                return (int)HttpStatusCode.NotFound;
+            }
             if (ex is ArgumentException || ex is InvalidDataException)
             {
                 return (int)HttpStatusCode.BadRequest;

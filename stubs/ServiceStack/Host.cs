@@ -3,9 +3,10 @@
 // and answers a request by running the pre-request filters, matching the route (path templates with
 // {Var} placeholders), binding the request type from the path, the query string and the body,
 // running the filter attributes and the service method of the verb (or Any), and writing the result
-// as JSON; an error is answered with its HTTP status and a ResponseStatus. Each kind of host (the
-// HttpListener self host here) wraps its server's requests in IRequest/IResponse and calls
-// ProcessRequest. Only the members the device code uses.
+// as JSON (or in the content type of a format plugin that the request accepts); an error is
+// answered with its HTTP status and a ResponseStatus. Each kind of host (the HttpListener self host
+// here) wraps its server's requests in IRequest/IResponse and calls ProcessRequest. Only the
+// members the device code uses.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,7 +29,7 @@ namespace ServiceStack
     }
 
     /// <summary>The base of every application host.</summary>
-    public abstract class ServiceStackHost : IDisposable
+    public abstract partial class ServiceStackHost : IDisposable
     {
         internal const string AppHostItem = "__apphost";
 
@@ -111,7 +112,7 @@ namespace ServiceStack
         }
 
         /// <summary>Answers one request.</summary>
-        public void ProcessRequest(IRequest request, IResponse response)
+        public virtual void ProcessRequest(IRequest request, IResponse response)
         {
             request.Items[AppHostItem] = this;
             try
@@ -143,9 +144,9 @@ namespace ServiceStack
                 {
                     response.StatusCode = 204;
                 }
-                else
+                else if (!WriteResult(request, response, result))
                 {
-                    WriteJson(response, 200, result);
+                    WriteJson(response, 200, result, request.Items.ContainsKey(CompressResponseAttribute.GzipItem));
                 }
             }
             catch (Exception ex)
@@ -154,9 +155,19 @@ namespace ServiceStack
                 {
                     ex = ex.InnerException;
                 }
+                // A task's single failure is answered as itself.
+                while (ex is AggregateException aggregate && aggregate.InnerExceptions.Count == 1)
+                {
+                    ex = aggregate.InnerException;
+                }
                 if (!response.IsClosed)
                 {
-                    WriteJson(response, ex.ToStatusCode(), new ErrorResponse { ResponseStatus = ex.ToResponseStatus() });
+                    var status = ex.ToResponseStatus();
+                    if (Config.DebugMode)
+                    {
+                        status.StackTrace = ex.ToString();
+                    }
+                    WriteJson(response, ex.ToStatusCode(), new ErrorResponse { ResponseStatus = status });
                 }
             }
             finally
@@ -165,11 +176,29 @@ namespace ServiceStack
             }
         }
 
-        private static void WriteJson(IResponse response, int statusCode, object body)
+        /// <summary>Writes a result in a format other than JSON that the request accepts (a format plugin's); false when there is none.</summary>
+        protected virtual bool WriteResult(IRequest request, IResponse response, object result)
+        {
+            return false;
+        }
+
+        /// <summary>Reads a request body of a content type other than JSON and form values (a format plugin's); null when there is no reader for it.</summary>
+        public virtual Func<Type, Stream, object> GetBodyReader(string contentType)
+        {
+            return null;
+        }
+
+        private static void WriteJson(IResponse response, int statusCode, object body, bool gzip = false)
         {
             response.StatusCode = statusCode;
             response.ContentType = MimeTypes.Json + "; charset=utf-8";
-            response.Write(Encoding.UTF8.GetBytes(JsonSerializer.SerializeToString(body, body.GetType())));
+            var bytes = Encoding.UTF8.GetBytes(JsonSerializer.SerializeToString(body, body.GetType()));
+            if (gzip)
+            {
+                response.AddHeader(HttpHeaders.ContentEncoding, "gzip");
+                bytes = CompressResponseAttribute.Gzip(bytes);
+            }
+            response.Write(bytes);
         }
 
         public virtual void Dispose()
@@ -424,8 +453,9 @@ namespace ServiceStack.Host
     {
         public static object Bind(Type requestType, IRequest request, Dictionary<string, string> pathVariables)
         {
+            var bodyReader = request.GetAppHost()?.GetBodyReader(request.ContentType);
             var body = string.Empty;
-            if (request.InputStream != null)
+            if (request.InputStream != null && bodyReader == null)
             {
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                 {
@@ -435,7 +465,9 @@ namespace ServiceStack.Host
 
             var contentType = request.ContentType ?? string.Empty;
             var isForm = contentType.StartsWith(MimeTypes.FormUrlEncoded, StringComparison.OrdinalIgnoreCase);
-            var requestDto = !isForm && !string.IsNullOrWhiteSpace(body)
+            var requestDto = bodyReader != null && request.InputStream != null
+                ? bodyReader(requestType, request.InputStream)
+                : !isForm && !string.IsNullOrWhiteSpace(body)
                 ? JsonSerializer.DeserializeFromString(body, requestType)
                 : Activator.CreateInstance(requestType);
             if (requestDto == null)

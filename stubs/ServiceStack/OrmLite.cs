@@ -105,6 +105,20 @@ namespace ServiceStack.OrmLite
             return connection;
         }
 
+        /// <summary>The other databases of the application, by name.</summary>
+        public static Dictionary<string, OrmLiteConnectionFactory> NamedConnections { get; } = new Dictionary<string, OrmLiteConnectionFactory>();
+
+        public void RegisterConnection(string namedConnection, string connectionString, IOrmLiteDialectProvider dialectProvider)
+        {
+            NamedConnections[namedConnection] = new OrmLiteConnectionFactory(connectionString, dialectProvider);
+        }
+
+        /// <summary>Opens a connection to the database registered under the name.</summary>
+        public IDbConnection OpenDbConnection(string namedConnection)
+        {
+            return NamedConnections[namedConnection].OpenDbConnection();
+        }
+
         public void Dispose()
         {
             memoryKeeper?.Dispose();
@@ -115,6 +129,12 @@ namespace ServiceStack.OrmLite
     /// <summary>The read, write and schema calls on a connection.</summary>
     public static class OrmLiteExtensions
     {
+        /// <summary>Opens a connection to the database registered under the name with the factory.</summary>
+        public static IDbConnection OpenDbConnection(this IDbConnectionFactory dbFactory, string namedConnection)
+        {
+            return ((OrmLiteConnectionFactory)dbFactory).OpenDbConnection(namedConnection);
+        }
+
         /// <summary>Creates the table of T and its indexes unless it exists; true when it was created.</summary>
         public static bool CreateTableIfNotExists<T>(this IDbConnection db)
         {

@@ -16,6 +16,9 @@ namespace ServiceStack
 
         [DataMember(Order = 3)]
         public List<ResponseError> Errors { get; set; }
+
+        [DataMember(Order = 4)]
+        public string StackTrace { get; set; }
     }
 
     /// <summary>One error of a response, for one field.</summary>

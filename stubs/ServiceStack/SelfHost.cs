@@ -49,8 +49,26 @@ namespace ServiceStack
                 }
                 ThreadPool.QueueUserWorkItem(c =>
                 {
-                    var request = new ListenerRequest((System.Net.HttpListenerContext)c, basePath);
-                    ProcessRequest(request, request.Response);
+                    var listenerContext = (System.Net.HttpListenerContext)c;
+                    try
+                    {
+                        // Mono's listener answers a POST or PUT without Content-Length (411) itself
+                        // and closes the response: such a request is not served.
+                        listenerContext.Response.StatusCode = 200;
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        return;
+                    }
+                    var request = new ListenerRequest(listenerContext, basePath);
+                    try
+                    {
+                        ProcessRequest(request, request.Response);
+                    }
+                    catch (Exception)
+                    {
+                        // The client went away while its answer was written.
+                    }
                 }, context);
             }
         }
