@@ -91,7 +91,7 @@ namespace QUALETRO.Device.WebServiceHost
 
                             cancelToken.Cancel();
 
-                        }, cancelToken.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+                        }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 
                         initProcess.StartStep(TimeSpan.FromSeconds(15));
 

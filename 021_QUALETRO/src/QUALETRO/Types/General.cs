@@ -7,7 +7,8 @@ namespace QUALETRO.Types
 {
     /// <summary>
     /// General context data: the version marks of the device's boot and of its user accounts, the
-    /// same keys the decoder context carries as "General.BootKey" and "General.UserAccountKey".
+    /// same keys the decoder context carries as "General.BootKey" and "General.UserAccountKey", and
+    /// those of its information and settings, which a client sends back as InfoMark and SettingsMark.
     /// </summary>
     [DataContract]
     public class General : IEquatable<General>, IDeepCloneable
@@ -23,6 +24,18 @@ namespace QUALETRO.Types
         /// </summary>
         [DataMember]
         public ulong UserAccountKey { get; set; }
+
+        /// <summary>
+        /// Mark of the information; a new value means it changed.
+        /// </summary>
+        [DataMember]
+        public ulong InfoKey { get; set; }
+
+        /// <summary>
+        /// Mark of the settings; a new value means they changed.
+        /// </summary>
+        [DataMember]
+        public ulong SettingsKey { get; set; }
 
         public static bool operator ==(General left, General right) => left?.Equals(right) ?? right is null;
 
@@ -42,17 +55,21 @@ namespace QUALETRO.Types
                 return true;
             }
 
-            return BootKey == other.BootKey && UserAccountKey == other.UserAccountKey;
+            return BootKey == other.BootKey && UserAccountKey == other.UserAccountKey &&
+                InfoKey == other.InfoKey && SettingsKey == other.SettingsKey;
         }
 
-        public override int GetHashCode() => new HashCodeBuilder().Add(BootKey.GetHashCode()).Add(UserAccountKey.GetHashCode());
+        public override int GetHashCode() => new HashCodeBuilder().Add(BootKey.GetHashCode()).Add(UserAccountKey.GetHashCode())
+            .Add(InfoKey.GetHashCode()).Add(SettingsKey.GetHashCode());
 
         public virtual object DeepClone()
         {
             return new General
             {
                 BootKey = BootKey,
-                UserAccountKey = UserAccountKey
+                UserAccountKey = UserAccountKey,
+                InfoKey = InfoKey,
+                SettingsKey = SettingsKey
             };
         }
     }
