@@ -3,14 +3,17 @@
  * native library "libJalriTia.so" that ValvoRo's NativeMethods import. Built by
  * 020_ValvoRo/ValvoRo.csproj with gcc and copied beside the assemblies that use ValvoRo.
  *
- * It plays one board with two HDMI video outputs (a monitor on the first), three audio outputs
- * (the two HDMI ones and an analog one), one analog audio input and two thermometers. Written from
+ * It plays one board with four HDMI video outputs (a monitor on the first), five audio outputs
+ * (the four HDMI ones and an analog one), one analog audio input and two thermometers. Written from
  * ValvoRo's callers only: it keeps what is set (sessions, modules and their parameters, links,
  * volumes, board settings) and returns it. Started sources produce frames at their frame rate,
  * links carry them to their destinations, drawing modules draw into a real ARGB frame that
  * Xmsl_WriteNextFrameToImageFile writes as a PNG file, and the session callback gets
- * XmslEvent_FirstFrameReady when frames first reach a destination port. Loads and temperatures
- * follow the running modules.
+ * XmslEvent_FirstFrameReady when frames first reach a destination port. A file read without loop
+ * stops at the end of its duration (that of an MP4 movie header) with XmslEvent_StoppedOnEos.
+ * Preview frames are written as PNG or JPEG (libjpeg). Loads and temperatures follow the running
+ * modules. JalriTiaStandIn_PressButton, which the SDK does not have, stands for a press of a
+ * front-panel button.
  */
 #include <errno.h>
 #include <pthread.h>
@@ -21,6 +24,7 @@
 #include <time.h>
 #include <unistd.h>
 #include <zlib.h>
+#include <jpeglib.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -130,18 +134,18 @@ enum ModuleType {
 };
 enum { MEDIA_AUDIO = 0, MEDIA_VIDEO = 1 };
 enum { PIXFMT_YUV420_8 = 0, PIXFMT_ARGB_8 = 6 };
-enum { EVENT_FIRST_FRAME_READY = 22 };
+enum { EVENT_STOPPED_ON_EOS = 1, EVENT_BUTTON_STATE_CHANGED = 11, EVENT_FIRST_FRAME_READY = 22 };
 enum { SCALE_NO_SC_CORNER = 0, SCALE_NO_SC_CENTER = 1, SCALE_FIT = 2, SCALE_FILL = 3, SCALE_LETTERBOX = 4 };
-enum { IMGFMT_PNG = 0 };
+enum { IMGFMT_PNG = 0, IMGFMT_JPEG = 1 };
 enum { CALL_GET_WOL = 25, CALL_SET_WOL = 26, CALL_GET_PWR_BUTTON = 27, CALL_SET_PWR_BUTTON = 28,
        CALL_GET_AUTO_RESTART = 29, CALL_SET_AUTO_RESTART = 30 };
 enum { AUDIO_16BIT_STEREO_32000 = 4, AUDIO_16BIT_STEREO_44100 = 8, AUDIO_16BIT_STEREO_48000 = 16 };
 
 /* ---- The board ------------------------------------------------------------------------------------ */
 
-#define VOUT_COUNT 2
+#define VOUT_COUNT 4
 #define AIN_COUNT 1
-#define AOUT_COUNT 3
+#define AOUT_COUNT 5
 #define MAX_LINKS_PER_MODULE 64
 #define FULL_LOAD_PIXEL_RATE (3840.0 * 2160.0 * 60.0)   /* what one engine handles at 100 % */
 #define LOCAL_HEAP_SIZE (1024ull * 1024 * 1024)
@@ -157,7 +161,7 @@ typedef struct {
 } Board;
 
 static Board board = {
-    .volume = { { 50, 50, 50 }, { 50 } },
+    .volume = { { 50, 50, 50, 50, 50 }, { 50 } },
     .screen = { [0][0] = { 1920, 1080 } },
     .powerButton = 1,
 };
@@ -195,6 +199,7 @@ typedef struct Module {
     int started, paused, exSet, histogramOn;
     uint64_t runUsec, runStart;             /* running time before the current run, its start */
     uint32_t *canvas, *frame;               /* drawing: what is drawn, what was flushed */
+    uint64_t durationUsec;                  /* file read: its length, 0 when unknown (no end) */
     uint64_t flushCount;
     int visiting;
 } Module;
@@ -310,6 +315,7 @@ static uint64_t RunningUsec(Module *m)
 }
 
 static uint64_t FramesIn(Module *m, int media);
+static void StartClock(void);
 
 /* Frames (video) or 20 ms buffers (audio) a module has given out. */
 static uint64_t FramesOut(Module *m, int media)
@@ -476,6 +482,8 @@ EXPORT XRC Xmsl_CreateSession(void **session, uint32_t device, EventCb callback,
     if (device >= Xmsl_GetDeviceCount()) return XDEVICE_NOT_PRESENT;
     Session *s = calloc(1, sizeof(Session));
     if (!s) return XNOT_ENOUGH_MEMORY;
+    static pthread_once_t clockOnce = PTHREAD_ONCE_INIT;
+    pthread_once(&clockOnce, StartClock);
     Enter();
     s->device = device; s->callback = callback; s->userData = userData;
     s->next = sessions; sessions = s;
@@ -783,6 +791,36 @@ static XRC WritePng(const char *path, const uint32_t *pixels, Size size)
     return rc;
 }
 
+/* Writes ARGB pixels (black when there are none) as a JPEG file. */
+static XRC WriteJpeg(const char *path, const uint32_t *pixels, Size size)
+{
+    uint8_t *row = malloc((size_t)size.w * 3);
+    FILE *f = row ? fopen(path, "wb") : NULL;
+    if (!f) { free(row); return row ? XINVALID_FILE_PATH : XNOT_ENOUGH_MEMORY; }
+    struct jpeg_compress_struct c;
+    struct jpeg_error_mgr error;
+    c.err = jpeg_std_error(&error);
+    jpeg_create_compress(&c);
+    jpeg_stdio_dest(&c, f);
+    c.image_width = size.w; c.image_height = size.h;
+    c.input_components = 3; c.in_color_space = JCS_RGB;
+    jpeg_set_defaults(&c);
+    jpeg_set_quality(&c, 85, TRUE);
+    jpeg_start_compress(&c, TRUE);
+    while (c.next_scanline < c.image_height) {
+        for (uint32_t x = 0; x < size.w; x++) {
+            uint32_t p = pixels ? pixels[(size_t)c.next_scanline * size.w + x] : 0xFF000000u;
+            row[x * 3] = p >> 16; row[x * 3 + 1] = p >> 8; row[x * 3 + 2] = p;
+        }
+        JSAMPROW rows[1] = { row };
+        jpeg_write_scanlines(&c, rows, 1);
+    }
+    jpeg_finish_compress(&c);
+    jpeg_destroy_compress(&c);
+    free(row);
+    return fclose(f) == 0 ? XOK : XFAIL;
+}
+
 EXPORT XRC Xmsl_GetPictureFileSize(const char *path, Size *size)
 {
     uint8_t *data = NULL;
@@ -792,6 +830,89 @@ EXPORT XRC Xmsl_GetPictureFileSize(const char *path, Size *size)
     if (rc == XOK) rc = PictureSize(data, length, size);
     free(data);
     return rc;
+}
+
+/* ---- Files read ---------------------------------------------------------------------------------- */
+
+static uint64_t Be64(const uint8_t *p) { return (uint64_t)Be32(p) << 32 | Be32(p + 4); }
+
+/* Length of an MP4 (ISO media) file from the movie header in its moov box; 0 when it has none. */
+static uint64_t Mp4DurationUsec(const char *path)
+{
+    FILE *f = fopen(path, "rb");
+    if (!f) return 0;
+    uint64_t duration = 0;
+    fseek(f, 0, SEEK_END);
+    long limit = ftell(f), pos = 0;
+    while (pos + 8 <= limit) {
+        uint8_t h[16], b[32];
+        fseek(f, pos, SEEK_SET);
+        if (fread(h, 1, 8, f) != 8) break;
+        uint64_t size = Be32(h);
+        long headerLength = 8;
+        if (size == 1) {
+            if (fread(h + 8, 1, 8, f) != 8) break;
+            size = Be64(h + 8);
+            headerLength = 16;
+        } else if (size == 0) {
+            size = (uint64_t)(limit - pos);
+        }
+        if (size < (uint64_t)headerLength || size > (uint64_t)(limit - pos)) break;
+        if (!memcmp(h + 4, "moov", 4)) {           /* look inside it */
+            limit = pos + (long)size;
+            pos += headerLength;
+            continue;
+        }
+        if (!memcmp(h + 4, "mvhd", 4)) {
+            size_t n = fread(b, 1, sizeof(b), f);
+            uint64_t timescale = 0, units = 0;
+            if (b[0] == 1 && n >= 32) { timescale = Be32(b + 20); units = Be64(b + 24); }
+            else if (b[0] == 0 && n >= 20) { timescale = Be32(b + 12); units = Be32(b + 16); }
+            if (timescale) duration = units * 1000000u / timescale;
+            break;
+        }
+        pos += (long)size;
+    }
+    fclose(f);
+    return duration;
+}
+
+typedef struct { Session *session; int32_t eventId; uint64_t module; } PendingEvent;
+
+/*
+ * The board's clock: every 10 ms, a file read without loop that has played its length stops, and
+ * its session hears of it. Callbacks are made out of the lock.
+ */
+static void *Clock(void *unused)
+{
+    (void)unused;
+    for (;;) {
+        usleep(10000);
+        PendingEvent events[64];
+        int n = 0;
+        Enter();
+        for (Module *m = modules; m && n < 64; m = m->next) {
+            if (m->type != M_READ_FILE || !m->started || m->p.readFile.loop || !m->durationUsec ||
+                RunningUsec(m) < m->durationUsec)
+                continue;
+            m->runUsec = RunningUsec(m);
+            m->started = 0; m->paused = 0;
+            if (m->session->callback)
+                events[n++] = (PendingEvent){ m->session, EVENT_STOPPED_ON_EOS, (uint64_t)(uintptr_t)m };
+        }
+        pthread_mutex_unlock(&lock);
+        for (int i = 0; i < n; i++) {
+            uint64_t module = events[i].module;         /* Xmsl_StoppedOnEosEvent */
+            events[i].session->callback(events[i].session, events[i].eventId, &module, events[i].session->userData);
+        }
+    }
+    return NULL;
+}
+
+static void StartClock(void)
+{
+    pthread_t thread;
+    if (pthread_create(&thread, NULL, Clock, NULL) == 0) pthread_detach(thread);
 }
 
 /* ---- Modules -------------------------------------------------------------------------------------- */
@@ -853,6 +974,7 @@ EXPORT XRC Xmsl_CreateModule(void *h, const ModuleHdr *param, void **module)
     case M_READ_FILE:
         m->p.readFile.path[sizeof(m->p.readFile.path) - 1] = 0;
         if (access(m->p.readFile.path, R_OK) != 0) rc = XINVALID_FILE_PATH;
+        else m->durationUsec = Mp4DurationUsec(m->p.readFile.path);
         break;
     }
     if (rc != XOK) {
@@ -1015,10 +1137,12 @@ static XRC ContentInfo(void *h, int type, VideoContentInfo *video, AudioContentI
     if (!video || !audio) return Leave(XBAD_PARAM, call);
     Size size; FrameRate rate; int32_t pixFmt;
     VideoFormat(m, &size, &rate, &pixFmt);
+    video->activeParams = 1 | 2 | 4;        /* present, mode, pixel format */
     video->present = 1;
     video->mode = (VideoMode){ size, rate, 0 };
     video->pixFmt = pixFmt;
     video->encrypted = 0; video->lowLatency = 0;
+    audio->activeParams = 1 | 2;            /* present, parameters */
     audio->present = 1;
     audio->params = (AudioParameters){ 48000, 16, 2, 0 };
     audio->aacProfile = 0; audio->encrypted = 0;
@@ -1053,7 +1177,7 @@ EXPORT XRC Xmsl_WriteNextFrameToImageFile(void *h, const char *path, int32_t for
     Module *m = FindModule(h);
     if (!m) return Leave(XMODULE_INVALID, __func__);
     if (!path || !*path) return Leave(XINVALID_FILE_PATH, __func__);
-    if (format != IMGFMT_PNG) return Leave(XNOT_SUPPORTED, __func__);
+    if (format != IMGFMT_PNG && format != IMGFMT_JPEG) return Leave(XNOT_SUPPORTED, __func__);
     if (!HasVideo(m->type)) return Leave(XINVALID_OPERATION, __func__);
     ModuleStats stats;
     FillStats(m, MEDIA_VIDEO, &stats);
@@ -1071,8 +1195,9 @@ EXPORT XRC Xmsl_WriteNextFrameToImageFile(void *h, const char *path, int32_t for
     Module *producer = IsSource(m->type) || m->type == M_COMPOSITOR ? m : VideoSourceOf(m);
     while (producer && producer->type == M_DISPLAY) producer = VideoSourceOf(producer);
     if (!producer) return Leave(XNO_VIDEO_SIGNAL, __func__);
+    /* An external module of its own frame size gives its frames at that size. */
     Size size; FrameRate rate; int32_t pixFmt;
-    VideoFormat(producer, &size, &rate, &pixFmt);
+    VideoFormat(m->type == M_EXTERNAL ? m : producer, &size, &rate, &pixFmt);
     uint32_t *pixels = NULL;
     if (producer->type == M_DRAWING) pixels = producer->frame;
     else if (producer->type == M_COMPOSITOR) {
@@ -1082,8 +1207,10 @@ EXPORT XRC Xmsl_WriteNextFrameToImageFile(void *h, const char *path, int32_t for
         for (size_t i = 0; i < (size_t)size.w * size.h; i++)
             pixels[i] = 0xFF000000u | (uint32_t)c.r << 16 | (uint32_t)c.g << 8 | c.b;
     }
-    XRC rc = WritePng(path, pixels, size);
-    if (pixels != producer->frame) free(pixels);
+    if (producer->type == M_DRAWING && (size.w != producer->p.drawing.size.w || size.h != producer->p.drawing.size.h))
+        pixels = NULL;                          /* not scaled: black at the external module's size */
+    XRC rc = format == IMGFMT_JPEG ? WriteJpeg(path, pixels, size) : WritePng(path, pixels, size);
+    if (pixels && pixels != producer->frame) free(pixels);
     return Leave(rc, __func__);
 }
 
@@ -1365,11 +1492,13 @@ EXPORT LSTATUS LBoard_GetBoardInformation(void *h, BoardInfo *info)
     return LS_OK;
 }
 
-/* The connectors: two HDMI outputs with their audio, an analog audio output, a microphone input, network. */
+/* The connectors: four HDMI outputs with their audio, an analog audio output, a microphone input, network. */
 static const ConnectorInfo Connectors[] = {
     { sizeof(ConnectorInfo), 42, "HDMI 1", 0x2 | 0x8, 0, 0, 0, 0, 0, 0 },
     { sizeof(ConnectorInfo), 42, "HDMI 2", 0x2 | 0x8, 0, 0, 1, 0, 1, 1 },
-    { sizeof(ConnectorInfo), 1024, "Line out", 0x8, 0, 0, 0, 0, 2, 0 },
+    { sizeof(ConnectorInfo), 42, "HDMI 3", 0x2 | 0x8, 0, 0, 2, 0, 2, 2 },
+    { sizeof(ConnectorInfo), 42, "HDMI 4", 0x2 | 0x8, 0, 0, 3, 0, 3, 3 },
+    { sizeof(ConnectorInfo), 1024, "Line out", 0x8, 0, 0, 0, 0, 4, 0 },
     { sizeof(ConnectorInfo), 1024, "Mic in", 0x4, 0, 0, 0, 0, 0, 0 },
     { sizeof(ConnectorInfo), 1536, "Network", 0, 0, 0, 0, 0, 0, 0 },
 };
@@ -1444,4 +1573,22 @@ EXPORT LSTATUS LH264_GetGlobalInfo(void *h, H264GlobalInfo *info)
     for (int i = 0; i < 8; i++) info->procUsage[i] = usage;
     info->streamCnt[0] = info->activeStreamCnt;
     return LS_OK;
+}
+
+/* ---- Front panel (stand-in only) -------------------------------------------------------------------- */
+
+/* Not in the SDK: a press and release of a front-panel button (an Xmsl_UserIoId), as the board reports it. */
+EXPORT void JalriTiaStandIn_PressButton(int32_t userIoId)
+{
+    typedef struct { int32_t userIoId; BOOL32 newState; uint64_t oldStateTimeMsec; } ButtonStateChangedEvent;
+    Session *targets[16];
+    int n = 0;
+    Enter();
+    for (Session *s = sessions; s && n < 16; s = s->next) if (s->callback) targets[n++] = s;
+    pthread_mutex_unlock(&lock);
+    for (int i = 0; i < n; i++) {
+        ButtonStateChangedEvent press = { userIoId, 1, 0 }, release = { userIoId, 0, 100 };
+        targets[i]->callback(targets[i], EVENT_BUTTON_STATE_CHANGED, &press, targets[i]->userData);
+        targets[i]->callback(targets[i], EVENT_BUTTON_STATE_CHANGED, &release, targets[i]->userData);
+    }
 }

@@ -125,7 +125,7 @@ namespace Device.QUALETRO
             {
                 string message = string.Format("Liberatus_GetDevice for device {0} returned {1}", deviceIndex, DeviceHandle);
                 Log.Error(message);
-                throw new ValvoRo.Device.QUALETRO.Native.LowLevelException(message, ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_ERROR);
+                throw new ValvoRo.Device.QUALETRO.Native.LowLevelException(message, ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Fail);
             }
 
             ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetDeviceInfo((uint)deviceIndex, ref this.fixedDeviceInformation);
@@ -139,7 +139,7 @@ namespace Device.QUALETRO
 
             // The device info is checked only after the cap is applied. On failure nothing else is
             // initialised and the constructor throws.
-            if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+            if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
             {
                 CPUConfiguration = CPUConfigurationFromDeviceInfo(ref this.fixedDeviceInformation);
             }
@@ -530,7 +530,7 @@ namespace Device.QUALETRO
         /// </summary>
         public void StartSession()
         {
-            ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_ERROR; 
+            ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Fail; 
             IntPtr sessionHandle = IntPtr.Zero;
 
             // When a session already exists, no new one is created. The status is treated as
@@ -549,10 +549,10 @@ namespace Device.QUALETRO
             }
             else
             {
-                apiStatus = ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK;
+                apiStatus = ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok;
             }
 
-            if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+            if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
             {
                 if (this.SessionHandle == IntPtr.Zero)
                 {
@@ -638,7 +638,7 @@ namespace Device.QUALETRO
             {
                 ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode temperatureApiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetDeviceTemperature((uint)DeviceIndex, thermoInfo.m_uiThermometerId, out uint temperature);
 
-                if (temperatureApiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                if (temperatureApiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                 {
                     Thermometer thermometer = new Thermometer
                     {
@@ -720,7 +720,7 @@ namespace Device.QUALETRO
 
             // When the monitor info cannot be read, the method returns the defaults without
             // logging.
-            if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+            if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
             {
                 connected = monitorInfo.m_bIsConnected;
                 byte[] edidArrayLocal = new byte[monitorInfo.m_uiEdidSize]; // Display extended display identification data
@@ -730,11 +730,11 @@ namespace Device.QUALETRO
                     // info re-read and a second attempt made using the monitor's own
                     // m_bEdidOverrideSupported.
                     ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatusEdid = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetMonitorEdid(SessionHandle, ref videoOutId, false, monitorInfo.m_uiEdidSize, edidArrayLocal);
-                    if (apiStatusEdid != ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                    if (apiStatusEdid != ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                     {
                         // If an EDID override is saved, then the EDID size might have changed.
                         apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetMonitorInfoEx(SessionHandle, ref videoOutId, out monitorInfo);
-                        if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                        if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                         {
                             // The buffer is reallocated only when the reported size changed, so
                             // the second read always gets a buffer of exactly m_uiEdidSize bytes.
@@ -751,7 +751,7 @@ namespace Device.QUALETRO
                         }
                     }
 
-                    if (apiStatusEdid == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                    if (apiStatusEdid == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                     {
                         // Bit 0 of the monitor flags is what this method reports as HDCP
                         // capability.
@@ -809,7 +809,7 @@ namespace Device.QUALETRO
             };
 
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LStatus apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_SetPowerDownButtonEnableState(DeviceHandle,
-                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.LBOARD_POWER_DOWN_BUTTON_ENABLE_STATE_SET, ref state, (UInt32)Marshal.SizeOf(state), IntPtr.Zero, 0);
+                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.SetPowerDownButtonEnableState, ref state, (UInt32)Marshal.SizeOf(state), IntPtr.Zero, 0);
             // A non-negative LStatus counts as success and a negative one as failure; the same
             // test is used by every board custom call below.
             if ((Int32)apiStatus >= 0)
@@ -836,7 +836,7 @@ namespace Device.QUALETRO
             };
 
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LStatus apiStatusPowerButton = ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_GetPowerDownButtonEnableState(DeviceHandle,
-                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.LBOARD_POWER_DOWN_BUTTON_ENABLE_STATE_GET,
+                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.GetPowerDownButtonEnableState,
                 IntPtr.Zero,
                 0,
                 ref state,
@@ -863,7 +863,7 @@ namespace Device.QUALETRO
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_WakeOnLanEnableState state = new ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_WakeOnLanEnableState() { bWakeOnLanEnable = enable };
 
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LStatus apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_SetWakeOnLanEnableState(DeviceHandle,
-                    ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.LBOARD_WAKE_ON_LAN_ENABLE_STATE_SET, ref state, (uint)Marshal.SizeOf(state), IntPtr.Zero, 0);
+                    ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.SetWakeOnLanEnableState, ref state, (uint)Marshal.SizeOf(state), IntPtr.Zero, 0);
             if ((Int32)apiStatus >= 0)
             {
                 return true;
@@ -885,7 +885,7 @@ namespace Device.QUALETRO
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_WakeOnLanEnableState state = new ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_WakeOnLanEnableState() { bWakeOnLanEnable = false };
 
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LStatus apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_GetWakeOnLanEnableState(DeviceHandle,
-                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.LBOARD_WAKE_ON_LAN_ENABLE_STATE_GET,
+                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.GetWakeOnLanEnableState,
                 IntPtr.Zero,
                 0,
                 ref state,
@@ -915,7 +915,7 @@ namespace Device.QUALETRO
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_AutoRestartBehaviorState state = new ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_AutoRestartBehaviorState() { m_eAutoRestartBehavior = policy.ToNative() };
 
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LStatus apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_SetAutoRestartBehaviorState(DeviceHandle,
-                    ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.LBOARD_AUTO_RESTART_BEHAVIOR_STATE_SET, ref state, (uint)Marshal.SizeOf(state), IntPtr.Zero, 0);
+                    ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.SetAutoRestartBehaviorState, ref state, (uint)Marshal.SizeOf(state), IntPtr.Zero, 0);
 
             if ((Int32)apiStatus >= 0)
             {
@@ -933,10 +933,10 @@ namespace Device.QUALETRO
             PowerRecoveryPolicy policy = PowerRecoveryPolicy.Unknown;
             // The initial value is overwritten by a successful call. If the call fails, the result
             // is Unknown regardless of this value.
-            ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_AutoRestartBehaviorState state = new ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_AutoRestartBehaviorState() { m_eAutoRestartBehavior = ValvoRo.Device.QUALETRO.Native.NativeMethods.AutoRestartBehavior.AUTO_RESTART_BEHAVIOR_TOGGLE };
+            ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_AutoRestartBehaviorState state = new ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_AutoRestartBehaviorState() { m_eAutoRestartBehavior = ValvoRo.Device.QUALETRO.Native.NativeMethods.AutoRestartBehavior.StayInS5 };
 
             ValvoRo.Device.QUALETRO.Native.NativeMethods.LStatus apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_CustomCall_GetAutoRestartBehaviorState(DeviceHandle,
-                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.LBOARD_AUTO_RESTART_BEHAVIOR_STATE_GET,
+                ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoardCustomCallID.GetAutoRestartBehaviorState,
                 IntPtr.Zero,
                 0,
                 ref state,
@@ -969,35 +969,35 @@ namespace Device.QUALETRO
                 {
                     // The callback only parses and queues events, apart from the cache updates
                     // below; subscribers run later on the processing thread.
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_STOPPED_ON_FAILURE:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_StoppedOnFailure:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_StoppedOnFailureEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_STOPPED_ON_EOS:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_StoppedOnEos:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_StoppedOnEosEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_NET_SERVER_READY:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_NetServerReady:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_NetServerReadyEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_FIRST_FRAME_READY:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_FirstFrameReady:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_FirstFrameReadyEvent, XMSLFirstFrameReadyEventArgs>(eventData, p => { return new XMSLFirstFrameReadyEventArgs(p.m_hModule, p.m_uiInputIndex, p.m_uiTimestampUsec); }));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_FILE_WR_OPEN:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_WrFileOpened:
                         // For an open, the file duration is carried through; a close always
                         // reports TimeSpan.Zero and sets the flag to true.
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_WrFileOpenCloseEvent,
                             XMSLFileOpenClosedEventArgs>(eventData, p => new XMSLFileOpenClosedEventArgs(p.m_hWrFileModule, false, p.m_szFilePath, TimeSpan.FromMilliseconds(p.m_uiFileDurationMsec))));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_FILE_WR_CLOSE:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_WrFileClosed:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_WrFileOpenCloseEvent,
                             XMSLFileOpenClosedEventArgs>(eventData, p => new XMSLFileOpenClosedEventArgs(p.m_hWrFileModule, true, p.m_szFilePath, TimeSpan.Zero)));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_VIN_MODE_CHANGED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_VideoInModeChanged:
                         {
                             Tuple<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VideoInModeChangedEvent, int> ev = ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VideoInModeChangedEvent>(eventData);
                             ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VideoInModeChangedEvent videoEvent = ev.Item1;
@@ -1026,7 +1026,7 @@ namespace Device.QUALETRO
                         }
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_AIN_MODE_CHANGED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_AudioInModeChanged:
                         {
                             Tuple<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioInModeChangedEvent, int> ev = ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioInModeChangedEvent>(eventData);
                             ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioInModeChangedEvent audioEvent = ev.Item1;
@@ -1050,43 +1050,43 @@ namespace Device.QUALETRO
                         }
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_FRAME_SKIPPED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_NetClientSkipFrame:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_NetClientSkipFrameEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_BUTTON_STATE_CHANGED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_ButtonStateChanged:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_ButtonStateChangedEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_LCD_SCROLL_LOOPED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_LcdScrollLooped:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_LcdScrollLoopedEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_HOT_PLUG_DETECT:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_MonitorHotPlugDetected:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_MonitorHotPlugDetectedEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_LATENCY_STAT:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_LatencyStat:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_LatencyStatEvent, XmslLatencyStatEventArgs>(eventData, p => new XmslLatencyStatEventArgs(p.m_hModule, p.m_uiLatencyUsec, p.m_bOptimalPipeline)));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_AUDIO_INPUT_GLITCH:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_AudioGlitch:
                         ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioGlitchEvent>(eventData);
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_END_TRANSIT_REACHED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_EndTransitIn:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_EndTransitEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_VFRAME_SKIPPED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_FrameSkipped:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_FrameSkippedEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_ANALOG_AOUT_CABLE_DETECTED:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_AnalogAoutCableDetected:
                         lowLevelEventQueue.Add(ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AnalogAoutCableDetectedEvent>(eventData));
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_FRAME_RATE_MODERATION:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_FrameRateModeration:
                         {
                             // Frame rate moderation, blank and unblank events are only logged here
                             // and never reach a managed event.
@@ -1097,7 +1097,7 @@ namespace Device.QUALETRO
                         }
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_VOUT_BLANK:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_VoutBlanked:
                         {
                             Tuple<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutBlankUnblankEvent, int> ev = ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutBlankUnblankEvent>(eventData);
                             ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutBlankUnblankEvent blankEvent = ev.Item1;
@@ -1106,7 +1106,7 @@ namespace Device.QUALETRO
                         }
                         break;
 
-                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XMSL_EVENT_VOUT_UNBLANK:
+                    case ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_Event.XmslEvent_VoutUnblanked:
                         {
                             Tuple<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutBlankUnblankEvent, int> ev = ToXMSLEventArgs<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutBlankUnblankEvent>(eventData);
                             ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutBlankUnblankEvent unblankEvent = ev.Item1;
@@ -1373,7 +1373,7 @@ namespace Device.QUALETRO
                                 (ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_MonitorHotPlugDetectedEvent hotPlug, int counter) = ev;
                                 Log.Debug($"[XmslEvent] Dequeued Event {counter}: {nameof(ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_MonitorHotPlugDetectedEvent)}: {hotPlug}");
                                 MonitorHotPlugDetected?.Invoke(this, new XMSLMonitorHotPlugDetectedEventArgs(hotPlug.m_bPlugged,
-                                    hotPlug.m_oVoutId.m_uiVoutIndex, hotPlug.m_oVoutId.m_eVoutType == ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutType.XMSL_VOUT_TYPE_HDMI));
+                                    hotPlug.m_oVoutId.m_uiVoutIndex, hotPlug.m_oVoutId.m_eVoutType == ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VoutType.XmslVoutType_Display));
                                 continue;
                             }
                         }
@@ -1459,7 +1459,7 @@ namespace Device.QUALETRO
 
                     ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetAudioVolume(this.SessionHandle, true, (uint)i, out ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioVolumeInfo audioVolumeInfo);
 
-                    if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                    if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                     {
                         // Gains come from the native side in hundredths of a dB, so -1200 becomes
                         // -12.0 dB and a raw 0 stays 0.0.
@@ -1487,7 +1487,7 @@ namespace Device.QUALETRO
 
                 ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus2 = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetAudioVolume(this.SessionHandle, true, (uint)this.MicrophoneInputPortIndex, out ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioVolumeInfo microphoneVolumeInfo);
                 
-                if (apiStatus2 == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                if (apiStatus2 == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                 {
                     var gains = ((int)microphoneVolumeInfo.m_uiMinVolume, (int)microphoneVolumeInfo.m_uiMaxVolume,
                                  microphoneVolumeInfo.m_iMinVolumeGainDb / 100.0, microphoneVolumeInfo.m_iMaxVolumeGainDb / 100.0);
@@ -1505,11 +1505,11 @@ namespace Device.QUALETRO
 
                 // Get preferred analog input capture format:
                 // We select the highest supported bit depth (which is equal to the highest XMSL_AUDIO_FORMAT enum value).
-                var ioInfo = new ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfo() { m_eType = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfoType.XMSL_IO_INFO_TYPE_AIN };
+                var ioInfo = new ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfo() { m_eType = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfoType.XmslIoInfoType_AudioIn };
                 // A preferred format is chosen only when analog inputs exist and the first analog
                 // port's info can be read. Otherwise PreferredAnalogInputCaptureFormat keeps its
                 // initial value of 0.
-                if (this.HasAnalogAudioInputs && (ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetIoInfo(this.SessionHandle, (uint)this.AnalogAudioInputPortIndices[0], ref ioInfo) == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK))
+                if (this.HasAnalogAudioInputs && (ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetIoInfo(this.SessionHandle, (uint)this.AnalogAudioInputPortIndices[0], ref ioInfo) == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok))
                 {
                     // Scanning from bit 31 downward stops at the highest set flag. For example,
                     // with flags 0b0110 set, bit 2 is chosen.
@@ -1529,7 +1529,7 @@ namespace Device.QUALETRO
                 if (ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetIoInfo(
                     SessionHandle,
                     (uint)this.MicrophoneInputPortIndex,
-                    ref ioInfo) == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                    ref ioInfo) == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                 {
                     var formats = new List<ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioFormat>();
 
@@ -1540,7 +1540,7 @@ namespace Device.QUALETRO
                         // port reports it. If the query fails, SupportedMicrophoneCaptureFormats
                         // stays an empty array.
                         if (ioInfo.m_oAudio.m_flSupportedFormats.HasFlag(formatFlags) &&
-                            formatFlags != ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioFormat.XMSL_AUDIO_FORMAT_S16_LE_MSB_ALIGNED)
+                            formatFlags != ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioFormat.XmslAudioFormat_None)
                         {
                             formats.Add(formatFlags);
                         }
@@ -1563,23 +1563,23 @@ namespace Device.QUALETRO
                 {
                     List<int> analogAudioOutputPorts = new List<int>();
 
-                    ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfo ioInfo = new ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfo() { m_eType = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfoType.XMSL_IO_INFO_TYPE_AOUT };
+                    ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfo ioInfo = new ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfo() { m_eType = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_IoInfoType.XmslIoInfoType_AudioOut };
 
                     for (uint i = 0; i < this.AnalogAudioOutputPortIndices.Length; ++i)
                     {
                         uint ctlPortIndex = i + this.fixedDeviceInformation.m_uiVoutCount;
 
-                        if (ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetIoInfo(this.SessionHandle, ctlPortIndex, ref ioInfo) == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                        if (ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetIoInfo(this.SessionHandle, ctlPortIndex, ref ioInfo) == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                         {
                             // Each probed port is classified by its reported type. Analog ports
                             // are collected into a list, and a DisplayPort audio port sets
                             // DisplayPortAudioPortIndex; if several do, the last one wins. Ports
                             // of any other type are only given volume entries.
-                            if (ioInfo.m_oAudio.m_eType == ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioIoType.XMSL_AUDIO_IO_TYPE_ANALOG)
+                            if (ioInfo.m_oAudio.m_eType == ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioIoType.XmslAudioIoType_Analog)
                             {
                                 analogAudioOutputPorts.Add((int)ctlPortIndex);
                             }
-                            else if (ioInfo.m_oAudio.m_eType == ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioIoType.XMSL_AUDIO_IO_TYPE_DP)
+                            else if (ioInfo.m_oAudio.m_eType == ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioIoType.XmslAudioIoType_Digital)
                             {
                                 DisplayPortAudioPortIndex = (int)ctlPortIndex;
                             }
@@ -1590,7 +1590,7 @@ namespace Device.QUALETRO
                         // DisplayPort one.
                         ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetAudioVolume(this.SessionHandle, false, ctlPortIndex, out ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioVolumeInfo audioVolumeInfo);
 
-                        if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                        if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                         {
                             var ranges = ((int)audioVolumeInfo.m_uiMinVolume, (int)audioVolumeInfo.m_uiMaxVolume,
                                           audioVolumeInfo.m_iMinVolumeGainDb != 0 ? audioVolumeInfo.m_iMinVolumeGainDb / 100.0 : 0.0, audioVolumeInfo.m_iMaxVolumeGainDb != 0 ? audioVolumeInfo.m_iMaxVolumeGainDb / 100.0 : 0.0);
@@ -1621,7 +1621,7 @@ namespace Device.QUALETRO
             {
                 ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VinPassthroughInfo passthroughInfo = default(ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_VinPassthroughInfo);
                 ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetVinPassthroughInfo(this.SessionHandle, i, ref passthroughInfo);
-                if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.LB_STATUS_OK)
+                if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                 {
                     this.videoOutIdByInputPortIndex.Add(passthroughInfo.m_uiVinIndex, passthroughInfo.m_oVoutId);
                 }
@@ -1694,19 +1694,19 @@ namespace Device.QUALETRO
             {
                 // The generic HDMI type maps to "Unknown", and any non-HDMI connector type maps to
                 // "N/A".
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_GENERIC: return "Unknown";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_0: return "1.0";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_1: return "1.1";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_2: return "1.2";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_2A: return "1.2a";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_3: return "1.3";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_3A: return "1.3a";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_3B: return "1.3b";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_3B1: return "1.3b1";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_3C: return "1.3c";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_4: return "1.4";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_1_4A: return "1.4a";
-                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.LBOARD_CONN_TYPE_HDMI_REV_2_0: return "2.0";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI: return "Unknown";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_10: return "1.0";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_11: return "1.1";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_12: return "1.2";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_12A: return "1.2a";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_13: return "1.3";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_13A: return "1.3a";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_13B: return "1.3b";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_13B1: return "1.3b1";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_13C: return "1.3c";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_14: return "1.4";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_14A: return "1.4a";
+                case ValvoRo.Device.QUALETRO.Native.NativeMethods.LBoard_ConnectorType.HDMI_20: return "2.0";
                 default:
                     return "N/A";
             }

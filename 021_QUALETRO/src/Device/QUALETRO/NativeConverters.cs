@@ -5,6 +5,7 @@ using System.Text;
 using nm = ValvoRo.Device.QUALETRO.Native.NativeMethods;
 using static ValvoRo.Device.QUALETRO.Native.NativeMethods;
 using QUALETRO.Types;
+using Decoder = QUALETRO.Types.Decoder;
 
 namespace Device.QUALETRO
 {
@@ -15,31 +16,31 @@ namespace Device.QUALETRO
     internal static class NativeConverters
     {
         /// <summary>
-        /// These one-line conversions return the value as it is, relying on the implicit
-        /// conversions the two types declare between each other.
+        /// These one-line conversions cast the value as it is: each pair of enums shares its
+        /// numbers.
         /// </summary>
-        public static Decoder.PixelFormat ToManaged(this nm.Xmsl_PixelFormat other) => other;
-        public static nm.Xmsl_PixelFormat ToNative(this Decoder.PixelFormat other) => other;
+        public static Decoder.PixelFormat ToManaged(this nm.Xmsl_PixelFormat other) => (Decoder.PixelFormat)other;
+        public static nm.Xmsl_PixelFormat ToNative(this Decoder.PixelFormat other) => (nm.Xmsl_PixelFormat)other;
 
-        public static ScalingType ToManaged(this nm.Xmsl_ScaleType other) => other;
-        public static nm.Xmsl_ScaleType ToNative(this ScalingType other) => other;
+        public static ScalingType ToManaged(this nm.Xmsl_ScaleType other) => (ScalingType)other;
+        public static nm.Xmsl_ScaleType ToNative(this ScalingType other) => (nm.Xmsl_ScaleType)other;
 
-        public static Pivot ToManaged(this nm.Xmsl_Pivot other) => other;
-        public static nm.Xmsl_Pivot ToNative(this Pivot other) => other;
+        public static Pivot ToManaged(this nm.Xmsl_Pivot other) => (Pivot)other;
+        public static nm.Xmsl_Pivot ToNative(this Pivot other) => (nm.Xmsl_Pivot)other;
 
-        public static Flip ToManaged(this nm.Xmsl_Flip other) => other;
-        public static nm.Xmsl_Flip ToNative(this Flip other) => other;
+        public static Flip ToManaged(this nm.Xmsl_Flip other) => (Flip)other;
+        public static nm.Xmsl_Flip ToNative(this Flip other) => (nm.Xmsl_Flip)other;
 
-        public static StreamingProtocol ToManaged(this nm.Xmsl_NetProtocol other) => other;
-        public static nm.Xmsl_NetProtocol ToNative(this StreamingProtocol other) => other;
+        public static StreamingProtocol ToManaged(this nm.Xmsl_NetProtocol other) => (StreamingProtocol)other;
+        public static nm.Xmsl_NetProtocol ToNative(this StreamingProtocol other) => (nm.Xmsl_NetProtocol)other;
 
-        public static SubDeviceType ToManaged(this nm.Xmsl_SubDeviceType other) => other;
-        public static nm.Xmsl_SubDeviceType ToNative(this SubDeviceType other) => other;
+        public static SubDeviceType ToManaged(this nm.Xmsl_SubDeviceType other) => (SubDeviceType)other;
+        public static nm.Xmsl_SubDeviceType ToNative(this SubDeviceType other) => (nm.Xmsl_SubDeviceType)other;
 
-        public static nm.Xmsl_AacProfile ToNative(this AACProfile other) => other;
-        public static AACProfile ToManaged(this nm.Xmsl_AacProfile other) => other;
+        public static nm.Xmsl_AacProfile ToNative(this AACProfile other) => (nm.Xmsl_AacProfile)other;
+        public static AACProfile ToManaged(this nm.Xmsl_AacProfile other) => (AACProfile)other;
 
-        public static nm.Xmsl_AudioFormat ToNative(this AudioSamplingFormat other) => other;
+        public static nm.Xmsl_AudioFormat ToNative(this AudioSamplingFormat other) => (nm.Xmsl_AudioFormat)other;
         /// <summary>
         /// Accepts only zero or one flag set, so the result names a single format. Two flags set,
         /// such as bits 0 and 2, throws rather than returning a combined value.
@@ -93,11 +94,11 @@ namespace Device.QUALETRO
             switch (other)
             {
                 case PowerRecoveryPolicy.NoBoot:
-                    return AutoRestartBehavior.NoBoot;
+                    return AutoRestartBehavior.StayInS5;
                 case PowerRecoveryPolicy.AutoBoot:
-                    return AutoRestartBehavior.AutoBoot;
+                    return AutoRestartBehavior.GoToS0;
                 case PowerRecoveryPolicy.LastState:
-                    return AutoRestartBehavior.PowerRestoreLastState;
+                    return AutoRestartBehavior.GoToLastRecordedState;
                 default:
                     throw new ArgumentException($"Unkown value {other}");
             }
@@ -106,11 +107,11 @@ namespace Device.QUALETRO
         {
             switch (other)
             {
-                case AutoRestartBehavior.NoBoot:
+                case AutoRestartBehavior.StayInS5:
                     return PowerRecoveryPolicy.NoBoot;
-                case AutoRestartBehavior.AutoBoot:
+                case AutoRestartBehavior.GoToS0:
                     return PowerRecoveryPolicy.AutoBoot;
-                case AutoRestartBehavior.PowerRestoreLastState:
+                case AutoRestartBehavior.GoToLastRecordedState:
                     return PowerRecoveryPolicy.LastState;
                 default:
                     // Any native value not listed maps to Unknown rather than throwing, so reads
@@ -246,8 +247,8 @@ namespace Device.QUALETRO
             m_uiSaturation = (uint)other.Saturation
         };
 
-        public static nm.Xmsl_UserIoId ToNative(this InterfaceHardwareID other) => other;
-        public static InterfaceHardwareID ToManaged(this nm.Xmsl_UserIoId other) => other;
+        public static nm.Xmsl_UserIoId ToNative(this InterfaceHardwareID other) => (nm.Xmsl_UserIoId)other;
+        public static InterfaceHardwareID ToManaged(this nm.Xmsl_UserIoId other) => (InterfaceHardwareID)other;
         public static void ParseAddressString(string address, ref byte[] addressBytes)
         {
             int[] parserArray = new int[4];

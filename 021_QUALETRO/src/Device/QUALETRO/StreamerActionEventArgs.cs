@@ -1,6 +1,5 @@
 using System;
 using QUALETRO.Types;
-using QUALETRO.Live;
 using QUALETRO.Types.Decoder;
 
 namespace Device.QUALETRO

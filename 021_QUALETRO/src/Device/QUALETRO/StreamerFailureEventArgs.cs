@@ -1,7 +1,7 @@
 using System;
 using QUALETRO.Types;
-using QUALETRO.Live;
 using QUALETRO.Types.Decoder;
+using PixelFormat = QUALETRO.Types.Decoder.PixelFormat;
 
 namespace Device.QUALETRO
 {

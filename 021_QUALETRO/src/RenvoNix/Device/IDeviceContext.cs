@@ -1,8 +1,6 @@
 using Funq;
-using RenvoNix.Device.Info;
 using RenvoNix.Device.QUALETRO.Extensions;
 using RenvoNix.Device.QUALETRO.Pipeline;
-using RenvoNix.Extensions;
 using C = QUALETRO.Types.Decoder.Context;
 using S = QUALETRO.Types.Decoder.ContextDetails.Settings;
 

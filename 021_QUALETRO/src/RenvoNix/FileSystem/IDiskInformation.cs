@@ -5,6 +5,6 @@ namespace RenvoNix.FileSystem
     /// </summary>
     public interface IDiskInformation
     {
-        (ulong totalSize, ulong usedSize)? DiskMemory { get; }
+        (ulong Capacity, ulong AvaibleSpace)? DiskMemory { get; }
     }
 }

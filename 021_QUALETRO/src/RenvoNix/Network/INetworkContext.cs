@@ -1,5 +1,6 @@
 using QUALETRO.Types;
 using QUALETRO.Types.Decoder.ContextDetails;
+using Settings = QUALETRO.Types.Decoder.ContextDetails.Settings;
 
 namespace RenvoNix.Network
 {

@@ -2,6 +2,7 @@ using QUALETRO.Types;
 using QUALETRO.Types.Decoder.ContextDetails;
 using System;
 using System.Net.Sockets;
+using Settings = QUALETRO.Types.Decoder.ContextDetails.Settings;
 
 namespace RenvoNix.Network
 {

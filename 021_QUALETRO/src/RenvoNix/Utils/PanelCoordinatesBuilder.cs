@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using QUALETRO.Types;
 using QUALETRO.Types.Decoder;
 using QUALETRO.Types.Extensions;
+using ScalingType = QUALETRO.Types.Decoder.ScalingType;
 
 namespace RenvoNix.Utils
 {

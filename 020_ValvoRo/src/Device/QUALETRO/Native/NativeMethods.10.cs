@@ -65,6 +65,11 @@ namespace ValvoRo.Device.QUALETRO.Native
             m_bLowLatency = 1 << 0,
             m_bSlaveMode = 1 << 1,
             m_bFpsModeration = 1 << 2,
+            /// <summary>
+            /// The compositor draws its background color under its inputs, so it gives frames even
+            /// when no input does.
+            /// </summary>
+            m_bUseBackgroundScreen = 1 << 3,
         }
 
         [Flags]

@@ -175,6 +175,15 @@ namespace ValvoRo.Device.QUALETRO.Native
             m_bNoTransitOutOnDisconnect = 32768,
             m_bMaster = 65536,
             m_bTimeSource = 131072,
+            /// <summary>
+            /// The link leaves the sync group of its destination: its frames do not hold back the
+            /// group.
+            /// </summary>
+            m_bStopSyncGroup = 262144,
+            /// <summary>
+            /// The parameters of a link into a display: its sync group.
+            /// </summary>
+            m_bDisplayFlags = m_bSyncGroupId,
         }
         [System.Flags()]
         public enum NetChannelClientOptions : int
@@ -191,6 +200,13 @@ namespace ValvoRo.Device.QUALETRO.Native
             m_bLongUrl = 262144,
             m_bParseTimeoutMsec = 524288,
             m_bNetLibrary = 1048576,
+            m_bUseNetChannel = 2097152,
+            m_bForceRtcpInterval = 4194304,
+            /// <summary>
+            /// The SRT connection is not configured again by the client (caller and rendezvous
+            /// modes).
+            /// </summary>
+            m_bSrtSkipConfigure = 8388608,
         }
         [System.Flags()]
         public enum NetChannelServerOptions : int
@@ -592,6 +608,10 @@ namespace ValvoRo.Device.QUALETRO.Native
             XmslScType_Fit = 2,
             XmslScType_Fill = 3,
             XmslScType_LetterBox = 4,
+            /// <summary>
+            /// Keeps the aspect ratio and fills the whole destination, cropping what goes past it.
+            /// </summary>
+            XmslScType_CropAndFillMore = 5,
         }
         public enum Xmsl_SrtMode : int
         {

@@ -160,6 +160,8 @@ namespace QUALETRO.Types.Decoder
                 return null;
             }
 
+            base.DeepClone(obj);
+
             // A new list is built so that the clone never shares ScheduleItem instances with the
             // source. A null item in the list would throw.
             obj.ScheduleList = new List<ScheduleItem>();

@@ -11,7 +11,7 @@ namespace RenvoNix.Device.OSD
     {
         private IEnumerable<IView> subViews;
 
-        public ContainerView(IEnumerable<IView> subViews)
+        public ContainerView(params IView[] subViews)
         {
             this.subViews = subViews;
         }

@@ -8,7 +8,6 @@ using ValvoRo.Device.QUALETRO.Native;
 using ValvoRo.JalriTia;
 using ValvoRo.JalriTia.Extensions;
 using ValvoRo.JalriTia.Modules;
-using RenvoNix.Common;
 using RenvoNix.Device.QUALETRO.IO.LocalOutput;
 using static ValvoRo.Device.QUALETRO.Native.NativeMethods;
 
@@ -109,7 +108,7 @@ namespace RenvoNix.Device.OSD
 
             var param = new Xmsl_DrawingParam {
                 m_oParamHdr = new Xmsl_ModuleParamHdr {
-                    m_eType = Xmsl_ModuleType.XMSL_MODTYPE_QUALETRO_DWG
+                    m_eType = Xmsl_ModuleType.Src_Drawing
                 },
                 m_oFrameRate = LocalDisplayOutput.GetDefaultDwgFrameRate(),
                 m_oFrameSize = frameSize

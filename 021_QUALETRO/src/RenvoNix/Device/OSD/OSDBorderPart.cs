@@ -45,16 +45,16 @@ namespace RenvoNix.Device.OSD
                                                                                         m_eType =
                                                                                                 NativeMethods
                                                                                                         .Xmsl_MediaType
-                                                                                                        .XENUM_MEDIA_TYPE_SUB
+                                                                                                        .XmslMediaType_Video
                                                                                 },
                                                                         m_uiActiveParams =
                                                                                 NativeMethods
                                                                                         .ModLinkVideoActiveParams
-                                                                                        .FrameSize |
+                                                                                        .m_bDstRect |
                                                                                 NativeMethods.ModLinkVideoActiveParams
-                                                                                        .Alpha |
+                                                                                        .m_bTransparency |
                                                                                 NativeMethods.ModLinkVideoActiveParams
-                                                                                        .AlphaEnable,
+                                                                                        .m_bSrcTransparency,
                                                                         m_uiZOrder = UInt32.MaxValue
                                                                 };
 

@@ -9,13 +9,14 @@ using System.Threading.Tasks;
 
 using Funq;
 using log4net;
-using RenvoNix.Device.OSD.Views;
 using RenvoNix.Device.QUALETRO.Pipeline;
 using RenvoNix.Utils;
 using QUALETRO.Types;
 using QUALETRO.Types.Decoder;
 using static RenvoNix.Device.OSD.OSDContext;
 using static QUALETRO.Types.Decoder.Context;
+using Context = QUALETRO.Types.Decoder.Context;
+using ContextDetails = QUALETRO.Types.Decoder.ContextDetails;
 
 namespace RenvoNix.Device.OSD
 {

@@ -42,11 +42,11 @@ namespace RenvoNix.Device.OSD
                 {
                     m_oHdr = new Xmsl_ModLinkParamHdr()
                     {
-                        m_eType = Xmsl_MediaType.XMSL_MEDIA_TYPE_VIDEO,
+                        m_eType = Xmsl_MediaType.XmslMediaType_Video,
                     },
-                    m_uiActiveParams = ModLinkVideoActiveParams.XMSL_MOD_LINK_VIDEO_RECT | ModLinkVideoActiveParams.XMSL_MOD_LINK_VIDEO_SCALE_TYPE,
+                    m_uiActiveParams = ModLinkVideoActiveParams.m_bDstRect | ModLinkVideoActiveParams.m_bScaleType,
                     m_uiZOrder = uint.MaxValue, //draw it on top 
-                    m_eScaleType = Xmsl_ScaleType.XMSL_SCALE_UP,
+                    m_eScaleType = Xmsl_ScaleType.XmslScType_Fit,
                 };
             }
         }

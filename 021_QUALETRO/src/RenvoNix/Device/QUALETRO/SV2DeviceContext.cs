@@ -33,6 +33,12 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Utilities.Device;
+using Context = QUALETRO.Types.Decoder.Context;
+using LowLevelReturnCode = ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode;
+using ActiveStreamInformation = QUALETRO.Types.Decoder.ContextDetails.ActiveStreamInformation;
+using PixelFormat = QUALETRO.Types.Decoder.PixelFormat;
+using StreamInformation = QUALETRO.Types.Decoder.ContextDetails.StreamInformation;
+using OutputInformation = QUALETRO.Types.Decoder.ContextDetails.OutputInformation;
 
 namespace RenvoNix.Device.QUALETRO
 {
@@ -165,7 +171,7 @@ namespace RenvoNix.Device.QUALETRO
                     LocalMemorySize = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiLocalMemorySize ?? 0U),
                     SystemMemorySize = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiSystemMemorySize ?? 0U),
                     AVProcCount = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiChipCount ?? 0U),
-                    Components = UnitComponents.Ethernet | UnitComponents.Osd | (this.sv2DeviceHDCP.IsHDCPCapable ? UnitComponents.HdmiOut : UnitComponents.Unknown),
+                    Components = UnitComponents.Ethernet | UnitComponents.Osd | (this.sv2DeviceHDCP.IsHDCPCapable ? UnitComponents.SupportHDCP : UnitComponents.None),
                     TotalBytesForCPU = performanceStatistics.TotalBytesForCPU,
                     TotalBytesInLocalPhysicalLow = performanceStatistics.TotalBytesInLocalPhysicalLow,
                     TotalBytesInLocalPhysicalHigh = performanceStatistics.TotalBytesInLocalPhysicalHigh,
@@ -214,7 +220,7 @@ namespace RenvoNix.Device.QUALETRO
             else
             {
                 auditText.AppendLine(string.Format("[Audit] {0} : From \"{1}\" to \"{2}\" [Failure]", (object)description, (object)settingValue, (object)newValue));
-                exceptions.Add((Exception)new LowLevelException(string.Format("Failed to set new {0} to {1}", (object)description, (object)newValue), LowLevelReturnCode.UnknownError));
+                exceptions.Add((Exception)new LowLevelException(string.Format("Failed to set new {0} to {1}", (object)description, (object)newValue), LowLevelReturnCode.Fail));
             }
         }
 
@@ -375,7 +381,7 @@ namespace RenvoNix.Device.QUALETRO
                         AACProfile = statistics?.AACProfile,
                         AudioSamplingRate = statistics?.AudioSamplingRate,
                         NumberOfAudioChannels = statistics?.NumberOfAudioChannels,
-                        StreamState = new StreamState?(statistics != null ? statistics.StreamState : StreamState.Stopped),
+                        StreamState = new StreamState?(statistics != null ? statistics.StreamState : StreamState.Ready),
                         NetChannelEnabled = statistics != null && statistics.NetChannelEnabled,
                         OutputPortsUsed = p.OutputUsed.Data
                     };
@@ -518,7 +524,7 @@ namespace RenvoNix.Device.QUALETRO
                 interfaceId = NetworkInterfaceId.Lan1;
             else
                 throw new Exception("Unsupported network interface index (NIC index)");
-            global::QUALETRO.Types.OperationalStatus operationalStatus = allNic.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up ? global::QUALETRO.Types.OperationalStatus.Operational : global::QUALETRO.Types.OperationalStatus.Disabled;
+            global::QUALETRO.Types.OperationalStatus operationalStatus = allNic.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up ? global::QUALETRO.Types.OperationalStatus.Up : global::QUALETRO.Types.OperationalStatus.Down;
             // Uses the first IPv4 address. When there is none, the address is an empty string.
             UnicastIPAddressInformation ipAddressInformation = allNic.GetIPProperties().UnicastAddresses.FirstOrDefault(p => p.Address.AddressFamily == AddressFamily.InterNetwork);
             NetworkInterfaceId id = interfaceId;

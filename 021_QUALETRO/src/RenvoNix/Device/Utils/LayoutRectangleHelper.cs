@@ -3,7 +3,6 @@ using ValvoRo.JalriTia;
 using RenvoNix.Device.QUALETRO.IO.LocalOutput;
 using QUALETRO.Types;
 using QUALETRO.Types.Decoder;
-using QUALETRO.Types.Video;
 using System;
 using System.Linq;
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using Funq;
 using System.Runtime.InteropServices;
 using FileSystem = RenvoNix.FileSystem.FileSystem;
+using Container = Funq.Container;
 
 namespace RenvoNix.FileSystem.Settings
 {

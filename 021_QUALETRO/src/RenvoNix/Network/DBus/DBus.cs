@@ -1,11 +1,7 @@
-using HubLib.Interfaces;
 using log4net;
-using MmsApi.MmsDbus;
 using Newtonsoft.Json;
 using ServiceStack.Host;
 using Tmds.DBus;
-using HubLib;
-using Monitor.Xms.FdRestApi.Common;
 using QUALETRO.WebServiceModel;
 
 namespace RenvoNix.Network.DBus

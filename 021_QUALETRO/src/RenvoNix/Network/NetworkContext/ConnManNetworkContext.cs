@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
 using Tmds.DBus;
+using Settings = QUALETRO.Types.Decoder.ContextDetails.Settings;
 
 namespace RenvoNix.Network.NetworkContext
 {

@@ -1,11 +1,9 @@
 using RenvoNix.Utils;
-using MmsApi.MmsDbus;
 using QUALETRO.WebServiceModel;
 using log4net;
 using QUALETRO.Types;
 using ServiceStack;
 using log4net.Appender;
-using Network.Ssh;
 using System.Security.Cryptography.X509Certificates;
 
 namespace RenvoNix.Network.PowerStreamWebAPI

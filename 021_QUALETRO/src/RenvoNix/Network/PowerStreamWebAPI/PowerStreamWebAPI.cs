@@ -6,23 +6,14 @@ using ServiceStack.Auth;
 using ServiceStack.Logging;
 using ServiceStack.Logging.Log4Net;
 using ServiceStack.Text;
-using Argolis.Interface;
 using ValvoRo;
 using log4net;
-using Argolis.ClassFactory;
-using Argolis.Types;
-using ServiceStack.Admin;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Hosting;
-using MmService.Interface;
 using ServiceStack.Caching;
-using Argolis.PacketDataTransfer;
-using Argolis.Config;
-using PowerStreamWebAPI.ServiceInterface;
 using System.Collections.Concurrent;
-using PowerStreamWebAPI.Core.Interface;
 
 #endregion
 

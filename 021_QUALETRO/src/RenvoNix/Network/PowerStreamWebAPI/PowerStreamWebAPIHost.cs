@@ -27,6 +27,7 @@ using RenvoNix.Network.SystemdContext;
 using ServiceStack.Caching;
 using ServiceStack.Configuration;
 using ServiceStack.Text;
+using TimeProvider = RenvoNix.Device.TimeProvider;
 
 namespace RenvoNix.Network.PowerStreamWebAPI
 {
@@ -48,13 +49,13 @@ namespace RenvoNix.Network.PowerStreamWebAPI
             smc.BootMark++;
         }
 
-        IAppSettings IPowerStreamWebAPIHost.AppSettings { set => base.AppSettings = value; }
+        IAppSettings IPowerStreamWebAPIHost.AppSettings { get => base.AppSettings; set => base.AppSettings = value; }
 
-        HostConfig IPowerStreamWebAPIHost.Config { set => base.Config = value; }
+        HostConfig IPowerStreamWebAPIHost.Config { get => base.Config; set => base.Config = value; }
 
-        List<IPlugin> IPowerStreamWebAPIHost.Plugins { set => base.Plugins = value; }
+        List<IPlugin> IPowerStreamWebAPIHost.Plugins { get => base.Plugins; set => base.Plugins = value; }
 
-        List<Action<IRequest, IResponse>> IPowerStreamWebAPIHost.PreRequestFilters { set => base.PreRequestFilters = value; }
+        List<Action<IRequest, IResponse>> IPowerStreamWebAPIHost.PreRequestFilters { get => base.PreRequestFilters; set => base.PreRequestFilters = value; }
     }
 
     public static partial class PowerStreamWebAPIHostExtensions
@@ -221,6 +222,11 @@ namespace RenvoNix.Network.PowerStreamWebAPI
 
                 var type = System.Type.GetType(@namespace + "." + realTypeName);
 
+                // Types of another assembly (the model types of QUALETRO) are found in the
+                // assembly the writer names.
+                if (type == null)
+                    type = System.Type.GetType(realTypeName + ", " + @namespace, false);
+
                 if (type == null)
                     type = System.Type.GetType(realTypeName);
 
@@ -299,12 +305,12 @@ namespace RenvoNix.Network.PowerStreamWebAPI
             }
         }
 
-        IAppSettings IPowerStreamWebAPIHost.AppSettings { set => base.AppSettings = value; }
+        IAppSettings IPowerStreamWebAPIHost.AppSettings { get => base.AppSettings; set => base.AppSettings = value; }
 
-        HostConfig IPowerStreamWebAPIHost.Config { set => base.Config = value; }
+        HostConfig IPowerStreamWebAPIHost.Config { get => base.Config; set => base.Config = value; }
 
-        List<IPlugin> IPowerStreamWebAPIHost.Plugins { set => base.Plugins = value; }
+        List<IPlugin> IPowerStreamWebAPIHost.Plugins { get => base.Plugins; set => base.Plugins = value; }
 
-        List<Action<IRequest, IResponse>> IPowerStreamWebAPIHost.PreRequestFilters { set => base.PreRequestFilters = value; }
+        List<Action<IRequest, IResponse>> IPowerStreamWebAPIHost.PreRequestFilters { get => base.PreRequestFilters; set => base.PreRequestFilters = value; }
     }
 }

@@ -30,6 +30,10 @@ using QUALETRO.WebServiceHost.Utils;
 using QUALETRO.WebServiceModel;
 using QUALETRO.WebServiceModel.Decoder;
 using Utilities.Device;
+using ContextRequest = QUALETRO.WebServiceModel.Decoder.ContextRequest;
+using ContextResponse = QUALETRO.WebServiceModel.Decoder.ContextResponse;
+using SetSettingsRequest = QUALETRO.WebServiceModel.Decoder.SetSettingsRequest;
+using PipelineViolationsException = QUALETRO.Types.Decoder.PipelineViolationsException;
 
 
 namespace RenvoNix.Network.PowerStreamWebAPI
@@ -508,7 +512,7 @@ namespace RenvoNix.Network.PowerStreamWebAPI
 			{
 				IsAdmin = session.Roles.Contains(RoleNames.Admin),
 				IsDefaultAdmin = session.Roles.Contains("DefaultAdmin"),
-				Permissions = session.Permissions.Select(p => UserPermissionsConverter.Convert(p)).Where(p => p != UserPermissions.None).ToList()
+				Permissions = session.Permissions.Select(p => UserPermissionsConverter.Convert(p)).Where(p => p != UserPermissions.Uninitialized).ToList()
 			};
 
 			return response;

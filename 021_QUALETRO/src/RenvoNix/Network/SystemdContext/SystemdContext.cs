@@ -54,7 +54,7 @@ namespace RenvoNix.Network.SystemdContext
         public Task<ISystemD1Unit> GetUnitAsync(string name) =>
             managerProxy.GetUnitAsync(name);
 
-        public Task<IEnumerable<(string Name, string Description, string LoadState, string ActiveState, string SubState, string Following, ISystemD1Unit Unit, (uint Id, string ObjectPath, IDBusObject Job) Job)>> ListUnitsAsync() =>
+        public Task<IEnumerable<(string name, string description, string load_state, string active_state, string sub_state, string follower, ISystemD1Unit unit, (uint, string, IDBusObject))>> ListUnitsAsync() =>
             managerProxy.ListUnitsAsync();
 
         public Task SetAsync(string prop, object val) =>

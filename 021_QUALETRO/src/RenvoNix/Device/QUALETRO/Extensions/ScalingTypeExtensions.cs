@@ -15,13 +15,13 @@ namespace RenvoNix.Device.QUALETRO.Extensions
             switch (scalingType)
             {
                 case ScalingType.NoScale:
-                    return NativeMethods.Xmsl_ScaleType.e_XMSL_ST_UNSCALED;
+                    return NativeMethods.Xmsl_ScaleType.XmslScType_NoScCorner;
 
                 case ScalingType.ScaleToFill:
-                    return NativeMethods.Xmsl_ScaleType.e_XMSL_ST_FILL;
+                    return NativeMethods.Xmsl_ScaleType.XmslScType_Fill;
 
                 case ScalingType.ScaleToFit:
-                    return NativeMethods.Xmsl_ScaleType.e_XMSL_ST_ISOWIDTH;
+                    return NativeMethods.Xmsl_ScaleType.XmslScType_Fit;
 
                 // Any scaling type added later must get a case here or this throws.
                 default:

@@ -10,7 +10,7 @@ namespace RenvoNix.Device.QUALETRO.Monitoring
     public interface IPerformanceService : IDisposable
     {
         double CPUUsage { get; }
-        (ulong, ulong) CPUMemory { get; }
+        (ulong Total, ulong Free) CPUMemory { get; }
         Liberatus_LocalMemoryInfo LocalMemoryInformation { get; }
         Liberatus_H264GlobalInfo H264GlobalInformation { get; }
         Xmsl_EngineLoad DrawingEngineLoad { get; }

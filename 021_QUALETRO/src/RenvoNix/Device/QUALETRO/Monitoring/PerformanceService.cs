@@ -1,8 +1,6 @@
 using log4net;
 using ValvoRo.Device.QUALETRO.Native;
-using RenvoNix.Device.Services;
 using RenvoNix.Utils;
-using RenvoNix.Utils.SubTask;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -200,20 +198,20 @@ namespace RenvoNix.Device.QUALETRO.Monitoring
                 if (LowLevelFrontEnd != null)
                 {
                     var result = NativeMethods.LDeviceMemory_GetLocalMemoryInfo(LowLevelFrontEnd.DeviceHandle, out var localMemInfo);
-                    if (result != NativeMethods.LStatus.Success)
+                    if (result != NativeMethods.LStatus.OK)
                     {
                         throw new Exception($"LDeviceMemory_GetLocalMemoryInfo returns {result}!");
                     }
 
                     result = NativeMethods.LH264_GetGlobalInfo(LowLevelFrontEnd.DeviceHandle, out var globalInfo);
-                    if (result != NativeMethods.LStatus.Success)
+                    if (result != NativeMethods.LStatus.OK)
                     {
                         throw new Exception($"LDeviceMemory_GetLocalMemoryInfo returns {result}!");
                     }
 
                     var engineLoad = new NativeMethods.Xmsl_EngineLoad();
                     var lsRet = NativeMethods.Xmsl_GetRunningEngineLoad(LowLevelFrontEnd.SessionHandle, ref engineLoad);
-                    if (lsRet != LowLevelReturnCode.Success)
+                    if (lsRet != LowLevelReturnCode.Ok)
                     {
                         throw new Exception($"Xmsl_GetRunningEngineLoad returns {lsRet}!");
                     }

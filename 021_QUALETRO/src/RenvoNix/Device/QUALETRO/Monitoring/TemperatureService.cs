@@ -2,6 +2,7 @@ using QUALETRO.Types;
 using ServiceStack;
 using System.Collections.Generic;
 using QUALETRO;
+using System;
 
 namespace RenvoNix.Device.QUALETRO.Monitoring
 {

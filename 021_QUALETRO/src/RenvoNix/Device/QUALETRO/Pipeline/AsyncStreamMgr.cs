@@ -44,8 +44,9 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         {
             string streamDesc = string.Format("{0}@{1}", stream.CurrContent.FriendlyName, stream.CurrContent.Uri);
             // Blocks the caller so that actions on one stream do not overlap. Any exception from
-            // the earlier task is ignored here.
-            if (stream.ExecTask != null && !stream.ExecTask.IsCompleted && !stream.ExecTask.IsFaulted && !stream.ExecTask.IsCanceled)
+            // the earlier task is ignored here. An action that schedules the next one on its stream
+            // (a switcher's start) does not wait for itself.
+            if (stream.ExecTask != null && !stream.ExecTask.IsCompleted && !stream.ExecTask.IsFaulted && !stream.ExecTask.IsCanceled && stream.ExecTask.Id != Task.CurrentId)
             {
                 try
                 {

@@ -245,10 +245,10 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                     string resPath = "Resources/" + cd.Name;
                     var position = cd.Position;
                     drawing.DrawImageFromFile(resPath,
-                        clipping: default,
-                        dstPlace: in position,
-                        downscaleReference: in position,
-                        scaleType: NativeMethods.Xmsl_ScaleType.XMSL_SCALE_DISTORT, flush: true);
+                        sourceBounds: default,
+                        destBounds: ref position,
+                        clipBounds: ref position,
+                        scaling: NativeMethods.Xmsl_ScaleType.XmslScType_Fit, useSourceTransparency: true);
                 }
             }
 
@@ -321,7 +321,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             FrameSize = frameSize;
             var dp = new NativeMethods.Xmsl_DrawingParam
             {
-                m_oParamHdr = new NativeMethods.Xmsl_ModuleParamHdr { m_eType = NativeMethods.Xmsl_ModuleType.XMSL_MOD_TYPE_DRAWING },
+                m_oParamHdr = new NativeMethods.Xmsl_ModuleParamHdr { m_eType = NativeMethods.Xmsl_ModuleType.Src_Drawing },
                 m_oFrameRate = RenvoNix.Device.QUALETRO.IO.LocalOutput.LocalDisplayOutput.GetDefaultDwgFrameRate(),
                 m_oFrameSize = frameSize,
             };
@@ -337,11 +337,11 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             // The clip rectangle is left default here; UpdateDrawing sets it to the frame.
             var DefaultLinkParam = new NativeMethods.Xmsl_ModLinkVideoParam
             {
-                m_oHdr = new NativeMethods.Xmsl_ModLinkParamHdr() { m_eType = NativeMethods.Xmsl_MediaType.XMSL_MEDIA_TYPE_VIDEO },
+                m_oHdr = new NativeMethods.Xmsl_ModLinkParamHdr() { m_eType = NativeMethods.Xmsl_MediaType.XmslMediaType_Video },
                 m_uiActiveParams =
-                    NativeMethods.ModLinkVideoActiveParams.XMSL_LINKUPDATE_CLIPPING_FLAG |
-                    NativeMethods.ModLinkVideoActiveParams.XMSL_LINKUPDATE_TRANSPARENCY_FLAG |
-                    NativeMethods.ModLinkVideoActiveParams.XMSL_LINKUPDATE_ZORDER_FLAG,
+                    NativeMethods.ModLinkVideoActiveParams.m_bClipRect |
+                    NativeMethods.ModLinkVideoActiveParams.m_bTransparency |
+                    NativeMethods.ModLinkVideoActiveParams.m_bZOrder,
                 m_uiTransparency = 666,
                 m_uiZOrder = zOrder,
             };

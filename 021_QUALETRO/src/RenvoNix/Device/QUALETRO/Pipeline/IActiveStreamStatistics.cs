@@ -1,6 +1,7 @@
 using QUALETRO.Types;
 using QUALETRO.Types.Decoder;
 using System;
+using PixelFormat = QUALETRO.Types.Decoder.PixelFormat;
 
 namespace RenvoNix.Device.QUALETRO.Pipeline
 {

@@ -154,7 +154,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                     // Adds the text origin reported by GetTextSize.
                     var dstPlace = linePos + textOrigin;
 
-                    videoConnection.Overlay!.DrawText(textLine, (uint) ftHeight, in dstPlace, in gray);
+                    videoConnection.Overlay!.DrawText(textLine, (uint) ftHeight, ref dstPlace, ref gray);
                 });
             }
         }

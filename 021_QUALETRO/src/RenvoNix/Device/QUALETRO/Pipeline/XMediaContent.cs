@@ -24,6 +24,8 @@ using QUALETRO.WebServiceModel.Private;
 using NativeReturnCode = ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode;
 using NativeProtocol = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_NetProtocol;
 using NativeClientParameters = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_NetClientParam;
+using PixelFormat = QUALETRO.Types.Decoder.PixelFormat;
+using StreamInformation = QUALETRO.WebServiceModel.Private.StreamInformation;
 
 namespace RenvoNix.Device.QUALETRO.Pipeline
 {
@@ -61,8 +63,8 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         private static readonly NativeProtocol[] NetChannelProtocols =
         {
-            NativeProtocol.Xmsl_NetProtocol_RTSP_UDP, NativeProtocol.Xmsl_NetProtocol_RTSP_TCP,
-            NativeProtocol.Xmsl_NetProtocol_RTSP_TUNNELING
+            NativeProtocol.XmslProtocol_Rtsp, NativeProtocol.XmslProtocol_Rtsp,
+            NativeProtocol.XmslProtocol_Rtsp
         };
 
         // ==========================================================
@@ -72,12 +74,12 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         private NativeMethods.Xmsl_NetClientParamExTyped exNetClientParameters = new NativeMethods.Xmsl_NetClientParamExTyped
         {
-            m_eType = NativeMethods.Xmsl_ModuleType.Xmsl_ModuleType_NetClient
+            m_eType = NativeMethods.Xmsl_ModuleType.Src_NetClient
         };
 
         private NativeMethods.Xmsl_ReadFileParamExTyped exReadFileParameters = new NativeMethods.Xmsl_ReadFileParamExTyped
         {
-            m_eType = NativeMethods.Xmsl_ModuleType.Xmsl_ModuleType_ReadFile
+            m_eType = NativeMethods.Xmsl_ModuleType.Src_ReadFile
         };
 
         private DateTime streamPreviewUpdateTime = DateTime.MinValue;
@@ -284,11 +286,11 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             {
                 m_oHdr =
             {
-                m_eType = NativeMethods.Xmsl_MediaType.Xmsl_MediaType_Video
+                m_eType = NativeMethods.Xmsl_MediaType.XmslMediaType_Video
             },
                 m_uiActiveParams =
-                    NativeMethods.ModLinkVideoActiveParams.WithScaleType | NativeMethods.ModLinkVideoActiveParams.WithFpsDivisor,
-                m_eScaleType = NativeMethods.Xmsl_ScaleType.Xmsl_ScaleType_CropAndFillMore,
+                    NativeMethods.ModLinkVideoActiveParams.m_bScaleType | NativeMethods.ModLinkVideoActiveParams.m_bFpsDivisor,
+                m_eScaleType = NativeMethods.Xmsl_ScaleType.XmslScType_CropAndFillMore,
                 m_uiFpsDivisor = 150,
             };
             if (null != XSession)
@@ -314,40 +316,40 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             {
                 if (Media.AudioConnectionsCount == 0)
                 {
-                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams |= NativeMethods.NetClientExActiveParams.WithDisableAudio;
+                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams |= NativeMethods.NetClientExActiveParams.m_bDisableAudioStream;
                 }
                 else
                 {
-                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams &= ~NativeMethods.NetClientExActiveParams.WithDisableAudio;
+                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams &= ~NativeMethods.NetClientExActiveParams.m_bDisableAudioStream;
                 }
 
                 if (Media.VideoConnectionsCount == 0 && !Media.ForceEnableVideo)
                 {
-                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams |= NativeMethods.NetClientExActiveParams.WithDisableVideo;
+                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams |= NativeMethods.NetClientExActiveParams.m_bDisableVideoStream;
                 }
                 else
                 {
-                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams &= ~NativeMethods.NetClientExActiveParams.WithDisableVideo;
+                    exNetClientParameters.m_oNetClientParamEx.m_uiActiveParams &= ~NativeMethods.NetClientExActiveParams.m_bDisableVideoStream;
                 }
             }
             else if (srcModule is IXHasExtendedParams<NativeMethods.Xmsl_ReadFileParamExTyped> readFileHasExtendedParams)
             {
                 if (Media.AudioConnectionsCount == 0)
                 {
-                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams |= NativeMethods.ReadFileExActiveParams.WithDisableAudio;
+                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams |= NativeMethods.ReadFileExActiveParams.m_bDisableAudio;
                 }
                 else
                 {
-                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams &= ~NativeMethods.ReadFileExActiveParams.WithDisableAudio;
+                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams &= ~NativeMethods.ReadFileExActiveParams.m_bDisableAudio;
                 }
 
                 if (Media.VideoConnectionsCount == 0 && !Media.ForceEnableVideo)
                 {
-                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams |= NativeMethods.ReadFileExActiveParams.WithDisableVideo;
+                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams |= NativeMethods.ReadFileExActiveParams.m_bDisableVideo;
                 }
                 else
                 {
-                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams &= ~NativeMethods.ReadFileExActiveParams.WithDisableVideo;
+                    exReadFileParameters.m_oReadFileParamEx.m_uiActiveParams &= ~NativeMethods.ReadFileExActiveParams.m_bDisableVideo;
                 }
             }
         }
@@ -476,7 +478,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                     Numerator = frameRate,
                     Denominator = 1000
                 };
-                pixelFormat = PixelFormat.Unknown;
+                pixelFormat = global::QUALETRO.Types.Decoder.PixelFormat.Unknown;
             }
 
             (AACProfile? aacProfile, int? audioSamplingRate, int? audioNbChannels) extraInfo = default;
@@ -524,7 +526,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                     AACProfile = extraInfo.aacProfile,
                     AudioSamplingRate = extraInfo.audioSamplingRate,
                     NumberOfAudioChannels = extraInfo.audioNbChannels,
-                    StreamState = isTrafficStreaming ? global::QUALETRO.Types.Decoder.StreamState.Online : global::QUALETRO.Types.Decoder.StreamState.NoStreaming,
+                    StreamState = isTrafficStreaming ? global::QUALETRO.Types.Decoder.StreamState.Playing : global::QUALETRO.Types.Decoder.StreamState.Lost,
                     NetChannelEnabled = localNetChannelEnabled,
                     VideoStatsEx = streamVideoStatsEx,
                     AudioStatsEx = streamAudioStatsEx
@@ -535,11 +537,11 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         private static void SetupExtraInfoFromAudioContent(ref NativeMethods.Xmsl_AudioContentInfo audioInformation, ref (AACProfile? aacProfile, int? audioSamplingRate, int? audioNbChannels) info)
         {
             if (audioInformation.m_bAudioPresent
-                && audioInformation.m_uiActiveParams.HasFlag(NativeMethods.AudioContentInfoActiveParams.WithAACAudioProfile))
+                && audioInformation.m_uiActiveParams.HasFlag(NativeMethods.AudioContentInfoActiveParams.m_bAacProfile))
                 info.aacProfile = audioInformation.m_eAacProfile.ToManaged();
 
             if (audioInformation.m_bAudioPresent
-                && audioInformation.m_uiActiveParams.HasFlag(NativeMethods.AudioContentInfoActiveParams.WithAudioParameters))
+                && audioInformation.m_uiActiveParams.HasFlag(NativeMethods.AudioContentInfoActiveParams.m_bParameters))
             {
                 info.audioSamplingRate = (int)audioInformation.m_oParameters.m_uiSampleRate;
                 info.audioNbChannels = (int)audioInformation.m_oParameters.m_uiNbChannels;
@@ -844,12 +846,12 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         public override bool IsXmslHandleOwner(ulong xmslHandle)
         {
-            return SrcModule?.Handle == xmslHandle;
+            return SrcModule?.Handle == (nint)xmslHandle;
         }
 
         public override void OnStoppedOnEos(ulong xmslHandle)
         {
-            if (SrcModule?.Handle == xmslHandle)
+            if (SrcModule?.Handle == (nint)xmslHandle)
             {
                 XStream.Log.Info($"EOS event received: ModuleHandle: {xmslHandle}... Nothing to do...");
                 Started = false;
@@ -864,11 +866,11 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         public override void OnStoppedOnFailure(XMSLModuleReturnCodeEventArgs eventArgs)
         {
             var xmslHandle = eventArgs.ModuleHandle;
-            if (SrcModule?.Handle == xmslHandle)
+            if (SrcModule?.Handle == (nint)xmslHandle)
             {
                 Started = false;
                 Destroy();
-                if (eventArgs.ReturnCode == NativeReturnCode.Xmsl_CnxImpossible)
+                if (eventArgs.ReturnCode == NativeReturnCode.FailConnectionImpossible)
                 {
                     // Retry now
                     XStream.Log.Info($"Connection Impossible event received: [{StreamDesc}]: ModuleHandle: {xmslHandle}... Retry now with RTSP fallback...");
@@ -915,7 +917,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
             if (generatePreview)
             {
-                var handle = previewHandle != 0 ? previewHandle : SrcModule.Handle;
+                var handle = previewHandle != 0 ? previewHandle : (ulong)SrcModule.Handle;
                 GeneratePreview(handle);
             }
         }
@@ -966,8 +968,8 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             var lastPreviewName = $"{PreviewFolder}{StreamId}.{temp}.preview.jpg";
             try
             {
-                var status = NativeMethods.Xmsl_WriteNextFrameToImageFile(srcModuleHandle, lastPreviewName, NativeMethods.Xmsl_ImageFileFormat.Xmsl_ImageFileFormat_Jpeg, false);
-                if (status != NativeReturnCode.Xmsl_Ok)
+                var status = NativeMethods.Xmsl_WriteNextFrameToImageFile((nint)srcModuleHandle, lastPreviewName, NativeMethods.Xmsl_ImageFileFormat.XmslImgFmt_JPEG, false);
+                if (status != NativeReturnCode.Ok)
                     throw new Exception($"XMSL WriteNextFrameToImageFile failed (status code: {status}).");
 
                 lastPreviewTempName = lastPreviewName;
@@ -998,6 +1000,37 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         {
             if (ExternalModuleLink.IsConnected)
                 ExternalModuleLink.Disconnect();
+        }
+
+        /// <summary>
+        /// Links the source to the external module, whose frame keeps the stream's aspect ratio
+        /// within maxPixelCount pixels, and returns the handle of that module: the previews are
+        /// taken from it. The module is made again when destroyed or when the size changes.
+        /// </summary>
+        private ulong SetupScaling(ulong maxPixelCount)
+        {
+            if (ExternalModule == null || ExternalModuleLink == null)
+                return 0;
+
+            CleanupScaling();
+
+            var scale = Math.Min(1.0, Math.Sqrt((double)maxPixelCount / xmslFrameSize.PixelCount));
+            var frameSize = new NativeMethods.Xmsl_Size((uint)(xmslFrameSize.m_uiWidth * scale) & ~1u, (uint)(xmslFrameSize.m_uiHeight * scale) & ~1u);
+            if (!ExternalModule.Exists || ExternalModule.Parameters.m_oFrameSize != frameSize)
+            {
+                ExternalModule.Dispose();
+                ExternalModule = XSession.Create<IXExternal, NativeMethods.Xmsl_ExternalParam>(new NativeMethods.Xmsl_ExternalParam
+                {
+                    m_oFrameSize = frameSize,
+                    m_oPixelFormatAndColorSpace = (int)xmslPixelFormat,
+                    m_oFrameRate = xmslFrameRate
+                }, $"XMediaContent[{uniqueId}].ExternalModule");
+                ExternalModuleLink.Destination = ExternalModule;
+            }
+
+            ExternalModuleLink.Source = SrcModule;
+            ExternalModuleLink.Connect();
+            return (ulong)ExternalModule.Handle;
         }
 
         private void ResetRTSPRoutingScheme()
@@ -1098,10 +1131,10 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 }
             }
 
-            var isProtoRtp = parameters.m_eProtocol != NativeProtocol.Xmsl_NetProtocol_RTSP_UDP;
+            var isProtoRtp = parameters.m_eProtocol != NativeProtocol.XmslProtocol_Rtsp;
             if (isProtoRtp && StreamContent.EncoderUri != null)
             {
-                if (parameters.m_uiNetChannelOptions.HasFlag(NativeMethods.NetChannelClientOptions.Xmsl_ModNetCnxOptionsEx_UseLongUrl))
+                if (parameters.m_uiNetChannelOptions.HasFlag(NativeMethods.NetChannelClientOptions.m_bLongUrl))
                     parameters.m_szLongUrl = StreamContent.EncoderUri.Host;
                 else
                     parameters.m_szUrl = StreamContent.EncoderUri.Host;
@@ -1112,23 +1145,23 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             {
                 isLowLatency = streamInformation.IsLowLatency && (streamInformation.NetChannelPort > 0 || globalDeviceChannelPort > 0);
 
-                parameters.m_uiNetChannelOptions |= NativeMethods.NetChannelClientOptions.Xmsl_ModNetCnxOptionsEx_ForceRtcpInterval;
-                parameters.m_eNetLibrary = NativeMethods.Xmsl_NetLibrary.Xmsl_NetLibrary_OurNet;
+                parameters.m_uiNetChannelOptions |= NativeMethods.NetChannelClientOptions.m_bForceRtcpInterval;
+                parameters.m_eNetLibrary = NativeMethods.Xmsl_NetLibrary.XmslNetLib_Private;
 
                 if (streamInformation.NetChannelPort > 0)
                 {
                     switch (parameters.m_eProtocol)
                     {
-                        case NativeProtocol.Xmsl_NetProtocol_RTP_UDP:
-                            parameters.m_eProtocol = NativeProtocol.Xmsl_NetProtocol_RTP_UDP_WITH_NET_CHANNEL;
+                        case NativeProtocol.XmslProtocol_Rtp:
+                            parameters.m_eProtocol = NativeProtocol.XmslProtocol_RtpNetChannel;
                             break;
 
-                        case NativeProtocol.Xmsl_NetProtocol_RTSP_UDP:
-                            parameters.m_eProtocol = NativeProtocol.Xmsl_NetProtocol_RTSP_UDP_WITH_NET_CHANNEL;
+                        case NativeProtocol.XmslProtocol_Rtsp:
+                            parameters.m_eProtocol = NativeProtocol.XmslProtocol_RtspNetChannel;
                             break;
 
-                        case NativeProtocol.Xmsl_NetProtocol_MP2TS_UDP:
-                            parameters.m_eProtocol = NativeProtocol.Xmsl_NetProtocol_MP2TS_UDP_WITH_NET_CHANNEL;
+                        case NativeProtocol.XmslProtocol_Ts:
+                            parameters.m_eProtocol = NativeProtocol.XmslProtocol_TsNetChannel;
                             break;
 
                         default:
@@ -1149,7 +1182,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             {
                 var networkContext = Media.PipelineController.NetworkContext;
                 var firstUnicastAddress = networkContext.EthernetInterface1.Ipv4Address ?? networkContext.EthernetInterface1.Ipv6Address;
-                if (protocol == NativeProtocol.Xmsl_NetProtocol_RTSP_UDP && routingScheme == RoutingScheme.TcpInterleave)
+                if (protocol == NativeProtocol.XmslProtocol_Rtsp && routingScheme == RoutingScheme.TcpInterleave)
                     basePort = 1;
 
                 Uri uri2;
@@ -1179,14 +1212,14 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 {
                     m_eProtocol = protocol,
                     m_szLongUrl = uri2.ToString(),
-                    m_uiNetChannelOptions = NativeMethods.NetChannelClientOptions.Xmsl_ModNetCnxOptionsEx_UseLongUrl,
+                    m_uiNetChannelOptions = NativeMethods.NetChannelClientOptions.m_bLongUrl,
                     m_uiMaxBitRate = maxBitRate / 1000,
                     m_uiBasePort = basePort,
                 };
 
                 // Add unicast or multicast IP if required (need with SAP)
                 if (routingScheme == RoutingScheme.Multicast
-                    || protocol != NativeProtocol.Xmsl_NetProtocol_RTSP_UDP)
+                    || protocol != NativeProtocol.XmslProtocol_Rtsp)
                 {
                     var finalAddress = address;
                     if (string.IsNullOrWhiteSpace(finalAddress))
@@ -1198,7 +1231,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                                 break;
 
                             case RoutingScheme.Multicast:
-                                if (protocol == NativeProtocol.Xmsl_NetProtocol_RTSP_UDP)
+                                if (protocol == NativeProtocol.XmslProtocol_Rtsp)
                                 {
                                     finalAddress = GenerateDefaultMulticastAddress<NetReceiverSettingsRTSP>(settings => settings.SuggestedMulticastAddress);
                                 }
@@ -1238,19 +1271,19 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 case NetReceiver<NetReceiverSettingsRTSP> rtspReceiver:
                 {
                     var settings = rtspReceiver.Settings;
-                    return GenerateParams(NativeProtocol.Xmsl_NetProtocol_RTSP_UDP, settings.Uri, settings.SuggestedMulticastAddress, settings.RoutingScheme ?? currentRTSPScheme, settings.ExpectedMaxBitRate, 0);
+                    return GenerateParams(NativeProtocol.XmslProtocol_Rtsp, settings.Uri, settings.SuggestedMulticastAddress, settings.RoutingScheme ?? currentRTSPScheme, settings.ExpectedMaxBitRate, 0);
                 }
 
                 case NetReceiver<NetReceiverSettingsRTP> rtpReceiver:
                 {
                     var settings = rtpReceiver.Settings;
-                    return GenerateParams(NativeProtocol.Xmsl_NetProtocol_RTP_UDP, null, settings.Address, settings.RoutingScheme ?? RoutingScheme.Multicast, settings.ExpectedMaxBitRate, settings.BasePort);
+                    return GenerateParams(NativeProtocol.XmslProtocol_Rtp, null, settings.Address, settings.RoutingScheme ?? RoutingScheme.Multicast, settings.ExpectedMaxBitRate, settings.BasePort);
                 }
 
                 case NetReceiver<NetReceiverSettingsMP2TS> mp2tsReceiver:
                 {
                     var settings = mp2tsReceiver.Settings;
-                    return GenerateParams(NativeProtocol.Xmsl_NetProtocol_MP2TS_UDP, null, settings.Address, settings.RoutingScheme ?? RoutingScheme.Multicast, settings.ExpectedMaxBitRate, settings.BasePort);
+                    return GenerateParams(NativeProtocol.XmslProtocol_Ts, null, settings.Address, settings.RoutingScheme ?? RoutingScheme.Multicast, settings.ExpectedMaxBitRate, settings.BasePort);
                 }
 
                 case NetReceiver<NetReceiverSettingsSRT> srtReceiver:
@@ -1260,16 +1293,16 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                     if (computedRoutingScheme != RoutingScheme.Unicast)
                         throw new InvalidOperationException($"SRT support only unicast routing scheme (settings {computedRoutingScheme})");
 
-                    var pc = GenerateParams(NativeProtocol.Xmsl_NetProtocol_MP2TS_UDP, null, settings.UnicastAddress, RoutingScheme.Unicast, settings.ExpectedMaxBitRate, settings.BasePort);
+                    var pc = GenerateParams(NativeProtocol.XmslProtocol_Ts, null, settings.UnicastAddress, RoutingScheme.Unicast, settings.ExpectedMaxBitRate, settings.BasePort);
 
                     pc.m_bEnableSrt = true;
-                    pc.m_eSrtMode = settings.Mode;
+                    pc.m_eSrtMode = (NativeMethods.Xmsl_SrtMode)settings.Mode;
                     pc.m_uiSrtLatencyMsec = (uint)settings.Latency;
                     pc.m_szSrtPassphrase = settings.Passphrase;
                     pc.m_uiSrtKeyLength = settings.EncryptionKeyLength;
 
-                    if (pc.m_eSrtMode != NativeMethods.Xmsl_SrtMode.Xmsl_SrtMode_Listener)
-                        pc.m_uiNetChannelOptions |= NativeMethods.NetChannelClientOptions.Xmsl_ModNetCnxOptionsEx_SrtSkipConfigure;
+                    if (pc.m_eSrtMode != NativeMethods.Xmsl_SrtMode.XmslSrtMode_Listener)
+                        pc.m_uiNetChannelOptions |= NativeMethods.NetChannelClientOptions.m_bSrtSkipConfigure;
 
                     return pc;
                 }
@@ -1291,8 +1324,8 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
                 clientParameters = new NativeMethods.Xmsl_NetClientParam
                 {
-                    m_eProtocol = NativeMethods.Xmsl_NetProtocol.Xmsl_NetProtocol_RTP_UDP_WITH_NET_CHANNEL,
-                    m_uiNetChannelOptions = NativeMethods.NetChannelClientOptions.Xmsl_ModNetCnxOptionsEx_UseLongUrl | NativeMethods.NetChannelClientOptions.Xmsl_ModNetCnxOptionsEx_UseNetChannel,
+                    m_eProtocol = NativeMethods.Xmsl_NetProtocol.XmslProtocol_RtpNetChannel,
+                    m_uiNetChannelOptions = NativeMethods.NetChannelClientOptions.m_bLongUrl | NativeMethods.NetChannelClientOptions.m_bUseNetChannel,
                     m_szLongUrl = deviceNetChannelAddress,
                     m_auiMcastAddr = IPAddress.Parse(firstUnicastAddress).GetAddressBytes().Reverse().ToArray(),
                     m_uiNetChannelPort = globalDeviceChannelPort,

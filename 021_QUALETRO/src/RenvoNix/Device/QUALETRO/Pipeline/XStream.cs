@@ -176,7 +176,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             if (CurrContent == null)
             {
                 streamMode = new Xmsl_VideoMode();
-                streamPixelFormat = Xmsl_PixelFormat.XMSL_PIXEL_FORMAT_AUTO;
+                streamPixelFormat = Xmsl_PixelFormat.Unknown;
             }
             else
             {

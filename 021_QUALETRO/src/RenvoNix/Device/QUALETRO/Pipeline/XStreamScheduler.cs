@@ -59,7 +59,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         {
             ulong moduleHandle = eventArgs.ModuleHandle;
 
-            if (CurrContent?.SrcModule?.Handle == moduleHandle)
+            if (CurrContent?.SrcModule?.Handle == (nint)moduleHandle)
             {
                 Log.Info($"Failure event received: ModuleHandle: {moduleHandle}. Default behavior: Switch to next content.");
 
@@ -362,7 +362,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         protected override LowLevelReturnCode MoveNext()
         {
             LowLevelReturnCode retVal = base.MoveNext();
-            if (retVal == LowLevelReturnCode.OK)
+            if (retVal == LowLevelReturnCode.Ok)
             {
                 if (nextInfo.SchedItem != null)
                 {

@@ -90,9 +90,9 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         public override bool IsXmslHandleOwner(ulong xmslHandle)
         {
-            if (CurrContent?.SrcModule?.Handle == xmslHandle)
+            if (CurrContent?.SrcModule?.Handle == (nint)xmslHandle)
                 return true;
-            if (NextContent?.SrcModule?.Handle == xmslHandle)
+            if (NextContent?.SrcModule?.Handle == (nint)xmslHandle)
                 return true;
             return false;
         }
@@ -101,7 +101,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         {
             // Only the current content's end of stream triggers a switch; an event for any other
             // handle is just logged.
-            if (CurrContent?.SrcModule?.Handle == xmslHandle)
+            if (CurrContent?.SrcModule?.Handle == (nint)xmslHandle)
             {
                 Log.Info($"EOS event received: ModuleHandle: {xmslHandle}. Try switch to next content.");
                 Started = false;
@@ -116,7 +116,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         public override void OnStoppedOnFailure(XMSLModuleReturnCodeEventArgs eventArgs)
         {
             ulong xmslHandle = eventArgs.ModuleHandle;
-            if (CurrContent?.SrcModule?.Handle == xmslHandle)
+            if (CurrContent?.SrcModule?.Handle == (nint)xmslHandle)
             {
                 Log.Info($"Failure event received: ModuleHandle: {xmslHandle}. Default behavior: Switch to next content.");
                 Started = false;
@@ -212,12 +212,12 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             xLastContent = CurrContent;
             CurrContent = NextContent;
             NextContent = null;
-            return LowLevelReturnCode.LOWLEVEL_RETURNCODE_NOERROR;
+            return LowLevelReturnCode.Ok;
         }
 
         protected LowLevelReturnCode CreateNextContent()
         {
-            LowLevelReturnCode rc = LowLevelReturnCode.LOWLEVEL_RETURNCODE_NOERROR;
+            LowLevelReturnCode rc = LowLevelReturnCode.Ok;
             NextContent = GetNextContent();
             // Content without StreamContent is kept as next but never created. The return code is
             // always NOERROR.

@@ -39,14 +39,14 @@ namespace RenvoNix.Device.QUALETRO.Utils
             // If the board query fails, both flags stay false, so the device reports neither HDCP
             // capable nor enabled.
             if (NativeMethods.LBoard_GetBoardInformation(this.deviceHandle, ref deviceInformation) ==
-                NativeMethods.LStatus.Ok)
+                NativeMethods.LStatus.OK)
             {
                 Log.Debug(
                     $"LBoard_GetBoardInformation({this.deviceHandle}) -> {deviceInformation.szProductName}, {deviceInformation.boardInfoFlags} ({(uint)deviceInformation.boardInfoFlags}), PINs: {(DateTime)deviceInformation.oPInSReleaseDate}");
                 this.isHDCPEnabled =
-                    deviceInformation.boardInfoFlags.HasFlag(NativeMethods.LBoardInfoFlags.BoardInfo_HDCPEnabled);
+                    deviceInformation.boardInfoFlags.HasFlag(NativeMethods.LBoardInfoFlags.bIsHdcpEnabled);
                 this.isHDCPCapable =
-                    deviceInformation.boardInfoFlags.HasFlag(NativeMethods.LBoardInfoFlags.BoardInfo_HDCPCapable);
+                    deviceInformation.boardInfoFlags.HasFlag(NativeMethods.LBoardInfoFlags.bIsHdcpCapable);
             }
         }
 

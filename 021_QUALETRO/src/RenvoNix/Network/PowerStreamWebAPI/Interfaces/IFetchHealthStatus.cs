@@ -1,7 +1,4 @@
-using HubLib.Interfaces;
-using QUALETRO.Types.Decoder.BackPlaneData;
 using QUALETRO.Types.Decoder.ContextDetails;
-using QUALETRO.Types.Decoder.Information;
 
 namespace RenvoNix.Network.PowerStreamWebAPI.Interfaces
 {

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using ServiceStack;
 using ServiceStack.Configuration;
-using Monitor.Xms.FdRestApi;
-using RenvoNix.Network.PowerStreamWebAPI.DiskStatus;
 using RenvoNix.Network.PowerStreamWebAPI.Utils;
-using Network.Ssh;
 using ServiceStack.Caching;
-using ServiceStack.Html;
 namespace RenvoNix.Network.PowerStreamWebAPI.Interfaces
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ServiceStack;
 using ServiceStack.Configuration;
 using ServiceStack.OrmLite;
-using ServiceStack.Authentication.OrmLite;
 
 
 namespace RenvoNix.Network.PowerStreamWebAPI.Utils

@@ -174,11 +174,11 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
 
                 if (lowLatencyMode)
                 {
-                    xAudPlaybackParamEx.m_oAudioPlaybackParamEx.m_uiActiveParams |= AudioPlaybackExActiveParams.LowLatencyMode;
+                    xAudPlaybackParamEx.m_oAudioPlaybackParamEx.m_uiActiveParams |= AudioPlaybackExActiveParams.m_bLowLatency;
                 }
                 else
                 {
-                    xAudPlaybackParamEx.m_oAudioPlaybackParamEx.m_uiActiveParams &= ~AudioPlaybackExActiveParams.LowLatencyMode;
+                    xAudPlaybackParamEx.m_oAudioPlaybackParamEx.m_uiActiveParams &= ~AudioPlaybackExActiveParams.m_bLowLatency;
                 }
 
                 audioPlayback.SetExtendedParametersBeforeStart(xAudPlaybackParamEx);

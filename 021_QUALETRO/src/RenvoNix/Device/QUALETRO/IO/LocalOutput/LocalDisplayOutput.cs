@@ -16,6 +16,7 @@ using System.Linq;
 using static RenvoNix.Device.QUALETRO.Pipeline.DwgBoard;
 using static RenvoNix.Device.QUALETRO.Pipeline.XMediaSequence;
 using Xmsl_PixelFormat = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_PixelFormat;
+using ScalingType = QUALETRO.Types.Decoder.ScalingType;
 
 namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
 {
@@ -44,7 +45,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
         private readonly PipelineController pipelineCtrl;
         private readonly ITimeProvider timeProvider;
         private readonly IXCompositor compositor;
-        private readonly IXDisplay display;
+        private IXDisplay display;
         private IXDrawing fallbackMaster;
         private IXVideoLink fallbackMasterVideoLink;
         private DwgBoard dwgBoard;
@@ -59,7 +60,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
 
         private bool disposedValue;
 
-        private static readonly Xmsl_PixelFormat DefaultDisplayPixelFormat = Xmsl_PixelFormat.XMSL_PIXEL_FORMAT_ABGR8G8B8R8;
+        private static readonly Xmsl_PixelFormat DefaultDisplayPixelFormat = Xmsl_PixelFormat.XmslPixFmt_ABGR_8;
         private readonly List<DwgItem> dwgBoardItems = new List<DwgItem>
         {
              new DwgItem
@@ -80,7 +81,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
 
         private NativeMethods.Xmsl_CompositorParamExTyped exCompParameters = new NativeMethods.Xmsl_CompositorParamExTyped()
         {
-            m_eType = NativeMethods.Xmsl_ModuleType.XMSL_MODULE_TYPE_COMPOSITOR,
+            m_eType = NativeMethods.Xmsl_ModuleType.Compositor,
         };
 
         private object syncGroupsMutex = new object();
@@ -157,23 +158,23 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
         {
             get
             {
-                return (displayLinkParam.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_LOW_LATENCY_OUT) ||
-                       (exCompParameters.m_oCompositorParamEx.m_uiActiveParams.HasFlag(NativeMethods.CompositorExActiveParams.XMSL_COMPOSITOR_EX_LOW_LATENCY_FEATURE_ENABLE)));
+                return (displayLinkParam.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.m_bLowLatency) ||
+                       (exCompParameters.m_oCompositorParamEx.m_uiActiveParams.HasFlag(NativeMethods.CompositorExActiveParams.m_bLowLatency)));
             }
             set
             {
                 if (value)
                 {
-                    displayLinkParam.m_uiActiveParams |= NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_LOW_LATENCY_OUT;
+                    displayLinkParam.m_uiActiveParams |= NativeMethods.ModLinkVideoActiveParams.m_bLowLatency;
                     // A slice count of 1 is written only when enabling. Disabling clears the flag
                     // and leaves the count.
                     exCompParameters.m_oCompositorParamEx.m_oLowLatency.m_uiSliceCount = 1;
-                    exCompParameters.m_oCompositorParamEx.m_uiActiveParams |= NativeMethods.CompositorExActiveParams.XMSL_COMPOSITOR_EX_LOW_LATENCY_FEATURE_ENABLE;
+                    exCompParameters.m_oCompositorParamEx.m_uiActiveParams |= NativeMethods.CompositorExActiveParams.m_bLowLatency;
                 }
                 else
                 {
-                    displayLinkParam.m_uiActiveParams &= ~NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_LOW_LATENCY_OUT;
-                    exCompParameters.m_oCompositorParamEx.m_uiActiveParams &= ~NativeMethods.CompositorExActiveParams.XMSL_COMPOSITOR_EX_LOW_LATENCY_FEATURE_ENABLE;
+                    displayLinkParam.m_uiActiveParams &= ~NativeMethods.ModLinkVideoActiveParams.m_bLowLatency;
+                    exCompParameters.m_oCompositorParamEx.m_uiActiveParams &= ~NativeMethods.CompositorExActiveParams.m_bLowLatency;
                 }
             }
         }
@@ -204,7 +205,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
                 {
                     m_oParamHdr = new NativeMethods.Xmsl_ModuleParamHdr()
                     {
-                        m_eType = NativeMethods.Xmsl_ModuleType.XMSL_MODULE_TYPE_DISPLAY,
+                        m_eType = NativeMethods.Xmsl_ModuleType.Dst_Display,
                     },
                     m_eInPixelFormat = DefaultDisplayPixelFormat,
                     m_eOutPixelFormat = (Xmsl_PixelFormat)(-1), // Autonomous pixel format
@@ -218,7 +219,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
 
             // Extended parameters must be complete before SetExtendedParametersBeforeStart.
             // GetTargetFrameRate uses this background-screen flag to recognise the compositor.
-            exCompParameters.m_oCompositorParamEx.m_uiActiveParams = NativeMethods.CompositorExActiveParams.XMSL_COMPOSITOR_EX_USE_BACKGROUND_SCREEN;
+            exCompParameters.m_oCompositorParamEx.m_uiActiveParams = NativeMethods.CompositorExActiveParams.m_bUseBackgroundScreen;
 
             // Must be set before GetNewCompositorParam, which copies BackGroundColor into the
             // compositor parameters.
@@ -233,9 +234,9 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
             {
                 m_oHdr = new NativeMethods.Xmsl_ModLinkParamHdr()
                 {
-                    m_eType = NativeMethods.Xmsl_MediaType.XMSL_MEDIA_TYPE_VIDEO,
+                    m_eType = NativeMethods.Xmsl_MediaType.XmslMediaType_Video,
                 },
-                m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_DISPLAY_FLAGS,
+                m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.m_bDisplayFlags,
                 m_uiSyncGroupId = AudioVideoSyncGroup
             };
             displayLink = XSession.CreateVideoLink(displayLinkParam);
@@ -247,9 +248,9 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
             {
                 m_oHdr = new NativeMethods.Xmsl_ModLinkParamHdr()
                 {
-                    m_eType = NativeMethods.Xmsl_MediaType.XMSL_MEDIA_TYPE_VIDEO,
+                    m_eType = NativeMethods.Xmsl_MediaType.XmslMediaType_Video,
                 },
-                m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_SYNC_GRP_BASE | NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_ZORDER,
+                m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.m_bSyncGroupId | NativeMethods.ModLinkVideoActiveParams.m_bZOrder,
                 m_uiZOrder = ZOrder.OutputMasterZOrder
             };
             loopbackLink = XSession.CreateVideoLink(loopbackLinkParam);
@@ -442,7 +443,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
         /// </summary>
         public void FirstFrameReady(XMSLFirstFrameReadyEventArgs evt)
         {
-            if ((evt.ModuleHandle == compositor.Handle) &&
+            if (((nint)evt.ModuleHandle == compositor.Handle) &&
                 (evt.InputIndex == CompositorPortsMgr.FullscreenPortIndices[currFullscreenLinkIdx]))
             {
                 var UnusedLinkIdx = (currFullscreenLinkIdx == 0) ? (1) : (0);
@@ -911,7 +912,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
                 var voutId = new NativeMethods.Xmsl_VoutId()
                 {
                     // hardcoded type for v4L2 VO
-                    m_eVoutType = NativeMethods.Xmsl_VoutType.XMSL_VOUT_TYPE_HDMI,
+                    m_eVoutType = NativeMethods.Xmsl_VoutType.XmslVoutType_Display,
                     m_uiVoutIndex = OutputIdx
                 };
                 LowLevelFrontEnd.GetVideoOutputInformation(voutId, out var pluggedState, out monitorModel, out monitorManufacturer,
@@ -1144,7 +1145,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
             {
                 m_oParamHdr = new NativeMethods.Xmsl_ModuleParamHdr()
                 {
-                    m_eType = NativeMethods.Xmsl_ModuleType.XMSL_MODULE_TYPE_COMPOSITOR,
+                    m_eType = NativeMethods.Xmsl_ModuleType.Compositor,
                 },
                 m_oFrameSize = VideoMode.m_oFrameSize,
                 m_oPixFmt = PixelFormat,
@@ -1173,7 +1174,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
                 {
                     m_oParamHdr = new NativeMethods.Xmsl_ModuleParamHdr()
                     {
-                        m_eType = NativeMethods.Xmsl_ModuleType.XMSL_MODULE_TYPE_DRAWINGS
+                        m_eType = NativeMethods.Xmsl_ModuleType.Src_Drawing
                     },
                     m_oFrameRate = new NativeMethods.Xmsl_FrameRate(15, 1),
                     m_oFrameSize = new NativeMethods.Xmsl_Size(1, 1)
@@ -1190,11 +1191,11 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
                 {
                     m_oHdr = new NativeMethods.Xmsl_ModLinkParamHdr()
                     {
-                        m_eType = NativeMethods.Xmsl_MediaType.XMSL_MEDIA_TYPE_VIDEO
+                        m_eType = NativeMethods.Xmsl_MediaType.XmslMediaType_Video
                     },
-                    m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_STOP_SYNC_GRP_BASE |
-                                       NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_SYNC_GRP_BASE |
-                                       NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_ZORDER,
+                    m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.m_bStopSyncGroup |
+                                       NativeMethods.ModLinkVideoActiveParams.m_bSyncGroupId |
+                                       NativeMethods.ModLinkVideoActiveParams.m_bZOrder,
                     m_uiZOrder = ZOrder.FallbackMasterZOrder,
                 };
 
@@ -1221,10 +1222,10 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
             {
                 m_oHdr = new NativeMethods.Xmsl_ModLinkParamHdr()
                 {
-                    m_eType = NativeMethods.Xmsl_MediaType.XMSL_MEDIA_TYPE_VIDEO
+                    m_eType = NativeMethods.Xmsl_MediaType.XmslMediaType_Video
                 },
-                m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_SYNC_GRP_BASE |
-                                   NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_ZORDER,
+                m_uiActiveParams = NativeMethods.ModLinkVideoActiveParams.m_bSyncGroupId |
+                                   NativeMethods.ModLinkVideoActiveParams.m_bZOrder,
                 m_uiZOrder = ZOrder.FullScreenLinksZOrder[0]
             };
             fullscreenVLinks[0] = XSession.CreateVideoLink(framLink0and1Param);
@@ -1451,19 +1452,19 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
         private double? GetTargetFrameRate(IXModule module)
         {
             if (module is IXCompositor comp &&
-                (comp.ExtendedParameters.m_oCompositorParamEx.m_uiActiveParams.HasFlag(NativeMethods.CompositorExActiveParams.XMSL_COMPOSITOR_EX_USE_BACKGROUND_SCREEN)))
+                (comp.ExtendedParameters.m_oCompositorParamEx.m_uiActiveParams.HasFlag(NativeMethods.CompositorExActiveParams.m_bUseBackgroundScreen)))
             {
                 var sources = comp.GetSourceVideoLinks()
                       .Where(p => p.IsConnected && (p.Source?.Handle ?? 0) != 0)
-                      .Where(p => p.Parameters.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_SYNC_GRP_BASE))
-                      .Where(p => p.Parameters.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_ZORDER)).OrderBy(p => p.Parameters.m_uiZOrder);
+                      .Where(p => p.Parameters.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.m_bSyncGroupId))
+                      .Where(p => p.Parameters.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.m_bZOrder)).OrderBy(p => p.Parameters.m_uiZOrder);
 
                 var top = sources.LastOrDefault();
 
                 if (top != null)
                 {
                     var targetFrameRate = GetTargetFrameRate(top.Source);
-                    if (top.Parameters.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.XMSL_MODLINK_VIDEO_SYNC_GRP_FRATE_DIV))
+                    if (top.Parameters.m_uiActiveParams.HasFlag(NativeMethods.ModLinkVideoActiveParams.m_bFpsDivisor))
                     {
                         targetFrameRate = targetFrameRate / top.Parameters.m_uiFpsDivisor;
                     }

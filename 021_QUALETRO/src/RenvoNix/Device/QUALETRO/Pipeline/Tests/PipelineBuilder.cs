@@ -7,6 +7,9 @@ using System.Text;
 namespace RenvoNix.Device.QUALETRO.Pipeline.Tests
 {
     using Pipeline = global::QUALETRO.Types.Decoder.Pipeline;
+    using Decoder = global::QUALETRO.Types.Decoder.Decoder;
+    using ContextDetails = global::QUALETRO.Types.Decoder.ContextDetails;
+    using PixelFormat = global::QUALETRO.Types.Decoder.PixelFormat;
 
     /// <summary>
     /// Usefull methode for creating the pipeline to send to the hardware.

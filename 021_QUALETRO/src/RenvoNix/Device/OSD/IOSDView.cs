@@ -1,0 +1,9 @@
+namespace RenvoNix.Device.OSD
+{
+    /// <summary>
+    /// The on-screen menu view.
+    /// </summary>
+    public interface IOSDView : IView
+    {
+    }
+}
