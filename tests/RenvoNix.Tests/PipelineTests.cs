@@ -20,8 +20,8 @@ namespace RenvoNix.Tests
     /// <summary>
     /// The decoding pipeline through the web API of the test host, over the board stand-in: the
     /// board's four video outputs (a monitor on the first) and five audio outputs. Media files are
-    /// MP4 headers of a given length in /failsafe, which the stand-in plays for that long. A network
-    /// stream does not start here: there is no network manager (ConnMan) for its local address.
+    /// MP4 headers of a given length in /failsafe, which the stand-in plays for that long. There is
+    /// no network manager (ConnMan) here: a network stream starts without the device's own address.
     /// </summary>
     [Collection(HostCollection.Name)]
     public class PipelineTests : IDisposable
@@ -107,17 +107,20 @@ namespace RenvoNix.Tests
         {
             var pipeline = new Pipeline();
             Reader(pipeline, Chain(pipeline, 0), "Movie", MediaFile("movie", TimeSpan.FromMinutes(10)));
-            var receiver = PipelineBuilder.CreateNetReceiverRTSP(pipeline, Chain(pipeline, 1));
-            receiver.Settings.FriendlyName = "Camera";
-            receiver.Settings.Uri = new Uri("rtsp://127.0.0.1:8554/camera");
+            var receiver = new NetReceiver<NetReceiverSettingsRTP> { Settings = new NetReceiverSettingsRTP { FriendlyName = "Camera", Address = "127.0.0.1", BasePort = 5004 } };
+            pipeline.Modules.Add(receiver);
+            pipeline.Connect(receiver, Chain(pipeline, 1));
 
             var (status, body) = Apply(pipeline);
 
             Assert.True(status == 200, body);
             var context = ServiceStack.Text.JsonSerializer.DeserializeFromString<SetSettingsResponse>(body).Context;
             Assert.Contains(context.Settings.Pipeline.Modules, p => p is FileReader<FileSettingsLocalStorage> f && f.FriendlyName == "Movie");
-            Assert.Contains(context.Settings.Pipeline.Modules, p => p is NetReceiver<NetReceiverSettingsRTSP> n && n.FriendlyName == "Camera");
+            Assert.Contains(context.Settings.Pipeline.Modules, p => p is NetReceiver<NetReceiverSettingsRTP> n && n.FriendlyName == "Camera");
             Assert.Equal(new[] { "Camera", "Movie" }, ActiveStreams().Select(p => p.FriendlyName).OrderBy(p => p));
+            // Both streams run.
+            var health = WaitFor(() => host.Get<GetHealthStatusResponse>("api/decoder/health"), p => p.IsHealthy, TimeSpan.FromSeconds(10));
+            Assert.True(health.IsHealthy, string.Join(", ", health.HealthStatusCollection.SelectMany(p => p.Messages)));
 
             // A layout on two outputs needs explicit video modes: refused, the applied one stays.
             var invalid = new Pipeline();
@@ -180,9 +183,9 @@ namespace RenvoNix.Tests
             List<PlayListItem> Items(params string[] names) => names.Select(p => new PlayListItem { StreamContent = Item(p), Duration = TimeSpan.FromHours(1) }).ToList();
 
             var pipeline = new Pipeline();
-            PipelineBuilder.CreatePlayList(pipeline, Chain(pipeline, 0), Items("First", "Second"));
+            PipelineBuilder.CreatePlayList(pipeline, Chain(pipeline, 0), Items("A1", "A2", "A3"));
             var slotPlayList = new PlayList { FriendlyName = "Slot" };
-            slotPlayList.PlaylistEntries.AddRange(Items("Third", "Fourth"));
+            slotPlayList.PlaylistEntries.AddRange(Items("B1", "B2", "B3"));
             PipelineBuilder.CreateScheduler(pipeline, Chain(pipeline, 1), new List<ScheduleItem>
             {
                 new ScheduleItem { StartInterval = TimeSpan.Zero, EndInterval = TimeSpan.FromDays(8), StreamItem = slotPlayList }
@@ -190,13 +193,13 @@ namespace RenvoNix.Tests
             var applied = Apply(pipeline);
             Assert.True(applied.Status == 200, applied.Body);
 
-            var names = WaitFor(() => ActiveStreams().Select(p => p.FriendlyName).OrderBy(p => p).ToList(),
-                p => p.SequenceEqual(new[] { "First", "Third" }), TimeSpan.FromSeconds(5));
-            Assert.Equal(new[] { "First", "Third" }, names);
-
-            names = WaitFor(() => ActiveStreams().Select(p => p.FriendlyName).OrderBy(p => p).ToList(),
-                p => p.SequenceEqual(new[] { "Fourth", "Second" }), TimeSpan.FromSeconds(6));
-            Assert.Equal(new[] { "Fourth", "Second" }, names);
+            // Through all three items, then round to the first again.
+            foreach (var step in new[] { "1", "2", "3", "1" })
+            {
+                var names = WaitFor(() => ActiveStreams().Select(p => p.FriendlyName).OrderBy(p => p).ToList(),
+                    p => p.SequenceEqual(new[] { "A" + step, "B" + step }), TimeSpan.FromSeconds(5));
+                Assert.Equal(new[] { "A" + step, "B" + step }, names);
+            }
         }
 
         [Fact]

@@ -1181,7 +1181,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             NativeMethods.Xmsl_NetClientParam GenerateParams(NativeProtocol protocol, Uri uri, string address, RoutingScheme routingScheme, uint maxBitRate, ushort basePort)
             {
                 var networkContext = Media.PipelineController.NetworkContext;
-                var firstUnicastAddress = networkContext.EthernetInterface1.Ipv4Address ?? networkContext.EthernetInterface1.Ipv6Address;
+                var firstUnicastAddress = networkContext?.EthernetInterface1?.Ipv4Address ?? networkContext?.EthernetInterface1?.Ipv6Address;
                 if (protocol == NativeProtocol.XmslProtocol_Rtsp && routingScheme == RoutingScheme.TcpInterleave)
                     basePort = 1;
 

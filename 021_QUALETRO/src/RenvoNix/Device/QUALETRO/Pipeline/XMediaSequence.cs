@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using log4net;
 using ServiceStack.Configuration;
 using ValvoRo.Device.QUALETRO.Native;
@@ -304,6 +305,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 avSyncEnabled = false;
             }
 
+            [MethodImpl(MethodImplOptions.Synchronized)]
             public void Connect(IXModule source)
             {
                 if (link.IsConnected && link.Source == source)
@@ -325,8 +327,10 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
             /// <summary>
             /// Links again when the parameters the panel and the output give now differ from those
-            /// of the link, and links a created source that is not linked yet.
+            /// of the link, and links a created source that is not linked yet. The output's periodic
+            /// update calls it while the stream's own thread may be linking: one at a time.
             /// </summary>
+            [MethodImpl(MethodImplOptions.Synchronized)]
             public void Reconnect()
             {
                 var source = link.IsConnected ? link.Source : Media.CurrXModule;
@@ -340,6 +344,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 Connect(source);
             }
 
+            [MethodImpl(MethodImplOptions.Synchronized)]
             public void Disconnect()
             {
                 if (link.IsConnected)

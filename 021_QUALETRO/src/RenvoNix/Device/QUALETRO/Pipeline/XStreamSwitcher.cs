@@ -48,6 +48,11 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             // still false.
             if (Started == false)
             {
+                // A start ends the switch still pending from the previous content (one that ended
+                // before its time), which would hold this start and then switch it too early.
+                Cts.Cancel();
+                Cts = new System.Threading.CancellationTokenSource();
+
                 var startDelay = GetCurrentStartDelay();
                 if (startDelay.TotalMilliseconds > 0)
                 {
