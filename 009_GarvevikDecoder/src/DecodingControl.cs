@@ -581,92 +581,10 @@ namespace Garvevik.Decoder
 
                 #endregion
 
-                #region Timezone
+                #region Timezone, Remote-Serial, NTP, Network
 
-                if (timezoneChanged)
-                {
-                    DeviceResult setTimezoneResult = SetTimeZone(decoderSettings.TimeZone);
-
-                    if (setTimezoneResult.IsSuccess)
-                    {
-                        SyncSettings.EnterWriteLock();
-
-                        try
-                        {
-                            DeviceSettingsData.PublicSettings.TimeZone = decoderSettings.TimeZone;
-                        }
-                        finally
-                        {
-                            SyncSettings.ExitWriteLock();
-                        }
-                    }
-
-                    results.Add(setTimezoneResult.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-                }
-
-                #endregion
-
-                #region Remote-Serial
-
-                if (rs232Changed)
-                {
-                    DeviceResult setRS232Result = SetRS232Settings(decoderSettings.RS232Settings);
-
-                    if (setRS232Result.IsSuccess)
-                    {
-                        SyncSettings.EnterWriteLock();
-
-                        try
-                        {
-                            DeviceSettingsData.PublicSettings.RS232Settings = decoderSettings.RS232Settings;
-                        }
-                        finally
-                        {
-                            SyncSettings.ExitWriteLock();
-                        }
-                    }
-
-                    results.Add(setRS232Result.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-                }
-
-                #endregion
-
-                #region NTP
-
-                if (ntpServerChanged)
-                {
-                    DeviceResult setNtpServerResult = SetNtpServer(decoderSettings.NetworkTimeProtocolServer);
-
-                    if (setNtpServerResult.IsSuccess)
-                    {
-                        SyncSettings.EnterWriteLock();
-
-                        try
-                        {
-                            DeviceSettingsData.PublicSettings.NetworkTimeProtocolServer = decoderSettings.NetworkTimeProtocolServer;
-                        }
-                        finally
-                        {
-                            SyncSettings.ExitWriteLock();
-                        }
-                    }
-
-                    results.Add(setNtpServerResult.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-                }
-
-                #endregion
-
-                #region Network
-
-                if (ipChanged)
-                {
-                    DeviceResult applyNetworkResult = SetNetworkInfoData(decoderSettings.AllNetworkData);
-
-                    results.Add(applyNetworkResult.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-
-                    // Network changes take effect only after a reboot.
-                    rebootNeeded = applyNetworkResult.IsSuccess;
-                }
+                // Network changes take effect only after a reboot.
+                rebootNeeded = ApplyBaseSettings(decoderSettings, timezoneChanged, rs232Changed, ntpServerChanged, ipChanged, results);
 
                 #endregion
 

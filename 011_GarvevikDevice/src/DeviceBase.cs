@@ -794,6 +794,103 @@ namespace Garvevik.Device
             }
         }
 
+        /// <summary>
+        /// Applies the base settings that changed, in this order: time zone, remote-serial, NTP
+        /// server, network. Each one the device accepts is copied into the public settings, and
+        /// each result is added to the results. Returns true when the network settings were
+        /// applied: they take effect only after a reboot.
+        /// </summary>
+        protected bool ApplyBaseSettings(DeviceSettingsData settings, bool timezoneHasChanged, bool rs232HaveChanged, bool ntpServerHasChanged, bool ipChanged, ResultCollection results)
+        {
+            #region Timezone
+
+            if (timezoneHasChanged)
+            {
+                var setTimezoneResults = SetTimeZone(settings.TimeZone);
+
+                if (setTimezoneResults.IsSuccess)
+                {
+                    SyncSettings.EnterWriteLock();
+
+                    try
+                    {
+                        DeviceSettingsData.PublicSettings.TimeZone = settings.TimeZone;
+                    }
+                    finally
+                    {
+                        SyncSettings.ExitWriteLock();
+                    }
+                }
+
+                results.Add(setTimezoneResults.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
+            }
+
+            #endregion
+
+            #region Remote-Serial
+            if (rs232HaveChanged)
+            {
+                var setRS232Results = SetRS232Settings(settings.RS232Settings);
+
+                if (setRS232Results.IsSuccess)
+                {
+                    SyncSettings.EnterWriteLock();
+
+                    try
+                    {
+                        DeviceSettingsData.PublicSettings.RS232Settings = settings.RS232Settings;
+                    }
+                    finally
+                    {
+                        SyncSettings.ExitWriteLock();
+                    }
+                }
+
+                results.Add(setRS232Results.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
+            }
+            #endregion
+
+            #region Apply NTP
+
+            if (ntpServerHasChanged)
+            {
+                var setNtpServerResults = SetNtpServer(settings.NetworkTimeProtocolServer);
+
+                if (setNtpServerResults.IsSuccess)
+                {
+                    SyncSettings.EnterWriteLock();
+
+                    try
+                    {
+                        DeviceSettingsData.PublicSettings.NetworkTimeProtocolServer = settings.NetworkTimeProtocolServer;
+                    }
+                    finally
+                    {
+                        SyncSettings.ExitWriteLock();
+                    }
+                }
+
+                results.Add(setNtpServerResults.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
+            }
+
+            #endregion
+
+            #region Network reset
+
+            if (ipChanged)
+            {
+                var applyNetworkResult = SetNetworkInfoData(settings.AllNetworkData);
+
+                results.Add(applyNetworkResult.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
+
+                return applyNetworkResult.IsSuccess;
+            }
+
+            #endregion
+
+            return false;
+        }
+
         #endregion
 
         #region Network share

@@ -1428,26 +1428,7 @@ namespace Garvevik.Encoder
 
                 #region Timezone
 
-                if (timezoneHasChanged)
-                {
-                    var setTimezoneResults = SetTimeZone(encoderSettings.TimeZone);
-
-                    if (setTimezoneResults.IsSuccess)
-                    {
-                        SyncSettings.EnterWriteLock();
-
-                        try
-                        {
-                            DeviceSettingsData.PublicSettings.TimeZone = encoderSettings.TimeZone;
-                        }
-                        finally
-                        {
-                            SyncSettings.ExitWriteLock();
-                        }
-                    }
-
-                    results.Add(setTimezoneResults.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-                }
+                ApplyBaseSettings(encoderSettings, timezoneHasChanged, false, false, false, results);
 
                 #endregion
 
@@ -1486,71 +1467,16 @@ namespace Garvevik.Encoder
                     }
                 }
 
-                #region Remote-Serial
-                if (rs232HaveChanged)
-                {
-                    var setRS232Results = SetRS232Settings(encoderSettings.RS232Settings);
-
-                    if (setRS232Results.IsSuccess)
-                    {
-                        SyncSettings.EnterWriteLock();
-
-                        try
-                        {
-                            DeviceSettingsData.PublicSettings.RS232Settings = encoderSettings.RS232Settings;
-                        }
-                        finally
-                        {
-                            SyncSettings.ExitWriteLock();
-                        }
-                    }
-
-                    results.Add(setRS232Results.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-                }
                 #endregion
 
-                #endregion
+                #region Remote-Serial, NTP, Network reset
 
-                #region Apply NTP
-
-                if (ntpServerHasChanged)
+                // Network changes take effect only after a reboot, so success schedules one
+                // instead of a restart.
+                if (ApplyBaseSettings(encoderSettings, false, rs232HaveChanged, ntpServerHasChanged, ipChanged, results))
                 {
-                    var setNtpServerResults = SetNtpServer(encoderSettings.NetworkTimeProtocolServer);
-
-                    if (setNtpServerResults.IsSuccess)
-                    {
-                        SyncSettings.EnterWriteLock();
-
-                        try
-                        {
-                            DeviceSettingsData.PublicSettings.NetworkTimeProtocolServer = encoderSettings.NetworkTimeProtocolServer;
-                        }
-                        finally
-                        {
-                            SyncSettings.ExitWriteLock();
-                        }
-                    }
-
-                    results.Add(setNtpServerResults.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-                }
-
-                #endregion
-
-                #region Network reset
-
-                if (ipChanged)
-                {
-                    var applyNetworkResult = SetNetworkInfoData(encoderSettings.AllNetworkData);
-
-                    results.Add(applyNetworkResult.NestInDeviceResult(ResultSource.AmxDuetApiHandling));
-
-                    // Network changes take effect only after a reboot, so success schedules one
-                    // instead of a restart.
-                    if (applyNetworkResult.IsSuccess)
-                    {
-                        //We need a reboot to take effect
-                        hostnameChanged = true;
-                    }
+                    //We need a reboot to take effect
+                    hostnameChanged = true;
                 }
 
                 #endregion

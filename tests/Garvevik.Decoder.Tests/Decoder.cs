@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -8,11 +7,10 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Serialization.Formatters;
 using System.Text;
-using System.Threading;
+using Garvevik.Device.Tests;
 using Garvevik.Device.Types;
 using Garvevik.Types;
-using Mono.Unix.Native;
-using Xunit;
+using Garvevik.WebServices.Tests;
 
 namespace Garvevik.Decoder.Tests
 {
@@ -20,51 +18,23 @@ namespace Garvevik.Decoder.Tests
 	/// Garvevik.Decoder.exe run under Mono from the test's output folder, as a user starts it,
 	/// reached over its IPC channel the way the DebugTool and the web service host reach it.
 	/// </summary>
-	internal sealed class Decoder : IDisposable
+	internal sealed class Decoder : MonoProgram
 	{
 		public const string Url = "ipc://MatroxRemoteDecoderServerIpc/MatroxRemoteDecoderServer.rem";
 		public const string SettingsFile = "/rw/config/Decoder.Settings.bin";
 		public const string PidFile = "/tmp/Decoder_pid";
 
-		private readonly Process process;
-
 		static Decoder()
 		{
-			// The device OS tools the decoder calls are the stand-ins, in the place the code names.
-			// A tool already there as it is stays: another test run may be running it.
-			foreach (string tool in Directory.GetFiles(Path.Combine(Folder, "stubs")))
-			{
-				string target = Path.Combine("/usr/local/bin", Path.GetFileName(tool));
-				if (!File.Exists(target) || !File.ReadAllBytes(target).SequenceEqual(File.ReadAllBytes(tool)))
-				{
-					File.Copy(tool, target, true);
-				}
-
-				Syscall.chmod(target, FilePermissions.ACCESSPERMS);
-			}
-
-			Directory.CreateDirectory("/rw/config");
-			Directory.CreateDirectory("/rw/logs");
-
 			// A server side, so the decoder can call back the event handlers of this process.
 			var properties = new Hashtable { { "name", "GarvevikDecoderTests" }, { "portName", "GarvevikDecoderTests." + Process.GetCurrentProcess().Id } };
 			var serverProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
 			ChannelServices.RegisterChannel(new IpcChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider), false);
 		}
 
-		private Decoder(Process process)
+		private Decoder()
+			: base("Garvevik.Decoder.exe")
 		{
-			this.process = process;
-		}
-
-		public static string Folder
-		{
-			get { return Path.GetDirectoryName(new Uri(typeof(Decoder).Assembly.CodeBase).LocalPath); }
-		}
-
-		public int Pid
-		{
-			get { return process.Id; }
 		}
 
 		public IRemoteDecoderServer Remote
@@ -75,43 +45,9 @@ namespace Garvevik.Decoder.Tests
 		/// <summary>Starts the decoder and waits for its remoting ready file.</summary>
 		public static Decoder Start()
 		{
-			var decoder = new Decoder(Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Folder, "Garvevik.Decoder.exe") + "\"") { UseShellExecute = false }));
-			Assert.True(WaitFor(() => File.Exists("/tmp/DeviceRemotingReady." + decoder.Pid) || decoder.process.HasExited, 30), "no ready file");
-			Assert.False(decoder.process.HasExited, "the decoder ended at start");
+			var decoder = new Decoder();
+			decoder.WaitForReadyFile("the decoder");
 			return decoder;
-		}
-
-		/// <summary>Sends SIGTERM and returns the exit code, or -1 if it did not end in time.</summary>
-		public int Stop()
-		{
-			Syscall.kill(process.Id, Signum.SIGTERM);
-			return process.WaitForExit(20000) ? process.ExitCode : -1;
-		}
-
-		public void Dispose()
-		{
-			if (!process.HasExited && Stop() == -1)
-			{
-				process.Kill();
-			}
-
-			process.Dispose();
-		}
-
-		public static bool WaitFor(Func<bool> condition, double seconds)
-		{
-			var watch = Stopwatch.StartNew();
-			while (!condition())
-			{
-				if (watch.Elapsed.TotalSeconds > seconds)
-				{
-					return false;
-				}
-
-				Thread.Sleep(100);
-			}
-
-			return true;
 		}
 
 		/// <summary>
@@ -169,40 +105,7 @@ namespace Garvevik.Decoder.Tests
 	/// <summary>
 	/// Receives the decoder's events in this process.
 	/// </summary>
-	public sealed class Listener : MarshalByRefObject
+	public sealed class Listener : DeviceListener<DecoderInfoData, DecoderStatistics>
 	{
-		public readonly BlockingCollection<DecoderInfoData> Infos = new BlockingCollection<DecoderInfoData>();
-		public readonly BlockingCollection<DecoderStatistics> Statistics = new BlockingCollection<DecoderStatistics>();
-
-		public void OnInfoChanged(object sender, InfoChangedEventArgs e)
-		{
-			Infos.Add((DecoderInfoData)e.Info);
-		}
-
-		public void OnStatisticsCreated(object sender, StatisticsCreatedEventArgs e)
-		{
-			Statistics.Add((DecoderStatistics)e.Statistics);
-		}
-
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		/// <summary>Waits for an item that matches, dropping the others.</summary>
-		public static bool WaitFor<T>(BlockingCollection<T> items, Func<T, bool> match, double seconds)
-		{
-			var watch = Stopwatch.StartNew();
-			T item;
-			while (items.TryTake(out item, TimeSpan.FromSeconds(Math.Max(0, seconds - watch.Elapsed.TotalSeconds))))
-			{
-				if (match(item))
-				{
-					return true;
-				}
-			}
-
-			return false;
-		}
 	}
 }

@@ -1,6 +1,8 @@
 using System.IO;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Garvevik.WebServices.Tests
 {
 	public class HostStartTests

@@ -6,25 +6,29 @@ using System.Threading;
 using Mono.Unix.Native;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Garvevik.WebServices.Tests
 {
 	/// <summary>
 	/// A program of the test's output folder (the device process or its web service host), run
-	/// under Mono as a user starts it.
+	/// under Mono as a user starts it. The encoder and decoder test projects compile this file
+	/// too: their Encoder and Decoder are device processes reached over their IPC channel.
 	/// </summary>
-	internal sealed class MonoProgram : IDisposable
+	internal class MonoProgram : IDisposable
 	{
 		private readonly Process process;
 
 		static MonoProgram()
 		{
 			// The device OS tools the programs call are the stand-ins, in the place the code names.
+			// A tool already there as it is stays: another test run may be running it.
 			foreach (string tool in Directory.GetFiles(Path.Combine(Folder, "stubs")))
 			{
 				string target = Path.Combine("/usr/local/bin", Path.GetFileName(tool));
-				File.Copy(tool, target, true);
+				if (!File.Exists(target) || !File.ReadAllBytes(target).SequenceEqual(File.ReadAllBytes(tool)))
+				{
+					File.Copy(tool, target, true);
+				}
+
 				Syscall.chmod(target, FilePermissions.ACCESSPERMS);
 			}
 
@@ -33,9 +37,15 @@ namespace Garvevik.WebServices.Tests
 			Directory.CreateDirectory("/rw/firmware");
 		}
 
-		private MonoProgram(Process process)
+		/// <summary>Starts the program with the environment variables given as NAME=value.</summary>
+		protected MonoProgram(string program, params string[] environment)
 		{
-			this.process = process;
+			var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Folder, program) + "\"") { UseShellExecute = false };
+			foreach (var variable in environment.Select(v => v.Split(new[] { '=' }, 2)))
+			{
+				start.EnvironmentVariables[variable[0]] = variable[1];
+			}
+			process = Process.Start(start);
 		}
 
 		public static string Folder
@@ -56,21 +66,27 @@ namespace Garvevik.WebServices.Tests
 		/// <summary>Starts the program with the environment variables given as NAME=value.</summary>
 		public static MonoProgram Start(string program, params string[] environment)
 		{
-			var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Folder, program) + "\"") { UseShellExecute = false };
-			foreach (var variable in environment.Select(v => v.Split(new[] { '=' }, 2)))
-			{
-				start.EnvironmentVariables[variable[0]] = variable[1];
-			}
-			return new MonoProgram(Process.Start(start));
+			return new MonoProgram(program, environment);
 		}
 
 		/// <summary>Starts a device process and waits for its remoting ready file.</summary>
 		public static MonoProgram StartDevice(string program)
 		{
 			var device = Start(program);
-			Assert.True(WaitFor(() => File.Exists("/tmp/DeviceRemotingReady." + device.Pid) || device.HasExited, 30), "no ready file");
-			Assert.False(device.HasExited, program + " ended at start");
+			device.WaitForReadyFile(program);
 			return device;
+		}
+
+		/// <summary>
+		/// Waits for the remoting ready file of this device process, just started; the name is how
+		/// a failure names the process.
+		/// </summary>
+		protected void WaitForReadyFile(string name)
+		{
+			// A ready file left by an earlier process of the same id would pass for this one's.
+			File.Delete("/tmp/DeviceRemotingReady." + Pid);
+			Assert.True(WaitFor(() => File.Exists("/tmp/DeviceRemotingReady." + Pid) || HasExited, 30), "no ready file");
+			Assert.False(HasExited, name + " ended at start");
 		}
 
 		/// <summary>Sends SIGTERM and returns the exit code, or -1 if it did not end in time.</summary>
