@@ -276,6 +276,15 @@ static void AddEvent(Event *events, int *count, uint32_t stream, int oldState, i
 	snprintf(e->address, sizeof(e->address), "%s", address != NULL ? address : "");
 }
 
+/* Releases g_lock, then reports the events gathered under it; returns rc. */
+static int UnlockReport(Handle *h, const Event *events, int count, int rc)
+{
+	pthread_mutex_unlock(&g_lock);
+	if (count > 0)
+		Report(h, events, count);
+	return rc;
+}
+
 /* ---- EDID ---- */
 
 typedef struct {
@@ -563,6 +572,46 @@ EXPORT int32_t Fenrirel_GetMonitorEdid(void *baseHandle, int32_t port, uint32_t 
 	return rc;
 }
 
+/* Checks which parameters the kind of a base handle takes; called with g_lock held. */
+static int CheckVideoParam(Handle *h, const void *captureParam, const void *encodingParam,
+                           const DecodingParam *decodingParam, const void *displayParam, const void *mcEncodingParam)
+{
+	if (h == NULL)
+		return RC_FAIL;
+	if (!captureParam && !encodingParam && !decodingParam && !displayParam && !mcEncodingParam)
+		return RC_FAIL_BAD_PARAMETER;
+	if ((captureParam || encodingParam || mcEncodingParam) && h->kind != KIND_ENCODER)
+		return RC_FAIL_INVALID_OPERATION;
+	if (decodingParam && h->kind != KIND_DECODER)
+		return RC_FAIL_INVALID_OPERATION;
+	if (mcEncodingParam)
+		return RC_FAIL_NOT_SUPPORTED;       /* dual-channel parameters: this board has one channel */
+	if (decodingParam && decodingParam->StreamIndex >= MAX_NB_STREAMS)
+		return RC_FAIL_BAD_PARAMETER;
+	return RC_OK;
+}
+
+static int CheckAudioParam(Handle *h, const void *captureParam, const void *playbackParams)
+{
+	if (h == NULL)
+		return RC_FAIL;
+	if (!captureParam && !playbackParams)
+		return RC_FAIL_BAD_PARAMETER;
+	if (captureParam && h->kind != KIND_ENCODER)
+		return RC_FAIL_INVALID_OPERATION;
+	return RC_OK;
+}
+
+/* A port list holds an entry a port; entries whose port is Nil are skipped. */
+#define PORT_LIST_VALID(list, count, rc) \
+	do { int i_; for (i_ = 0; i_ < (count); i_++) \
+		if ((list)[i_].Port != PORT_NIL && ((list)[i_].Port < 0 || (list)[i_].Port >= (count))) \
+			(rc) = RC_FAIL_BAD_PARAMETER; } while (0)
+#define PORT_LIST_STORE(board, list, count) \
+	do { int i_; for (i_ = 0; i_ < (count); i_++) \
+		if ((list)[i_].Port != PORT_NIL) \
+			(board)[(list)[i_].Port] = (list)[i_]; } while (0)
+
 EXPORT int32_t Fenrirel_GetVideoParam(void *baseHandle, CaptureParam *captureParam, EncodingParam *encodingParam,
                                       DecodingParam *decodingParam, DisplayParam *displayParam, void *mcEncodingParam)
 {
@@ -570,19 +619,8 @@ EXPORT int32_t Fenrirel_GetVideoParam(void *baseHandle, CaptureParam *capturePar
 	Handle *h;
 	pthread_mutex_lock(&g_lock);
 	h = FindBase(baseHandle);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (!captureParam && !encodingParam && !decodingParam && !displayParam && !mcEncodingParam)
-		rc = RC_FAIL_BAD_PARAMETER;
-	else if ((captureParam || encodingParam || mcEncodingParam) && h->kind != KIND_ENCODER)
-		rc = RC_FAIL_INVALID_OPERATION;
-	else if (decodingParam && h->kind != KIND_DECODER)
-		rc = RC_FAIL_INVALID_OPERATION;
-	else if (mcEncodingParam)
-		rc = RC_FAIL_NOT_SUPPORTED;         /* dual-channel parameters: this board has one channel */
-	else if (decodingParam && decodingParam->StreamIndex >= MAX_NB_STREAMS)
-		rc = RC_FAIL_BAD_PARAMETER;
-	else {
+	rc = CheckVideoParam(h, captureParam, encodingParam, decodingParam, displayParam, mcEncodingParam);
+	if (rc == RC_OK) {
 		if (captureParam)
 			*captureParam = g_capture;
 		if (encodingParam)
@@ -600,44 +638,27 @@ EXPORT int32_t Fenrirel_GetVideoParam(void *baseHandle, CaptureParam *capturePar
 EXPORT int32_t Fenrirel_SetVideoParam(void *baseHandle, CaptureParam *captureParam, EncodingParam *encodingParam,
                                       DecodingParam *decodingParam, DisplayParam *displayParam, void *mcEncodingParam)
 {
-	int rc = RC_OK, i;
+	int rc;
 	Handle *h;
 	pthread_mutex_lock(&g_lock);
 	h = FindBase(baseHandle);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (!captureParam && !encodingParam && !decodingParam && !displayParam && !mcEncodingParam)
+	rc = CheckVideoParam(h, captureParam, encodingParam, decodingParam, displayParam, mcEncodingParam);
+	if (rc == RC_OK && captureParam && (captureParam->Port < 0 || captureParam->Port >= VIDEO_IN_PORT_COUNT))
 		rc = RC_FAIL_BAD_PARAMETER;
-	else if ((captureParam || encodingParam || mcEncodingParam) && h->kind != KIND_ENCODER)
-		rc = RC_FAIL_INVALID_OPERATION;
-	else if (decodingParam && h->kind != KIND_DECODER)
-		rc = RC_FAIL_INVALID_OPERATION;
-	else if (mcEncodingParam)
-		rc = RC_FAIL_NOT_SUPPORTED;
-	else if (captureParam && (captureParam->Port < 0 || captureParam->Port >= VIDEO_IN_PORT_COUNT))
+	if (rc == RC_OK && encodingParam && (encodingParam->TargetBitrate < MIN_TARGET_BITRATE || encodingParam->TargetBitrate > MAX_TARGET_BITRATE))
 		rc = RC_FAIL_BAD_PARAMETER;
-	else if (encodingParam && (encodingParam->TargetBitrate < MIN_TARGET_BITRATE || encodingParam->TargetBitrate > MAX_TARGET_BITRATE))
-		rc = RC_FAIL_BAD_PARAMETER;
-	else if (decodingParam && decodingParam->StreamIndex >= MAX_NB_STREAMS)
-		rc = RC_FAIL_BAD_PARAMETER;
-	else {
-		/* Display entries whose port is Nil are skipped. */
+	/* Display entries whose port is Nil are skipped. */
+	if (rc == RC_OK && displayParam)
+		PORT_LIST_VALID(displayParam, VIDEO_OUT_PORT_COUNT, rc);
+	if (rc == RC_OK) {
+		if (captureParam)
+			g_capture = *captureParam;
+		if (encodingParam)
+			g_encoding = *encodingParam;
+		if (decodingParam)
+			h->streams[decodingParam->StreamIndex].param = *decodingParam;
 		if (displayParam)
-			for (i = 0; i < VIDEO_OUT_PORT_COUNT; i++)
-				if (displayParam[i].Port != PORT_NIL && (displayParam[i].Port < 0 || displayParam[i].Port >= VIDEO_OUT_PORT_COUNT))
-					rc = RC_FAIL_BAD_PARAMETER;
-		if (rc == RC_OK) {
-			if (captureParam)
-				g_capture = *captureParam;
-			if (encodingParam)
-				g_encoding = *encodingParam;
-			if (decodingParam)
-				h->streams[decodingParam->StreamIndex].param = *decodingParam;
-			if (displayParam)
-				for (i = 0; i < VIDEO_OUT_PORT_COUNT; i++)
-					if (displayParam[i].Port != PORT_NIL)
-						g_display[displayParam[i].Port] = displayParam[i];
-		}
+			PORT_LIST_STORE(g_display, displayParam, VIDEO_OUT_PORT_COUNT);
 	}
 	pthread_mutex_unlock(&g_lock);
 	return rc;
@@ -645,17 +666,10 @@ EXPORT int32_t Fenrirel_SetVideoParam(void *baseHandle, CaptureParam *capturePar
 
 EXPORT int32_t Fenrirel_GetAudioParam(void *baseHandle, AudioCaptureParam *captureParam, AudioPlaybackParam *playbackParams)
 {
-	int rc = RC_OK, i;
-	Handle *h;
+	int rc, i;
 	pthread_mutex_lock(&g_lock);
-	h = FindBase(baseHandle);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (!captureParam && !playbackParams)
-		rc = RC_FAIL_BAD_PARAMETER;
-	else if (captureParam && h->kind != KIND_ENCODER)
-		rc = RC_FAIL_INVALID_OPERATION;
-	else {
+	rc = CheckAudioParam(FindBase(baseHandle), captureParam, playbackParams);
+	if (rc == RC_OK) {
 		if (captureParam)
 			*captureParam = g_audioCapture;
 		if (playbackParams)
@@ -668,34 +682,39 @@ EXPORT int32_t Fenrirel_GetAudioParam(void *baseHandle, AudioCaptureParam *captu
 
 EXPORT int32_t Fenrirel_SetAudioParam(void *baseHandle, AudioCaptureParam *captureParam, AudioPlaybackParam *playbackParams)
 {
-	int rc = RC_OK, i;
-	Handle *h;
+	int rc;
 	pthread_mutex_lock(&g_lock);
-	h = FindBase(baseHandle);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (!captureParam && !playbackParams)
+	rc = CheckAudioParam(FindBase(baseHandle), captureParam, playbackParams);
+	if (rc == RC_OK && captureParam && (captureParam->Port < PORT_NIL || captureParam->Port >= AUDIO_IN_PORT_COUNT))
 		rc = RC_FAIL_BAD_PARAMETER;
-	else if (captureParam && h->kind != KIND_ENCODER)
-		rc = RC_FAIL_INVALID_OPERATION;
-	else if (captureParam && (captureParam->Port < PORT_NIL || captureParam->Port >= AUDIO_IN_PORT_COUNT))
-		rc = RC_FAIL_BAD_PARAMETER;
-	else {
+	if (rc == RC_OK && playbackParams)
+		PORT_LIST_VALID(playbackParams, AUDIO_OUT_PORT_COUNT, rc);
+	if (rc == RC_OK) {
+		if (captureParam)
+			g_audioCapture = *captureParam;
 		if (playbackParams)
-			for (i = 0; i < AUDIO_OUT_PORT_COUNT; i++)
-				if (playbackParams[i].Port != PORT_NIL && (playbackParams[i].Port < 0 || playbackParams[i].Port >= AUDIO_OUT_PORT_COUNT))
-					rc = RC_FAIL_BAD_PARAMETER;
-		if (rc == RC_OK) {
-			if (captureParam)
-				g_audioCapture = *captureParam;
-			if (playbackParams)
-				for (i = 0; i < AUDIO_OUT_PORT_COUNT; i++)
-					if (playbackParams[i].Port != PORT_NIL)
-						g_audioPlayback[playbackParams[i].Port] = playbackParams[i];
-		}
+			PORT_LIST_STORE(g_audioPlayback, playbackParams, AUDIO_OUT_PORT_COUNT);
 	}
 	pthread_mutex_unlock(&g_lock);
 	return rc;
+}
+
+/* Overlay buffer memory (4 bytes a pixel) that overlay ports take. */
+static uint64_t OverlayPortBytes(const OverlayPort *o)
+{
+	return (uint64_t)o->BufferCount * o->BufferSize.Width * o->BufferSize.Height * 4u;
+}
+
+/* What the overlay ports of every output but one take. */
+static uint64_t OverlayMemoryUsed(int exceptPort)
+{
+	uint64_t used = 0;
+	uint32_t i;
+	int p;
+	for (p = 0; p < VIDEO_OUT_PORT_COUNT; p++)
+		for (i = 0; p != exceptPort && i < g_overlayPortCount[p]; i++)
+			used += OverlayPortBytes(&g_overlayPorts[p][i]);
+	return used;
 }
 
 /* Checks the base handle and the output port; returns RC_OK with g_lock held, else unlocked. */
@@ -800,16 +819,14 @@ EXPORT int32_t Fenrirel_GetOverlayPortList(void *baseHandle, int32_t port, uint3
 
 EXPORT int32_t Fenrirel_SetOverlayPortList(void *baseHandle, int32_t port, uint32_t nbOverlayPort, OverlayPort *overlayPortList)
 {
-	uint64_t need = 0, used = 0;
+	uint64_t need = 0, used;
 	uint32_t i;
-	int p, rc = LockOutput(baseHandle, port, VIDEO_OUT_PORT_COUNT);
+	int rc = LockOutput(baseHandle, port, VIDEO_OUT_PORT_COUNT);
 	if (rc != RC_OK)
 		return rc;
 	for (i = 0; overlayPortList != NULL && i < nbOverlayPort; i++)
-		need += (uint64_t)overlayPortList[i].BufferCount * overlayPortList[i].BufferSize.Width * overlayPortList[i].BufferSize.Height * 4u;
-	for (p = 0; p < VIDEO_OUT_PORT_COUNT; p++)
-		for (i = 0; p != port && i < g_overlayPortCount[p]; i++)
-			used += (uint64_t)g_overlayPorts[p][i].BufferCount * g_overlayPorts[p][i].BufferSize.Width * g_overlayPorts[p][i].BufferSize.Height * 4u;
+		need += OverlayPortBytes(&overlayPortList[i]);
+	used = OverlayMemoryUsed(port);
 	if (nbOverlayPort > MAX_OVERLAY || (nbOverlayPort > 0 && overlayPortList == NULL))
 		rc = RC_FAIL_BAD_PARAMETER;
 	else if (used + need > OVERLAY_MEMORY_SIZE)
@@ -861,20 +878,14 @@ EXPORT int32_t Fenrirel_SetOverlayLayout(void *baseHandle, int32_t port, uint32_
 
 EXPORT int32_t Fenrirel_GetBufferMemSizeAvail(void *baseHandle, uint32_t *bufferMemSizeAvail)
 {
-	uint64_t used = 0;
-	uint32_t i;
-	int p, rc = RC_OK;
+	int rc = RC_OK;
 	pthread_mutex_lock(&g_lock);
 	if (FindBase(baseHandle) == NULL)
 		rc = RC_FAIL;
 	else if (bufferMemSizeAvail == NULL)
 		rc = RC_FAIL_BAD_PARAMETER;
-	else {
-		for (p = 0; p < VIDEO_OUT_PORT_COUNT; p++)
-			for (i = 0; i < g_overlayPortCount[p]; i++)
-				used += (uint64_t)g_overlayPorts[p][i].BufferCount * g_overlayPorts[p][i].BufferSize.Width * g_overlayPorts[p][i].BufferSize.Height * 4u;
-		*bufferMemSizeAvail = (uint32_t)(OVERLAY_MEMORY_SIZE - used);
-	}
+	else
+		*bufferMemSizeAvail = (uint32_t)(OVERLAY_MEMORY_SIZE - OverlayMemoryUsed(PORT_NIL));
 	pthread_mutex_unlock(&g_lock);
 	return rc;
 }
@@ -1041,16 +1052,30 @@ EXPORT int32_t FenrirelDec_Destroy(void *decodeClientHandle)
 	return RC_OK;
 }
 
+/* Checks the decoder handle and the stream index; returns RC_OK with g_lock held, else unlocked. */
+static int LockStream(void *decodeClientHandle, uint32_t streamIndex, Handle **h)
+{
+	pthread_mutex_lock(&g_lock);
+	*h = FindHandle(decodeClientHandle, KIND_DECODER);
+	if (*h == NULL) {
+		pthread_mutex_unlock(&g_lock);
+		return RC_FAIL;
+	}
+	if (streamIndex >= MAX_NB_STREAMS) {
+		pthread_mutex_unlock(&g_lock);
+		return RC_FAIL_BAD_PARAMETER;
+	}
+	return RC_OK;
+}
+
 /* What a running stream carries: the size of its display window, at the display's frame rate. */
 EXPORT int32_t FenrirelDec_GetStreamInfo(void *decodeClientHandle, uint32_t streamIndex, StreamInfo *streamInfo)
 {
 	Handle *h;
-	int rc = RC_OK;
-	pthread_mutex_lock(&g_lock);
-	h = FindHandle(decodeClientHandle, KIND_DECODER);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (streamIndex >= MAX_NB_STREAMS || streamInfo == NULL)
+	int rc = LockStream(decodeClientHandle, streamIndex, &h);
+	if (rc != RC_OK)
+		return rc;
+	if (streamInfo == NULL)
 		rc = RC_FAIL_BAD_PARAMETER;
 	else {
 		DecodeStream *s = &h->streams[streamIndex];
@@ -1070,13 +1095,12 @@ EXPORT int32_t FenrirelDec_Start(void *decodeClientHandle, uint32_t streamIndex,
 {
 	Handle *h;
 	Event events[2];
-	int count = 0, rc = RC_OK;
+	int count = 0, rc;
 	(void)waitCPUNotBusy;
-	pthread_mutex_lock(&g_lock);
-	h = FindHandle(decodeClientHandle, KIND_DECODER);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (streamIndex >= MAX_NB_STREAMS || address == NULL || address[0] == '\0' || strlen(address) >= MAX_STREAM_ADDRESS_SIZE)
+	rc = LockStream(decodeClientHandle, streamIndex, &h);
+	if (rc != RC_OK)
+		return rc;
+	if (address == NULL || address[0] == '\0' || strlen(address) >= MAX_STREAM_ADDRESS_SIZE)
 		rc = RC_FAIL_BAD_PARAMETER;
 	else if (h->streams[streamIndex].state != DEC_STOPPED)
 		rc = RC_FAIL_ALREADY_DECODING;
@@ -1088,44 +1112,32 @@ EXPORT int32_t FenrirelDec_Start(void *decodeClientHandle, uint32_t streamIndex,
 		AddEvent(events, &count, streamIndex, DEC_STARTING, DEC_DECODING, address);
 		s->state = DEC_DECODING;
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 EXPORT int32_t FenrirelDec_Stop(void *decodeClientHandle, uint32_t streamIndex)
 {
 	Handle *h;
 	Event events[2];
-	int count = 0, rc = RC_OK;
-	pthread_mutex_lock(&g_lock);
-	h = FindHandle(decodeClientHandle, KIND_DECODER);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (streamIndex >= MAX_NB_STREAMS)
-		rc = RC_FAIL_BAD_PARAMETER;
-	else if (h->streams[streamIndex].state != DEC_STOPPED) {
+	int count = 0, rc = LockStream(decodeClientHandle, streamIndex, &h);
+	if (rc != RC_OK)
+		return rc;
+	if (h->streams[streamIndex].state != DEC_STOPPED) {
 		DecodeStream *s = &h->streams[streamIndex];
 		AddEvent(events, &count, streamIndex, s->state, DEC_STOPPING, s->address);
 		AddEvent(events, &count, streamIndex, DEC_STOPPING, DEC_STOPPED, s->address);
 		s->state = DEC_STOPPED;
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 EXPORT int32_t FenrirelDec_GetStatistics(void *decodeClientHandle, uint32_t streamIndex, DecodingStatistics *stats)
 {
 	Handle *h;
-	int rc = RC_OK;
-	pthread_mutex_lock(&g_lock);
-	h = FindHandle(decodeClientHandle, KIND_DECODER);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (streamIndex >= MAX_NB_STREAMS || stats == NULL)
+	int rc = LockStream(decodeClientHandle, streamIndex, &h);
+	if (rc != RC_OK)
+		return rc;
+	if (stats == NULL)
 		rc = RC_FAIL_BAD_PARAMETER;
 	else {
 		DecodeStream *s = &h->streams[streamIndex];
@@ -1143,12 +1155,10 @@ EXPORT int32_t FenrirelDec_GetStatistics(void *decodeClientHandle, uint32_t stre
 EXPORT int32_t FenrirelDec_SetWindowPos(void *decodeClientHandle, uint32_t streamIndex, DecodingWindowPos *position)
 {
 	Handle *h;
-	int rc = RC_OK;
-	pthread_mutex_lock(&g_lock);
-	h = FindHandle(decodeClientHandle, KIND_DECODER);
-	if (h == NULL)
-		rc = RC_FAIL;
-	else if (streamIndex >= MAX_NB_STREAMS || position == NULL)
+	int rc = LockStream(decodeClientHandle, streamIndex, &h);
+	if (rc != RC_OK)
+		return rc;
+	if (position == NULL)
 		rc = RC_FAIL_BAD_PARAMETER;
 	else
 		h->streams[streamIndex].param.DispWindowPos = *position;
@@ -1213,10 +1223,7 @@ EXPORT int32_t FenrirelEnc_Start(void *encodeServerHandle, const Pixmap *default
 		AddEvent(events, &count, 0, h->encoderState, ENC_STARTED, "");
 		h->encoderState = ENC_STARTED;
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 EXPORT int32_t FenrirelEnc_Stop(void *encodeServerHandle, int32_t channelID, uint32_t minFileDuration)
@@ -1234,10 +1241,7 @@ EXPORT int32_t FenrirelEnc_Stop(void *encodeServerHandle, int32_t channelID, uin
 		AddEvent(events, &count, 0, ENC_STARTED, ENC_OPENED, "");
 		h->encoderState = ENC_OPENED;
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 EXPORT int32_t FenrirelEnc_GetCapturedSignalInfos(void *encodeServerHandle, int32_t port, BOOL *videoSignalPresent,
@@ -1645,10 +1649,7 @@ EXPORT int32_t FenrirelPlayer_Pause(void *localPlayerHandle)
 		PlayerState(h, PL_PAUSED, events, &count);
 		pthread_cond_signal(&h->playerWake);
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 EXPORT int32_t FenrirelPlayer_Resume(void *localPlayerHandle)
@@ -1667,10 +1668,7 @@ EXPORT int32_t FenrirelPlayer_Resume(void *localPlayerHandle)
 		PlayerState(h, PL_PLAYING, events, &count);
 		pthread_cond_signal(&h->playerWake);
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 /* Stops the track playing and drops the queued ones. */
@@ -1694,10 +1692,7 @@ EXPORT int32_t FenrirelPlayer_Stop(void *localPlayerHandle)
 		}
 		pthread_cond_signal(&h->playerWake);
 	}
-	pthread_mutex_unlock(&g_lock);
-	if (count > 0)
-		Report(h, events, count);
-	return rc;
+	return UnlockReport(h, events, count, rc);
 }
 
 EXPORT int32_t FenrirelPlayer_GetStatistics(void *localPlayerHandle, PlayerStatistics *stats)
