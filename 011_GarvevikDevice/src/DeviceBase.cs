@@ -234,7 +234,11 @@ namespace Garvevik.Device
         /// </summary>
         public static void CreatePidFile(string pidFile)
         {
-            File.WriteAllText(pidFile, Process.GetCurrentProcess().Id.ToString(CultureInfo.InvariantCulture));
+            // The hosts read the file as soon as it exists: it appears whole, by a rename.
+            string temporaryFile = pidFile + ".tmp";
+            File.WriteAllText(temporaryFile, Process.GetCurrentProcess().Id.ToString(CultureInfo.InvariantCulture));
+            File.Delete(pidFile);
+            File.Move(temporaryFile, pidFile);
         }
 
         /// <summary>
