@@ -390,7 +390,14 @@ namespace Garvevik.Decoder
 
                     try
                     {
-                        (DeviceInfo as DecoderInfoData).InfoByStreamId.Remove(streamId);
+                        var decoderInfo = DeviceInfo as DecoderInfoData;
+                        decoderInfo.InfoByStreamId.Remove(streamId);
+
+                        // The board's stop of this stream may be handled after its info is gone.
+                        if (!decoderInfo.InfoByStreamId.Values.Any(pair => pair.State.State == DecoderState.Decoding))
+                        {
+                            decoderInfo.State = DecoderState.Stopped;
+                        }
                     }
                     finally
                     {

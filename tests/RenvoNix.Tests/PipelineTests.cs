@@ -234,9 +234,8 @@ namespace RenvoNix.Tests
             // Full screen of the first region, then of the next.
             Press(Enter, () => osd.CurrentMenu?.Id == Constants.DemoStreamsMenuId);
             Press(Enter, () => osd.CurrentMenu?.Id == Constants.CyclePanelMenuId);
-            Press(Enter, () => output.IsFullscreenMode());
             var border = host.Container.Resolve<IOSDBorder>();
-            Assert.Equal(left.ModuleID, border.VideoPanel?.ModuleID);
+            Press(Enter, () => output.IsFullscreenMode() && border.VideoPanel?.ModuleID == left.ModuleID);
             Press(Down, () => border.VideoPanel?.ModuleID == right.ModuleID);
             Assert.True(output.IsFullscreenMode());
             Press(Menu, () => !output.IsFullscreenMode() && osd.CurrentMenu?.Id == Constants.DemoStreamsMenuId);
@@ -244,8 +243,8 @@ namespace RenvoNix.Tests
             // The device information view, filled from the device's context.
             Press(Menu, () => osd.CurrentMenu == osd.RootMenuEntry);
             Press(Down, () => osd.SelectedMenu?.Id == Constants.DeviceInfoMenuId);
-            Press(Enter, () => osd.CurrentMenu?.Id == Constants.DeviceInfoMenuId);
-            var info = Assert.IsType<RenvoNix.Device.OSD.SubMenuStates.DeviceInfoState>(osd.MenuState);
+            Press(Enter, () => osd.CurrentMenu?.Id == Constants.DeviceInfoMenuId && osd.MenuState is RenvoNix.Device.OSD.SubMenuStates.DeviceInfoState);
+            var info = (RenvoNix.Device.OSD.SubMenuStates.DeviceInfoState)osd.MenuState;
             Assert.True(WaitFor(() => info.HDCPInformation, p => p != null, TimeSpan.FromSeconds(5)) == "disabled");
 
             // Back in the main menu, it closes by itself after its timeout.
