@@ -627,9 +627,10 @@ namespace RenvoNix.Device.OSD
                 Log.Debug(string.Format("OSD: OnOsdResetTimeout: TimerStarted={0}, timerDiffMS={1}.", osdResetTimer.Started, timerDiffMS));
                 // Each button press restarts the countdown, so an Elapsed event already queued
                 // from an earlier start may arrive late. It only resets the OSD if the timer is
-                // still started and at least Interval minus 2 ms has passed since the latest
-                // start. With 10000 ms, a signal only 4000 ms after a restart is ignored.
-                if (osdResetTimer.Started && timerDiffMS >= (osdResetTimer.Interval - 2))
+                // still started and at least Interval minus 50 ms has passed since the latest
+                // start: the timer counts on a coarser clock than SignalTime, so it may fire a few
+                // ms early. With 10000 ms, a signal only 4000 ms after a restart is ignored.
+                if (osdResetTimer.Started && timerDiffMS >= (osdResetTimer.Interval - 50))
                 {
                     ResetInternal();
                 }
