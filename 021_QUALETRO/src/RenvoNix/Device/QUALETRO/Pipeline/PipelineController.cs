@@ -117,7 +117,11 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
         /// </summary>
         public PipelineSettings PipelineSettings { get; private set; } = new PipelineSettings();
 
-        public bool IsOSDEnabled => container.TryResolve<IOSDController>()?.IsEnabled ?? false;
+        /// <summary>
+        /// A menu is open. Read from the menu's context rather than through the menu's lock: the
+        /// outputs ask this with the pipeline locked, and the menu calls the pipeline under its lock.
+        /// </summary>
+        public bool IsOSDEnabled => container.TryResolve<IOSDContext>()?.CurrentMenu != null;
 
         public IEnumerable<IActiveStream> ActiveStreams
         {
