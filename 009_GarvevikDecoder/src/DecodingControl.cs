@@ -362,10 +362,10 @@ namespace Garvevik.Decoder
                 #region Streams
 
                 // A running stream takes new data only when it starts, so it is stopped first; the
-                // restart below starts it again.
+                // restart below starts it again. A removed stream is stopped whatever its state.
                 foreach (DecodeStreamId streamId in removedStreams.Concat(changedStreams).Concat(restartedStreams))
                 {
-                    if (IsDecoding(streamId))
+                    if (removedStreams.Contains(streamId) || IsDecoding(streamId))
                     {
                         results.Add(StopStream(streamId));
                     }
