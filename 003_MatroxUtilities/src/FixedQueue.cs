@@ -54,7 +54,7 @@ namespace Matrox.Utilities
 
         public new void Enqueue(T item)
         {
-            if (base.Count == capacity)
+            if (base.Count > 0 && base.Count >= capacity)
             {
                 base.Dequeue();
             }
