@@ -219,7 +219,7 @@ namespace Matrox.Utilities
             {
                 Stop();
 
-                if (logCollection != null)
+                if (logCollection != null && (writerThread == null || !writerThread.IsAlive))
                 {
                     logCollection.Dispose();
                     // Cleared so that a later Dispose or Stop skips the disposed collection.
