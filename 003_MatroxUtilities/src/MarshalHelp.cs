@@ -50,6 +50,10 @@ namespace Matrox.Utilities
                     // do the copy thing.
                     Marshal.Copy(objBuffer, 0, pObj, objSize);
                 }
+                else
+                {
+                    throw new ArgumentException("Buffer length does not match the size of the structure.", "objBuffer");
+                }
 
                 // now unpack it into the C# structure
                 return (T)Marshal.PtrToStructure(pObj, typeof(T));
