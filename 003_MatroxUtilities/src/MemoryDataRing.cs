@@ -39,7 +39,7 @@ namespace Matrox.Utilities
 
         public T[] GetDataSince(long timestamp)
         {
-            return GetDataFromInterval(timestamp, Int32.MaxValue);
+            return GetDataFromInterval(timestamp, Int64.MaxValue);
         }
 
         public T[] GetDataFromInterval(long timestampBegin, long timestampEnd)
