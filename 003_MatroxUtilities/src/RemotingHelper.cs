@@ -41,7 +41,7 @@ namespace Matrox.Utilities
                 }
                 else
                 {
-                    serverChannel = new IpcChannel(channelName);
+                    serverChannel = new IpcChannel(new Dictionary<string, string> { { "name", channelName }, { "portName", channelName } }, null, null);
                 }
 
                 ChannelServices.RegisterChannel(serverChannel, false);
