@@ -69,10 +69,8 @@ namespace Matrox.Utilities
             lock (syncLock)
             {
                 FileInfo fileInfo = new FileInfo(file);
-                if (fileInfo.Exists)
-                {
-                    fileInfo.Delete();
-                }
+                string tempFile = file + ".tmp";
+                bool saved = false;
 
 
                 XmlWriterSettings xmlSettings = new XmlWriterSettings();
@@ -84,9 +82,10 @@ namespace Matrox.Utilities
                 XmlWriter writer = null;
                 try
                 {
-                    writer = XmlWriter.Create(file, xmlSettings);
+                    writer = XmlWriter.Create(tempFile, xmlSettings);
                     XmlSerializer serializer = new XmlSerializer(valueToSave.GetType());
                     serializer.Serialize(writer, valueToSave);
+                    saved = true;
                 }
                 catch (InvalidOperationException)
                 {
@@ -97,6 +96,19 @@ namespace Matrox.Utilities
                     {
                         writer.Close();
                     }
+                }
+
+                if (saved)
+                {
+                    if (fileInfo.Exists)
+                    {
+                        fileInfo.Delete();
+                    }
+                    File.Move(tempFile, file);
+                }
+                else if (File.Exists(tempFile))
+                {
+                    File.Delete(tempFile);
                 }
             }
         }
