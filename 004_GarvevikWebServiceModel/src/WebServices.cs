@@ -153,9 +153,10 @@ namespace Garvevik.WebServiceModel
 	public class DeleteFile : IReturn<DeleteFileResponse>
 	{
 		/// <summary>
-		/// FileName has no ProtoMember tag, so protobuf-net leaves it out of the binary form and it
-		/// travels only through serializers that read plain properties.
+		/// FileName carries a ProtoMember tag, so protobuf-net writes it in the binary form as well
+		/// as through serializers that read plain properties.
 		/// </summary>
+		[ProtoMember(1)]
 		public string FileName { get; set; }
 	}
 
@@ -271,9 +272,10 @@ namespace Garvevik.WebServiceModel
 	}
 
     /// <summary>
-    /// No ProtoContract attribute here, so protobuf-net does not treat this type as a contract and
-    /// its ProtoMember tags are not used unless the type is registered some other way.
+    /// Marked with ProtoContract, so protobuf-net treats this type as a contract and uses its
+    /// ProtoMember tags.
     /// </summary>
+    [ProtoContract]
     public class GetDecoderSettingsRequestResponse
     {
 		[ProtoMember(1)]
@@ -373,11 +375,11 @@ namespace Garvevik.WebServiceModel
 	}
 
 	/// <summary>
-	/// The IReturn type names this request class itself, not GetDefaultImageResponse, so typed
-	/// clients deserialize the reply as GetDefaultImage.
+	/// The IReturn type names GetDefaultImageResponse, so typed clients deserialize the reply as
+	/// GetDefaultImageResponse.
 	/// </summary>
 	[ProtoContract]
-	public class GetDefaultImage : IReturn<GetDefaultImage>
+	public class GetDefaultImage : IReturn<GetDefaultImageResponse>
 	{
 	}
 
@@ -419,9 +421,10 @@ namespace Garvevik.WebServiceModel
 	}
 
     /// <summary>
-    /// No ProtoContract attribute here, so protobuf-net does not treat this type as a contract and
-    /// its ProtoMember tags are not used unless the type is registered some other way.
+    /// Marked with ProtoContract, so protobuf-net treats this type as a contract and uses its
+    /// ProtoMember tags.
     /// </summary>
+    [ProtoContract]
     public class GetEncoderSettingsRequestResponse
     {
 		[ProtoMember(1)]
@@ -509,9 +512,10 @@ namespace Garvevik.WebServiceModel
 	}
 
     /// <summary>
-    /// No ProtoContract attribute here, so protobuf-net does not treat this type as a contract and
-    /// its ProtoMember tags are not used unless the type is registered some other way.
+    /// Marked with ProtoContract, so protobuf-net treats this type as a contract and uses its
+    /// ProtoMember tags.
     /// </summary>
+    [ProtoContract]
     public class GetSettingsRequestResponse
     {
 		[ProtoMember(1)]
