@@ -217,6 +217,7 @@ namespace Utilities.Device
 					if (!string.IsNullOrWhiteSpace(standardInput))
 					{
 						process.StandardInput.WriteLine(standardInput);
+						process.StandardInput.Close();
 					}
 
 					// Begin listening to standard streams if we are waiting for the process to exit
@@ -241,6 +242,8 @@ namespace Utilities.Device
 						{
 							if (process.WaitForExit((int)Math.Truncate(timeout.TotalMilliseconds)))
 							{
+								// Let the redirected streams finish reading
+								process.WaitForExit();
 								exitCode = process.ExitCode;
 								DeviceHelper.Log.Debug(string.Format("[{0}/{1}] End of process \"{2} {3}\" Result = {4}.", "DeviceHelper", "ExecuteProcess", processPath, args, exitCode), "ExecuteProcess", 322);
 							}
