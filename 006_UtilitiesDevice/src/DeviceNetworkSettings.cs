@@ -43,15 +43,19 @@ namespace Utilities.Device
 				return new List<DeviceNetworkInterface>();
 			}
 
-			// Split the result up using a regex for spaces and parse the list
-			string[] rawServices = Regex.Split(connmanctlResult, @"\s+");
+			// Split the result up into lines and parse the list
+			string[] rawServices = connmanctlResult.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 			// For every service found an ethernet or a wifi interface
 			currentNetworkServices = new List<string>();
-			foreach (string service in rawServices)
+			foreach (string rawLine in rawServices)
 			{
-				// An ethernet and either Wifi contains the following texts
-				if (service.Contains("ethernet") || service.Contains("wifi"))
+				// The service identifier is the last field of each line
+				string[] fields = Regex.Split(rawLine.Trim(), @"\s+");
+				string service = fields[fields.Length - 1];
+
+				// An ethernet and either Wifi identifier starts with the following texts
+				if (service.StartsWith("ethernet_", StringComparison.Ordinal) || service.StartsWith("wifi_", StringComparison.Ordinal))
 				{
 					currentNetworkServices.Add(service);
 				}
