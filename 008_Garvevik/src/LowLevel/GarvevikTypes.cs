@@ -1165,7 +1165,7 @@ namespace Garvevik.LowLevel
                 if ((MulticastAddress != null) && (MulticastAddress.Length >= 4))
                 {
                     int address = BitConverter.ToInt32(MulticastAddress, 0);
-                    System.Net.IPAddress multicastAddress = new System.Net.IPAddress(System.Net.IPAddress.HostToNetworkOrder(address));
+                    System.Net.IPAddress multicastAddress = new System.Net.IPAddress((uint)System.Net.IPAddress.HostToNetworkOrder(address));
                     hash_code = (hash_code * 23) + multicastAddress.GetHashCode();
                 }
 
@@ -1196,7 +1196,7 @@ namespace Garvevik.LowLevel
                 if ((MulticastAddress != null) && (MulticastAddress.Length >= 4))
                 {
                     int address = BitConverter.ToInt32(MulticastAddress, 0);
-                    System.Net.IPAddress multicastAddress = new System.Net.IPAddress(System.Net.IPAddress.HostToNetworkOrder(address));
+                    System.Net.IPAddress multicastAddress = new System.Net.IPAddress((uint)System.Net.IPAddress.HostToNetworkOrder(address));
                     sMultiAddr = multicastAddress.ToString();
                 }                    
 
