@@ -41,7 +41,7 @@ namespace Garvevik.LowLevel
         [DllImport("libGarvevik.so", EntryPoint = "Fenrirel_GetMonitorEdid", CallingConvention = CallingConvention.Cdecl)]
         public static extern GarvevikTypes.ReturnCode Fenrirel_GetMonitorEdid(
             IntPtr baseHandle, GarvevikTypes.VideoOutPort port, [MarshalAs(UnmanagedType.U4)] UInt32 bufferSize,
-            [In, Out, MarshalAs(UnmanagedType.U1)] byte[] edidBuffer, [MarshalAs(UnmanagedType.U4)] out UInt32 outBufferSize);
+            [In, Out, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] edidBuffer, [MarshalAs(UnmanagedType.U4)] out UInt32 outBufferSize);
 
         #region Fenrirel_GetVideoParam
         /// <summary>
@@ -355,7 +355,7 @@ namespace Garvevik.LowLevel
         /// </summary>
         [DllImport("libGarvevik.so", EntryPoint = "FenrirelEnc_GetInputEdid", CallingConvention = CallingConvention.Cdecl)]
         public static extern GarvevikTypes.ReturnCode FenrirelEnc_GetInputEdid(IntPtr encodeServerHandle, GarvevikTypes.VideoInPort port,
-            [MarshalAs(UnmanagedType.U4)] UInt32 bufferSize, [In, Out, MarshalAs(UnmanagedType.U1)] byte[] edidBuffer, 
+            [MarshalAs(UnmanagedType.U4)] UInt32 bufferSize, [In, Out, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] edidBuffer, 
             [MarshalAs(UnmanagedType.U4)] out UInt32 outBufferSize);
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace Garvevik.LowLevel
         /// </summary>
         [DllImport("libGarvevik.so", EntryPoint = "FenrirelEnc_SetInputEdid", CallingConvention = CallingConvention.Cdecl)]
         public static extern GarvevikTypes.ReturnCode FenrirelEnc_SetInputEdid(IntPtr encodeServerHandle, GarvevikTypes.VideoInPort port,
-            [MarshalAs(UnmanagedType.U4)] UInt32 bufferSize, [In, Out, MarshalAs(UnmanagedType.U1)] byte[] edidBuffer);
+            [MarshalAs(UnmanagedType.U4)] UInt32 bufferSize, [In, Out, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] edidBuffer);
 
         /// <summary>
         /// If channelID is left out, EncodeChannelID.None is sent.
