@@ -156,6 +156,7 @@ namespace Garvevik.Decoder.ServiceInterface
                         result.Value = ResultValue.WebServiceNotReady;
                         response.Results.Add(result);
                     }
+                    retry = false;
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -230,6 +231,7 @@ namespace Garvevik.Decoder.ServiceInterface
                             result.Value = ResultValue.WebServiceNotReady;
                             response.Results.Add(result);
                         }
+                        retry = false;
                     }
                     catch (System.Runtime.Remoting.RemotingException)
                     {
@@ -293,6 +295,7 @@ namespace Garvevik.Decoder.ServiceInterface
                                 result.Value = ResultValue.WebServiceNotReady;
                                 response.Results.Add(result);
                             }
+                            retry = false;
                         }
                         catch (System.Runtime.Remoting.RemotingException)
                         {
@@ -355,6 +358,7 @@ namespace Garvevik.Decoder.ServiceInterface
                         result.Value = ResultValue.WebServiceNotReady;
                         response.Results.Add(result);
                     }
+                    retry = false;
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -414,6 +418,7 @@ namespace Garvevik.Decoder.ServiceInterface
                         result.Value = ResultValue.WebServiceNotReady;
                         response.Results.Add(result);
                     }
+                    retry = false;
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
@@ -484,6 +489,7 @@ namespace Garvevik.Decoder.ServiceInterface
                     {
                         result.Value = ResultValue.WebServiceNotReady;
                     }
+                    retry = false;
                 }
                 catch (System.Runtime.Remoting.RemotingException)
                 {
