@@ -541,9 +541,9 @@ namespace Garvevik.Device
                             currentInterfaceData.Ipv4NetMask = netmask.ToString();
 
                             IPInterfaceProperties adapterProperties = netInterface.GetIPProperties();
-                            // Only zero or one gateway is allowed; two or more throw, and the
-                            // exception leaves the constructor.
-                            if (adapterProperties.GatewayAddresses.Count < 2) /*Not supported to have more that one gateway*/
+                            // With zero or one gateway that gateway is used; with two or more
+                            // only the first IPv4 gateway is kept.
+                            if (adapterProperties.GatewayAddresses.Count < 2) /*Only one gateway is used*/
                             {
                                 foreach (GatewayIPAddressInformation gwa in adapterProperties.GatewayAddresses)
                                 {
@@ -552,7 +552,14 @@ namespace Garvevik.Device
                             }
                             else
                             {
-                                throw new NotSupportedException();
+                                foreach (GatewayIPAddressInformation gwa in adapterProperties.GatewayAddresses)
+                                {
+                                    if (gwa.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                                    {
+                                        currentInterfaceData.Ipv4Gateway = gwa.Address.ToString();
+                                        break;
+                                    }
+                                }
                             }
                         }
                     }
