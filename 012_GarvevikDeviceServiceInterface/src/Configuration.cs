@@ -60,7 +60,7 @@ namespace Garvevik.Device.ServiceInterface
     public static void ConfigureCors(HttpListenerBase listener, Container container)
     {
       listener.Plugins.Add(new CorsFeature("*", "GET, POST, PUT, DELETE, PATCH, OPTIONS",
-                                            "Content-Type, Allow, Authorization", true));
+                                            "Content-Type, Allow, Authorization", false));
 
       var emitGlobalHeadersHandler = new CustomActionHandler((httpReq, httpRes) => httpRes.EndRequest());
 
