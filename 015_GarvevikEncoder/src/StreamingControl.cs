@@ -1265,7 +1265,10 @@ namespace Garvevik.Encoder
                     {
                         // Stored even when the mount failed, so the next automatic start retries
                         // with these credentials.
-                        DeviceSettingsData.ExtraData.NetworkShareCredentials = credential;
+                        if (DeviceSettingsData.ExtraData != null)
+                        {
+                            DeviceSettingsData.ExtraData.NetworkShareCredentials = credential;
+                        }
 
                         if (recordPathHaveChanged)
                         {
