@@ -132,13 +132,13 @@ namespace Garvevik.Types
             unchecked
             {
                 int hash = 17;
-                // Null fields are left out of the combine. unchecked lets the 17/23 arithmetic
+                // Null or empty fields are left out of the combine. unchecked lets the 17/23 arithmetic
                 // wrap on overflow.
-                if (UserName != null)
+                if (!string.IsNullOrEmpty(UserName))
                 {
                     hash = hash * 23 + UserName.GetHashCode();
                 }
-                if (Password != null)
+                if (!string.IsNullOrEmpty(Password))
                 {
                     hash = hash * 23 + Password.GetHashCode();
                 }
