@@ -49,7 +49,7 @@ namespace Garvevik.Types
          return Equals(obj as DeviceStatistics);
       }
 
-      public bool Equals(DeviceStatistics other)
+      public virtual bool Equals(DeviceStatistics other)
       {
          if (object.ReferenceEquals(other, null)) { return false; }
          if (object.ReferenceEquals(this, other)) { return true; }
@@ -166,6 +166,11 @@ namespace Garvevik.Types
          return Equals(obj as DecoderStatistics);
       }
 
+      public override bool Equals(DeviceStatistics other)
+      {
+         return Equals(other as DecoderStatistics);
+      }
+
       public bool Equals(DecoderStatistics other)
       {
          if (object.ReferenceEquals(other, null)) { return false; }
@@ -188,9 +193,14 @@ namespace Garvevik.Types
       public override int GetHashCode()
       {
          int result = base.GetHashCode();
-         // The dictionary adds its reference hash, so two instances with equal contents usually
-         // hash differently even when Equals is true.
-         result = (result * 23) + StatisticsByStreamId.GetHashCode();
+         // The dictionary adds an order-independent hash of its entries, so instances with equal
+         // contents hash the same.
+         int entries = 0;
+         foreach (var kv in StatisticsByStreamId)
+         {
+            entries += kv.Key.GetHashCode() ^ (kv.Value != null ? kv.Value.GetHashCode() : 0);
+         }
+         result = (result * 23) + entries;
 
          return result;
       }
