@@ -199,9 +199,9 @@ namespace Garvevik.Types
                 hash = hash * 23 + Recording.GetHashCode();
             }
 
-            // Equals treats a null path and an empty path as equal, but they hash differently
+            // Equals treats a null path and an empty path as equal, so both are skipped
             // here.
-            if( DefaultBitmapPath != null )
+            if( !string.IsNullOrEmpty( DefaultBitmapPath ) )
             {
                 hash = hash * 23 + DefaultBitmapPath.GetHashCode();
             }
