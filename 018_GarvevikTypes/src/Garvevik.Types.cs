@@ -523,7 +523,7 @@ namespace Garvevik.Types
             if (ReferenceEquals(left, null))
                 return ReferenceEquals(right, null);
 
-            return left.Equals(right);
+            return left.Equals((object)right);
         }
 
         public static bool operator !=(DeviceInfoData left, DeviceInfoData right)
@@ -583,6 +583,9 @@ namespace Garvevik.Types
                 else if(!ReferenceEquals(other.HdmiOutEdid, null))
                     isEqual = false;
             }
+
+            if (isEqual)
+                isEqual = NetworkStatusByPort.Count == other.NetworkStatusByPort.Count;
 
             if (isEqual)
             {
@@ -802,7 +805,15 @@ namespace Garvevik.Types
                 hash = hash * 23 + FailsafeInfo.GetHashCode();
 
             if (InfoByStreamId != null)
-                hash = hash * 23 + InfoByStreamId.GetHashCode();
+            {
+                foreach (var kv in InfoByStreamId)
+                {
+                    hash = hash * 23 + kv.Key.GetHashCode();
+
+                    if (kv.Value != null)
+                        hash = hash * 23 + kv.Value.GetHashCode();
+                }
+            }
 
             return hash;
         }
@@ -920,7 +931,7 @@ namespace Garvevik.Types
             if (ReferenceEquals(left, null))
                 return ReferenceEquals(right, null);
             
-            return left.Equals(right);
+            return left.Equals((object)right);
         }
 
         public static bool operator !=(DeviceSettingsData left, DeviceSettingsData right)
@@ -966,8 +977,10 @@ namespace Garvevik.Types
                 {
                     //Both objects should have the same Settings and the same values in each string, stored in 2 dicts.                
                     NetworkConfigData value;
-                    // As with the ports, only this side's keys are checked against the other, so
-                    // extra entries in other.AllNetworkData do not make the two objects unequal.
+                    // As with the ports, both sides must hold the same number of entries, and this
+                    // side's keys are then checked against the other.
+                    if (AllNetworkData.Count != other.AllNetworkData.Count)
+                        return false;
                     foreach (var kvp in AllNetworkData)
                     {
                         if (other.AllNetworkData.TryGetValue(kvp.Key, out value))
