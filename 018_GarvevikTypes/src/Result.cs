@@ -239,6 +239,7 @@ namespace Garvevik.Types
             obj.Value = this.Value;
             obj.Details = this.Details;
             obj.Source = this.Source;
+            obj.InnerResult = this.InnerResult == null ? null : (Result)this.InnerResult.DeepClone();
 
             return obj;
         }
