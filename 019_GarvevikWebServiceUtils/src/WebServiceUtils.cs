@@ -48,11 +48,12 @@ namespace Garvevik.WebServiceUtils
             if (clientChannel != null)
             {
                 // Only a channel whose name matches clientChannel is unregistered. clientChannel
-                // itself is not cleared, so EnsureInitDone keeps that object and skips creating a
-                // new one.
+                // is then cleared, so EnsureInitDone creates and registers a new one.
                 foreach (IChannel chan in ChannelServices.RegisteredChannels)
                     if (clientChannel.ChannelName == chan.ChannelName)
                         ChannelServices.UnregisterChannel((IChannel)clientChannel);
+
+                clientChannel = null;
             }
 
             RemoteBaseDevice = null;
