@@ -99,6 +99,10 @@ namespace ValvoRo.Device.QUALETRO.JalriTia
                     ThrowIfModuleNotCreated("WritePng");
 
                     // With waitForData set, the native side may block until a frame is available.
+                    if (waitForData && cancelToken.CanBeCanceled)
+                    {
+                        WaitForData(cancelToken);
+                    }
                     lowLevelRC = NativeMethods.Xmsl_WriteNextFrameToImageFile(
                         handle, filePath, NativeMethods.Xmsl_ImageFileFormat.XmslImgFmt_PNG, waitForData);
 
