@@ -317,9 +317,9 @@ namespace ValvoRo.Device.QUALETRO.Native
                 hash = ((hash << 2) | (hash >> ((sizeof(int) * 8) - 2)))
                     + m_uiCurVolume.GetHashCode();
                 // The fields are added in declaration order, so reordering these steps changes
-                // every hash value.
+                // every hash value. m_bMuted adds 0 because Equals does not compare it.
                 hash = ((hash << 2) | (hash >> ((sizeof(int) * 8) - 2)))
-                    + m_bMuted.GetHashCode();
+                    + 0;
 
                 hash = ((hash << 2) | (hash >> ((sizeof(int) * 8) - 2)))
                     + m_iMinVolumeGainDb.GetHashCode();
