@@ -604,6 +604,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 bool bRet = m_oParamHdr == value2.m_oParamHdr
                             && m_eProtocol == value2.m_eProtocol
                             && m_uiBasePort == value2.m_uiBasePort
+                            && m_uiNetChannelPort == value2.m_uiNetChannelPort
                             && m_szNetInterface == value2.m_szNetInterface
                             && m_szUrl == value2.m_szUrl
                             && (m_uiMaxBitRate == value2.m_uiMaxBitRate)
