@@ -127,7 +127,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 iHash = ((iHash << 2) | (iHash >> (32 - 2))) + m_oPixFmt.GetHashCode();
                 iHash = ((iHash << 2) | (iHash >> (32 - 2))) + m_szPath?.GetHashCode() ?? 0;
 
-                iHash = ((iHash << 2) | (iHash >> (32 - 2))) + m_szNetInterface.GetHashCode();
+                iHash = ((iHash << 2) | (iHash >> (32 - 2))) + (m_szNetInterface?.GetHashCode() ?? 0);
 
                 iHash = ((iHash << 2) | (iHash >> (32 - 2))) + m_bUseIPv6.GetHashCode();
 
@@ -149,6 +149,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 // element adds one mixing step, in array order.
                 if (m_bUseIPv6)
                 {
+                    if (m_auiMcastAddrIPv6 != null)
                     foreach (var uiValue in m_auiMcastAddrIPv6)
                     {
                         iHash = ((iHash << 2) | (iHash >> (32 - 2))) + uiValue.GetHashCode();
@@ -156,6 +157,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 }
                 else
                 {
+                    if (m_auiMcastAddr != null)
                     foreach (var uiValue in m_auiMcastAddr)
                     {
                         iHash = ((iHash << 2) | (iHash >> (32 - 2))) + uiValue.GetHashCode();
@@ -234,6 +236,7 @@ namespace ValvoRo.Device.QUALETRO.Native
 
                 if (m_bUseIPv6)
                 {
+                    if (m_auiMcastAddrIPv6 != null)
                     foreach (var uiValue in m_auiMcastAddrIPv6)
                     {
                         if (szMcastAddr.Length > 0)
@@ -246,6 +249,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 }
                 else
                 {
+                    if (m_auiMcastAddr != null)
                     foreach (var uiValue in m_auiMcastAddr)
                     {
                         if (szMcastAddr.Length > 0)
