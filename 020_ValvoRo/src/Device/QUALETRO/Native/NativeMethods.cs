@@ -96,7 +96,7 @@ namespace ValvoRo.Device.QUALETRO.Native
             ///     Gets the month.
             /// </summary>
             /// <value>The month.</value>
-            public int Month => (int) ((uiValue >> 8) & 0xFF) % 12;
+            public int Month => (int) ((uiValue >> 8) & 0xFF);
 
             /// <summary>
             ///     Gets the day.
