@@ -1443,6 +1443,11 @@ namespace Device.QUALETRO
 
         private void InitSessionData()
         {
+            this.gainRangesByInputPortIndex.Clear();
+            this.defaultGainByInputPortIndex.Clear();
+            this.volumeRangesByOutputPortIndex.Clear();
+            this.defaultVolumeByOutputPortIndex.Clear();
+            this.videoOutIdByInputPortIndex.Clear();
             // Input ports appear to be laid out as follows: ports below m_uiVinCount belong to
             // video inputs, then come the analog inputs, and the last index, m_uiAinCount - 1, is
             // the microphone. With Vin=2 and Ain=5, the analog indices are 2 and 3 (array length
@@ -1457,7 +1462,7 @@ namespace Device.QUALETRO
                 {
                     this.AnalogAudioInputPortIndices[i] = i + (int)this.fixedDeviceInformation.m_uiVinCount;
 
-                    ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetAudioVolume(this.SessionHandle, true, (uint)i, out ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioVolumeInfo audioVolumeInfo);
+                    ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode apiStatus = ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_GetAudioVolume(this.SessionHandle, true, (uint)this.AnalogAudioInputPortIndices[i], out ValvoRo.Device.QUALETRO.Native.NativeMethods.Xmsl_AudioVolumeInfo audioVolumeInfo);
 
                     if (apiStatus == ValvoRo.Device.QUALETRO.Native.LowLevelReturnCode.Ok)
                     {
