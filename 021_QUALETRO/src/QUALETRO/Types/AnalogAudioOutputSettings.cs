@@ -63,8 +63,8 @@ namespace QUALETRO.Types
 
             if ((object)this.GetType() != (object)other.GetType()) return false;
 
-            // Two instances of the same runtime type are always equal here, even though their hash
-            // codes differ.
+            // Two instances of the same runtime type are always equal here, and their hash
+            // codes match.
             return true;
         }
 
@@ -74,9 +74,9 @@ namespace QUALETRO.Types
         /// <returns>A hash code for this instance that is suitable for use in hashing algorithms and data structures such as a hash table.</returns>
         public override int GetHashCode()
         {
-            // The hash is set per instance and is never copied by DeepClone, so a clone gets a new
+            // The hash depends only on the runtime type, so equal instances and clones get the same
             // value.
-            return this.hash;
+            return this.GetType().GetHashCode();
         }
 
         public virtual object DeepClone()
