@@ -22,8 +22,8 @@ namespace QUALETRO.Types
 
         public AudioProcessorSourceSettings() : base()
         {
-            // Each instance gets its own hash, so equal instances can hash differently;
-            // dictionaries and hash sets keyed on these settings will not match equal values.
+            // Each instance gets its own counter value; GetHashCode depends only on the
+            // run-time type, so equal instances hash the same.
             hash = System.Threading.Interlocked.Increment(ref lastHash);
         }
 
@@ -71,7 +71,7 @@ namespace QUALETRO.Types
 
         public override int GetHashCode()
         {
-            return hash;
+            return GetType().GetHashCode();
         }
 
         #endregion
