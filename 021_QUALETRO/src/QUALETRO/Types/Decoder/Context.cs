@@ -83,9 +83,9 @@ namespace QUALETRO.Types.Decoder
 
             // MarkMap and NewLogs compare element by element in order, and two nulls count as
             // equal; the other fields use their == operators.
-            return (MarkMap?.SequenceEqual(other.MarkMap) ?? other.MarkMap == null) && Info == other.Info &&
+            return (MarkMap == null ? other.MarkMap == null : other.MarkMap != null && MarkMap.SequenceEqual(other.MarkMap)) && Info == other.Info &&
                    Settings == other.Settings &&
-                   (NewLogs?.SequenceEqual(other.NewLogs) ?? other.NewLogs == null) &&
+                   (NewLogs == null ? other.NewLogs == null : other.NewLogs != null && NewLogs.SequenceEqual(other.NewLogs)) &&
                    Statistics == other.Statistics;
         }
 
