@@ -54,7 +54,7 @@ namespace QUALETRO.Types.Decoder.ContextDetails
         public override bool Equals(object obj) => Equals(obj as HealthStatus);
 
         /// <summary>
-        /// Messages is hashed as a reference, while Equals compares its contents.
+        /// Messages is hashed by its contents in order, as Equals compares them.
         /// </summary>
         public override int GetHashCode()
         {
