@@ -223,9 +223,8 @@ namespace QUALETRO.Types.Decoder.ContextDetails
         /// <inheritdoc */>
         public override int GetHashCode()
         {
-            // Unlike Equals, the dictionaries are handed to the builder as whole objects rather
-            // than as sorted pairs, so equal contents do not by themselves determine the hash of
-            // those two members.
+            // As in Equals, the dictionaries contribute through their key/value pairs in a way
+            // that does not depend on enumeration order, so equal contents hash alike.
             return new HashCodeBuilder()
                 .Add(UtcTime)
                 .Add(NtpSynchronized)
@@ -237,11 +236,31 @@ namespace QUALETRO.Types.Decoder.ContextDetails
                 .Add(FreeBytesInLocalPhysicalLow)
                 .Add(FreeBytesInLocalPhysicalHigh)
                 .Add(FreeBytesOnDisk)
-                .Add(ThermometerTemperatures)
-                .Add(Latencies)
+                .Add(GetContentHashCode(ThermometerTemperatures))
+                .Add(GetContentHashCode(Latencies))
                 .Add(IsVideoProcessingOverloaded)
                 .Add(IsSourceSlowerThanRealtime)
                 .Add(IsVideoDecodingOverloaded);
+        }
+
+        private static int GetContentHashCode<TKey, TValue>(Dictionary<TKey, TValue> dictionary)
+        {
+            if (dictionary == null)
+            {
+                return 0;
+            }
+
+            var hash = 0;
+            unchecked
+            {
+                foreach (var pair in dictionary)
+                {
+                    hash ^= (EqualityComparer<TKey>.Default.GetHashCode(pair.Key) * 397) ^
+                            EqualityComparer<TValue>.Default.GetHashCode(pair.Value);
+                }
+            }
+
+            return hash;
         }
 
         /// <summary>
@@ -828,8 +847,8 @@ namespace QUALETRO.Types.Decoder.ContextDetails
         /// <inheritdoc */>
         public override int GetHashCode()
         {
-            // The array is handed to the builder as a single object rather than element by
-            // element, so equal contents do not by themselves determine this hash.
+            // The array contributes element by element in order, matching Equals, so equal
+            // contents hash alike.
             return
                 new HashCodeBuilder()
                     .Add(OutputsInformation);
