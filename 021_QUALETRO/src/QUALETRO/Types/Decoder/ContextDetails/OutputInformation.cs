@@ -215,8 +215,7 @@ namespace QUALETRO.Types.Decoder.ContextDetails
             {
                 builder.Add(HdmiRevision);
                 builder.Add(VideoMode);
-                // The list is added as a single value while Equals compares it element by element,
-                // so equal lists held in different instances may hash differently.
+                // The list is added element by element in order, matching the comparison in Equals.
                 builder.Add(SupportedVideoParameters);
             }
 
@@ -254,10 +253,9 @@ namespace QUALETRO.Types.Decoder.ContextDetails
             obj.AudioOutputType = AudioOutputType;
             obj.HdmiRevision = HdmiRevision;
             obj.VideoMode = VideoMode?.DeepCloneInferred();
-            // Select is lazy, so the clone holds a deferred query over the source list rather than
-            // a copied list. Each enumeration makes new element clones and sees later changes to
-            // the source.
-            obj.SupportedVideoParameters = SupportedVideoParameters?.Select(p => p.DeepCloneInferred());
+            // The query is materialised, so the clone holds its own list of element clones made
+            // once, independent of later changes to the source.
+            obj.SupportedVideoParameters = SupportedVideoParameters?.Select(p => p.DeepCloneInferred()).ToList();
             obj.AudioMuted = AudioMuted;
             obj.AudioVolumeLevel = AudioVolumeLevel;
 
