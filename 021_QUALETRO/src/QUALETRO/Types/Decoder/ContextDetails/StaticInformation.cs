@@ -185,7 +185,7 @@ namespace QUALETRO.Types.Decoder.ContextDetails
                 TotalBytesInLocalPhysicalLow == other.TotalBytesInLocalPhysicalLow &&
                 TotalBytesInLocalPhysicalHigh == other.TotalBytesInLocalPhysicalHigh &&
                 TotalBytesOnDisk == other.TotalBytesOnDisk &&
-                Thermometers == other.Thermometers;
+                (Thermometers == other.Thermometers || (Thermometers != null && other.Thermometers != null && Thermometers.SequenceEqual(other.Thermometers)));
         }
 
         /// <inheritdoc />
