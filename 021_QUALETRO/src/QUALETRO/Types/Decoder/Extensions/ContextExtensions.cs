@@ -242,7 +242,8 @@ namespace QUALETRO.Types.Decoder.Extensions
                 // Only lines the counter says are new are taken, and never more than the source
                 // actually carries. Example: cache mark 10, source mark 15, source holds 3 lines,
                 // so 3 are copied.
-                var missingLines = (int)Math.Min(srcNewLogs.Count(), srcMarkValue - dstMarkValue);
+                var missingLines = (int)Math.Min(Math.Min(srcNewLogs.Count(), srcMarkValue - dstMarkValue),
+                    MaxDevCacheLogLines);
 
                 var curLength = Math.Min(dstCurLogs + missingLines, MaxDevCacheLogLines);
                 var newLogs = new LogMessage[curLength];
