@@ -88,6 +88,15 @@ namespace QUALETRO.Tests
 		}
 
 		[Fact]
+		public void ANullModuleIsReportedAsAViolation()
+		{
+			var pipeline = NewStreamPipeline(out _);
+			pipeline.Modules.Insert(0, null);
+
+			Assert.Equal("Pipeline contains null reference module (may be a deserialisation issue)", Assert.Single(CheckAsTheServiceDoes(pipeline)).Message);
+		}
+
+		[Fact]
 		public void ALinkAModuleRefusesBreaksTheConnectionConstraint()
 		{
 			var pipeline = NewStreamPipeline(out var videoOut);

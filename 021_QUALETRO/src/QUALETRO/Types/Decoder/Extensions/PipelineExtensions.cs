@@ -177,8 +177,8 @@ namespace QUALETRO.Types.Decoder.Extensions
             {
                 foreach (var inModule in module.Ins())
                 {
-                    // Null entries in the module list would throw here.
-                    var inModuleExists = pipeline.Modules.Any(p => p.ModuleID == inModule.ModuleID);
+                    // Null entries in the module list are skipped here.
+                    var inModuleExists = pipeline.Modules.Any(p => p != null && p.ModuleID == inModule.ModuleID);
 
                     if (!inModuleExists)
                     {
@@ -188,7 +188,7 @@ namespace QUALETRO.Types.Decoder.Extensions
 
                 foreach (var outModule in module.Outs())
                 {
-                    var outModuleExists = pipeline.Modules.Any(p => p.ModuleID == outModule.ModuleID);
+                    var outModuleExists = pipeline.Modules.Any(p => p != null && p.ModuleID == outModule.ModuleID);
 
                     if (!outModuleExists)
                     {
