@@ -197,6 +197,7 @@ namespace QUALETRO.Types.Decoder
             }
 
             obj.OutputIndex = this.OutputIndex;
+            obj.deviceLabel = this.deviceLabel;
             obj.OrigLayoutRect = this.OrigLayoutRect;
             obj.Enable = this.Enable;
             obj.ModeOperation = this.ModeOperation;
