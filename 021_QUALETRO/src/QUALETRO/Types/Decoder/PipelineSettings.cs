@@ -98,8 +98,8 @@ namespace QUALETRO.Types.Decoder
             }
 
             /// <summary>
-            /// BackgroundColor is assigned, not cloned, so the clone shares the same ArgbPixel
-            /// instance as the source.
+            /// BackgroundColor is copied into a new ArgbPixel, so the clone does not share the
+            /// pixel instance with the source.
             /// </summary>
             public object DeepClone()
             {
@@ -107,7 +107,9 @@ namespace QUALETRO.Types.Decoder
                 {
                     DisplayMediaNamesOnScreen = DisplayMediaNamesOnScreen,
                     DisplayAudioIconOnScreen = DisplayAudioIconOnScreen,
-                    BackgroundColor = BackgroundColor,
+                    BackgroundColor = BackgroundColor is null
+                        ? null
+                        : new ArgbPixel { Red = BackgroundColor.Red, Green = BackgroundColor.Green, Blue = BackgroundColor.Blue, Alpha = BackgroundColor.Alpha },
                 };
             }
         }
