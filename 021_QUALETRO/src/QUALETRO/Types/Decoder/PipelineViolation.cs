@@ -58,9 +58,9 @@ namespace QUALETRO.Types.Decoder
 
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         protected PipelineViolationsException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
         {
             // Restores serialized state from the supplied info when deserializing.
-            this.GetObjectData(info, context);
         }
 
         /// <summary>
