@@ -95,9 +95,9 @@ namespace QUALETRO.Types.Decoder
                 return false;
             }
 
-            // StreamItem is compared with the IStreamItem == operator, so unless an overload
-            // exists this is reference equality, and a deep clone would compare unequal.
-            return this.StreamItem == other.StreamItem && this.StartInterval == other.StartInterval && this.EndInterval == other.EndInterval;
+            // StreamItem is compared with its own Equals, so a deep clone with the same content
+            // compares equal.
+            return object.Equals(this.StreamItem, other.StreamItem) && this.StartInterval == other.StartInterval && this.EndInterval == other.EndInterval;
         }
 
         /// <summary>
