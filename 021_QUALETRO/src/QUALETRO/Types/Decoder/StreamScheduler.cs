@@ -3,6 +3,7 @@ namespace QUALETRO.Types.Decoder
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.Linq;
     using System.Runtime.Serialization;
     using ServiceStack;
     using QUALETRO.Types.Extensions;
@@ -110,19 +111,24 @@ namespace QUALETRO.Types.Decoder
                 return false;
             }
 
-            // ScheduleList and FallbackStreamItem are compared with ==, which is reference
-            // identity for List and for the interface.
+            // ScheduleList is compared item by item and FallbackStreamItem through Equals.
             return base.Equals(other)
-                && ScheduleList == other.ScheduleList
-                && FallbackStreamItem == other.FallbackStreamItem
+                && (ScheduleList == other.ScheduleList
+                    || (ScheduleList != null && other.ScheduleList != null && ScheduleList.SequenceEqual(other.ScheduleList)))
+                && Equals(FallbackStreamItem, other.FallbackStreamItem)
                 && FallbackStartDelay == other.FallbackStartDelay;
         }
 
         public override int GetHashCode()
         {
-            // This throws if ScheduleList has been set to null. List.GetHashCode is the reference
-            // hash, not a hash of the items.
-            int hashCode = ScheduleList.GetHashCode();
+            // This throws if ScheduleList has been set to null. The list hash is combined from
+            // the hashes of its items.
+            int hashCode = 0;
+            foreach (var item in ScheduleList)
+            {
+                hashCode = unchecked((hashCode * 31) + (item?.GetHashCode() ?? 0));
+            }
+
             hashCode = (hashCode << 2 | hashCode >> 30) + (FallbackStreamItem?.GetHashCode() ?? 0);
             hashCode = (hashCode << 2 | hashCode >> 30) + FallbackStartDelay.GetHashCode();
             return hashCode;
