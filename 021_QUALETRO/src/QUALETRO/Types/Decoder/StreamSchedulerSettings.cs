@@ -76,11 +76,11 @@ namespace QUALETRO.Types.Decoder
         }
 
         /// <summary>
-        /// Returns the hash assigned at construction. It is distinct for every instance created.
+        /// Returns a hash based on the exact type, so equal instances report the same value.
         /// </summary>
         public override int GetHashCode()
         {
-            return hash;
+            return GetType().GetHashCode();
         }
 
         public override string ToString()
