@@ -125,11 +125,11 @@ namespace QUALETRO.Types.Decoder
         /// <inheritdoc/>
         public object DeepClone()
         {
-            // ProcAmps and LayoutRect are cloned so edits to the clone do not reach this instance,
-            // but SourceRegion is assigned directly, so both share the same reference.
+            // SourceRegion, ProcAmps and LayoutRect are cloned so edits to the clone do not reach
+            // this instance.
             var clone = new VideoPanelSettings
             {
-                SourceRegion = SourceRegion,
+                SourceRegion = SourceRegion?.DeepClone() as RectangleDouble,
                 Opacity = Opacity,
                 Pivot = Pivot,
                 Flip = Flip,
