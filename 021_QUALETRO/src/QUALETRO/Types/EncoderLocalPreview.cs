@@ -205,8 +205,8 @@ namespace QUALETRO.Types
 			if (TitlePosition != TextPosition.Hidden)
 			{
 				hash = (hash << 2) | (hash >> 30);
-				// Throws if Title was set to null while the title is visible.
-				hash += Title.GetHashCode();
+				// A null Title contributes zero.
+				hash += Title?.GetHashCode() ?? 0;
 			}
 
 			return hash;
