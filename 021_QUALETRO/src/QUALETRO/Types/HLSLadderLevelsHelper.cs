@@ -38,7 +38,7 @@ namespace QUALETRO.Types
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by9, 256, 144));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 3200, 2400));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 1600, 1200));
-            presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 1280, 1024));
+            presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 1280, 960));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 640, 480));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 320, 240));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect4by3, 240, 180));
@@ -50,7 +50,7 @@ namespace QUALETRO.Types
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by10, 768, 480));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by10, 640, 400));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by10, 480, 300));
-            presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by10, 320, 240));
+            presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by10, 320, 200));
             presetEncodingLevels.Add(Tuple.Create(AspectRatio.Aspect16by10, 240, 150));
         }
 
@@ -160,7 +160,7 @@ namespace QUALETRO.Types
                         else
                         {
                             // With enough matches, keep the largest few and the smallest one or
-                            // two. Step counts outside 2 to 6 add nothing here and are filled by
+                            // two. Step counts below 2 add nothing here and are filled by
                             // the padding loop.
                             switch (maxLadderStepCount)
                             {
@@ -197,6 +197,19 @@ namespace QUALETRO.Types
                                         videoSizes.Add(new Size() { Width = matchingLevels[2].Item2, Height = matchingLevels[2].Item3 });
                                         videoSizes.Add(new Size() { Width = matchingLevels[count - 2].Item2, Height = matchingLevels[count - 2].Item3 });
                                         videoSizes.Add(new Size() { Width = matchingLevels[count - 1].Item2, Height = matchingLevels[count - 1].Item3 });
+                                    }
+                                    break;
+                                default:
+                                    {
+                                        if (maxLadderStepCount > 6)
+                                        {
+                                            for (int j = 0; j < maxLadderStepCount - 3; j++)
+                                            {
+                                                videoSizes.Add(new Size() { Width = matchingLevels[j].Item2, Height = matchingLevels[j].Item3 });
+                                            }
+                                            videoSizes.Add(new Size() { Width = matchingLevels[count - 2].Item2, Height = matchingLevels[count - 2].Item3 });
+                                            videoSizes.Add(new Size() { Width = matchingLevels[count - 1].Item2, Height = matchingLevels[count - 1].Item3 });
+                                        }
                                     }
                                     break;
                             }
