@@ -173,14 +173,13 @@ namespace QUALETRO.Types
 
             if (this.AVSupport.HasFlag(AVCombination.Video))
             {
-                // These string GetHashCode calls dereference without a null check, so a
-                // video-capable output with a null Label, Manufacturer, Model or HdmiRevision
-                // throws here.
-                hash = (hash << 2 | hash >> 30) + unchecked(this.Label.GetHashCode());
+                // A null Label, Manufacturer, Model or HdmiRevision adds zero instead of
+                // dereferencing.
+                hash = (hash << 2 | hash >> 30) + unchecked(this.Label?.GetHashCode() ?? 0);
                 hash = (hash << 2 | hash >> 30) + unchecked(this.MonitorIsPresent.GetHashCode());
-                hash = (hash << 2 | hash >> 30) + unchecked(this.Manufacturer.GetHashCode());
-                hash = (hash << 2 | hash >> 30) + unchecked(this.Model.GetHashCode());
-                hash = (hash << 2 | hash >> 30) + unchecked(this.HdmiRevision.GetHashCode());
+                hash = (hash << 2 | hash >> 30) + unchecked(this.Manufacturer?.GetHashCode() ?? 0);
+                hash = (hash << 2 | hash >> 30) + unchecked(this.Model?.GetHashCode() ?? 0);
+                hash = (hash << 2 | hash >> 30) + unchecked(this.HdmiRevision?.GetHashCode() ?? 0);
 
                 // A null VideoMode adds nothing instead of dereferencing.
                 if (this.VideoMode != null)
