@@ -76,7 +76,7 @@ namespace QUALETRO.Types
             }
             // This tests only this instance's flag. It matches the other side's flag whenever
             // capability is true, because the earlier step already compared them.
-            if (equals && this.MonitorIsPresent)
+            if (equals && this.IsPassthroughCapable && this.MonitorIsPresent)
             {
                 equals = this.Manufacturer == other.Manufacturer &&
                     this.Model == other.Model &&
