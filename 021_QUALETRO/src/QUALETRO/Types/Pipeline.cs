@@ -397,9 +397,8 @@ namespace QUALETRO.Types
 
             CheckEncodersHaveRecordersOrStreamers(ref vRet);
 
-            // Calls Where on p.Ins directly. The earlier checks tolerate a null Ins, but this one
-            // would throw on it; NoNullModuleCollection is reported before this point, yet
-            // reporting does not stop execution.
+            // Skips a processor whose Ins is null, like the earlier checks;
+            // NoNullModuleCollection is reported before this point.
             CheckProcessorsHaveNoMoreThanOneAudioProcessorSource(ref vRet);
 
             CheckVideoCapturesUseValidPixelFormat(ref vRet);
@@ -711,10 +710,10 @@ namespace QUALETRO.Types
                 }
             }
 
-            // Only checks that every processor in pipeline one found a partner. If pipeline two
-            // has extra matching processors, the result is still true, so the relation is not
-            // symmetric.
-            return reducedPipeOneProcessors.Count == knownPairs.Count;
+            // Checks that every processor in pipeline one found a partner and that pipeline two
+            // has no extra processors left unmatched.
+            return reducedPipeOneProcessors.Count == knownPairs.Count &&
+                   reducedPipeTwoProcessors.Count == knownPairs.Count;
         }
 
         /// <inheritdoc />
@@ -1432,6 +1431,8 @@ namespace QUALETRO.Types
             foreach (var processor in from module in Modules where module is AVProcessor select module)
             {
                 var p = processor as AVProcessor;
+                if (p.Ins == null)
+                    continue;
                 if (p.Ins.Where(m => (m is AudioProcessorSource)).Count() > 1)
                 {
                     rRet = false;
@@ -1467,8 +1468,10 @@ namespace QUALETRO.Types
             foreach (var encoderMod in from module in Modules where module is Encoder select module)
             {
                 var encoder = encoderMod as Encoder;
-                // Throws if an encoder's Outs is null; the null-collection check reports that
-                // condition but does not stop this one from running.
+                // An encoder whose Outs is null is skipped; the null-collection check reports that
+                // condition.
+                if (encoder.Outs == null)
+                    continue;
                 foreach (var recMod in from module in encoder.Outs where module is Recorder select module)
                 {
                     var rec = recMod as Recorder;
