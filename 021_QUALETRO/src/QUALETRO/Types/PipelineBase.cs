@@ -408,6 +408,15 @@ namespace QUALETRO.Types
       
       ValidateConnectionModules(upstreamModule, downstreamModule);
 
+      if (downstreamModule is IInModule occupiedInModule && occupiedInModule.In != null)
+      {
+        var err =
+          $"Downstream {occupiedInModule.GetType().Name} #{occupiedInModule.ModuleID} already has {occupiedInModule.In.GetType().Name}" +
+          $" #{occupiedInModule.In.ModuleID} connected to its input. Disconnect before attempting to connect {upstreamModule.GetType().Name}" +
+          $" # {upstreamModule.ModuleID}.";
+        throw new InvalidOperationException(err);
+      }
+
       if (upstreamModule is IOutModule module)
       {
         if (module.Out != null)
@@ -418,8 +427,8 @@ namespace QUALETRO.Types
             $" # {downstreamModule.ModuleID}.";
           throw new InvalidOperationException(err);
         }
-        // The upstream side is written before the downstream side is checked. If the downstream
-        // check throws, the upstream link stays in place.
+        // An occupied single downstream input is checked before this point. The upstream side is
+        // written before the downstream list checks, so if one of those throws, the upstream link stays in place.
         module.Out = downstreamModule;
       }
       else if (upstreamModule is IOutModules outModuleList)
