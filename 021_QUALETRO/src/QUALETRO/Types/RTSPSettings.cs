@@ -187,7 +187,7 @@ namespace QUALETRO.Types
             hashCode = hashCode << 2 | hashCode >> 0x1e;
             hashCode += RoutingScheme.GetHashCode();
             hashCode = hashCode << 2 | hashCode >> 0x1e;
-            hashCode += UseAuthentication.GetHashCode();
+            hashCode += RoutingScheme == RoutingScheme.Multicast ? UseAuthentication.GetHashCode() : 0;
 
             // Hashes only the address for the active IP family.
             if (RoutingScheme == RoutingScheme.Multicast)
