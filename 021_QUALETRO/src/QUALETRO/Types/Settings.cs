@@ -289,6 +289,11 @@ namespace QUALETRO.Types
       return !propertiesExcludedFromSerialization;
     }
 
+    public bool ShouldSerializeEthernetInterface1()
+    {
+      return !propertiesExcludedFromSerialization;
+    }
+
     public bool ShouldSerializeEthernetInterface2()
     {
       return !propertiesExcludedFromSerialization;
