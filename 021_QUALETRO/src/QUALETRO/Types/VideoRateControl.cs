@@ -100,8 +100,7 @@ namespace QUALETRO.Types
             this.Equals(obj as VideoRateControl);
 
         /// <summary>
-        /// MaxBitrate is compared only when UseConstantBitrate is false. Two CBR settings that
-        /// differ only in MaxBitrate therefore count as equal.
+        /// MaxBitrate is compared in both modes, because under CBR it is the target bitrate.
         /// </summary>
         public bool Equals(VideoRateControl other)
         {
@@ -120,9 +119,8 @@ namespace QUALETRO.Types
                    this.UseConstantBitrate == other.UseConstantBitrate &&
                    this.AllowFrameSkipping == other.AllowFrameSkipping;
 
-            // Both sides already share the same UseConstantBitrate value here, so checking this
-            // side's flag is enough.
-            if (ret && !this.UseConstantBitrate)
+            // MaxBitrate matters under VBR and CBR alike.
+            if (ret)
                 ret = this.MaxBitrate == other.MaxBitrate;
 
             return ret;
@@ -144,8 +142,8 @@ namespace QUALETRO.Types
             hashCode = (hashCode << 2) | (hashCode >> 30);
             hashCode = hashCode + UseConstantBitrate.GetHashCode();
 
-            // This mirrors the Equals rule: MaxBitrate feeds the hash only under VBR. Otherwise
-            // CBR objects that are equal could hash differently.
+            // MaxBitrate feeds the hash only under VBR. Equal objects share the same flag, so
+            // they still hash the same.
             if (!this.UseConstantBitrate)
             {
                 hashCode = (hashCode << 2) | (hashCode >> 30);
@@ -156,8 +154,7 @@ namespace QUALETRO.Types
         }
 
         /// <summary>
-        /// Under CBR the max bitrate is left out of the text, because Equals ignores it in that
-        /// mode. The {4} slot then holds an empty string.
+        /// Under CBR the max bitrate is left out of the text. The {4} slot then holds an empty string.
         /// </summary>
         public override string ToString()
         {
@@ -173,8 +170,7 @@ namespace QUALETRO.Types
         }
 
         /// <summary>
-        /// MaxBitrate is copied even under CBR, so the clone keeps a value that Equals does not
-        /// compare.
+        /// MaxBitrate is copied in both modes, so the clone compares equal to the original.
         /// </summary>
         public virtual object DeepClone()
         {
