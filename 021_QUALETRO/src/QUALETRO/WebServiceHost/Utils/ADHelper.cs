@@ -81,13 +81,8 @@ namespace QUALETRO.WebServiceHost.Utils
                             ldapConnectionList.Remove(ldapConnection);
                             Finalize(ldapConnection);
 
-                            // 113 - SSL handshake failed, 91 - connect error: retry without SSL
-                            if (useSSL && (exception.ResultCode == 113 || exception.ResultCode == 91))
-                            {
-                                useSSL = false;
-                                return Authenticate(userName, password, out groups, ref useSSL);
-                            }
-
+                            // 113 - SSL handshake failed, 91 - connect error: not retried without SSL, so
+                            // the credentials are never sent in plain text
                             throw;
                         }
                     }
