@@ -55,7 +55,7 @@ namespace QUALETRO.WebServiceHost.Utils
                 return domain + "\\" + UserNameFragment(name);
             }
 
-            return domain;
+            return string.IsNullOrEmpty(domain) ? domain : domain + "\\" + UserNameFragment(name);
         }
         
 
