@@ -416,6 +416,9 @@ namespace QUALETRO.DeviceHost.Tests
 				var op = Get<GetUsersResponse>(baseUrl + "api/users", admin).Users.Single(u => u.Name == "op");
 				Assert.Equal("CanReboot", string.Join(",", op.Permissions));
 				Assert.False(op.IsAdmin);
+				// The path alone names the user to edit.
+				Send("POST", baseUrl + "api/users/op/edit", "{\"Permissions\":[\"CanApply\"]}", admin);
+				Assert.Equal("CanApply", string.Join(",", Get<GetUsersResponse>(baseUrl + "api/users", admin).Users.Single(u => u.Name == "op").Permissions));
 
 				// A user changes their own password, and may not list the users without CanEditUserTable.
 				string user = Login(baseUrl, "op", "Oper-Pass1");

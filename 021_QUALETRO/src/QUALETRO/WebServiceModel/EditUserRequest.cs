@@ -7,7 +7,7 @@ namespace QUALETRO.WebServiceModel
     /// <summary>
     /// Request to edit a user.
     /// </summary>
-    [Route("/api/users/{UserName}/edit", "POST DELETE")]
+    [Route("/api/users/{Name}/edit", "POST DELETE")]
     public class EditUserRequest : IReturn<AggregateResult>
     {
         /// <summary>
