@@ -115,6 +115,7 @@ namespace QUALETRO.WebServiceModel.Private
 		/// Gets or sets the HDCP stream ID type.
 		/// </summary>
 		/// <value>The stream ID type.</value>
+		[DataMember]
 		public HDCPStreamIDType StreamIDType { get; set; }
 	}
 
