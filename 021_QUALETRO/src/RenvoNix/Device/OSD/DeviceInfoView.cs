@@ -45,7 +45,7 @@ namespace RenvoNix.Device.OSD
 
         /// <summary>
         /// True when a link has dropped, or when some targeted output has no link whose destination
-        /// is anything other than it.
+        /// is it.
         /// </summary>
         protected override bool AnyVideoLinksDisconnected =>
             VideoLinkList.Any(p => !p.IsConnected) ||
@@ -53,7 +53,7 @@ namespace RenvoNix.Device.OSD
             (
                 vo => !VideoLinkList.Any
                 (
-                    p => p.Destination != vo
+                    p => p.Destination == vo.Compositor
                 )
             );
 
