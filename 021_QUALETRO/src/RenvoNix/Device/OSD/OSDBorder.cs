@@ -67,7 +67,7 @@ namespace RenvoNix.Device.OSD
 
             var localVideoOuts = videoLayout.Outs?.Where(p => p is LocalVideoOut).ToList();
             // Lazy query, re-run for the removal check below after parts may have been added.
-            var localDisplayOutputs = pipelineController.LocalVideoOutputs.Where(p => localVideoOuts.Contains(p.VideoOut));
+            var localDisplayOutputs = pipelineController.LocalVideoOutputs.Where(p => localVideoOuts != null && localVideoOuts.Contains(p.VideoOut));
 
             foreach (var localDisplayOutput in localDisplayOutputs)
             {
