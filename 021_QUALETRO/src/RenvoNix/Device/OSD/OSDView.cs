@@ -66,12 +66,13 @@ namespace RenvoNix.Device.OSD
                 this.context?.CurrentMenu != this.currentlyDrawnMenu ||
                 this.context?.SelectedMenu != this.currentlySelectedMenu;
 
+            // Evaluated before the cache update, so a newly shown menu resets the drawing and
+            // its font size; the resolution check below can also request a reset.
+            var shouldResetBorderDrawing = context != null && context.CurrentMenu != this.currentlyDrawnMenu;
+
             this.currentlyDrawnMenu = context?.CurrentMenu;
             this.currentlySelectedMenu = context?.SelectedMenu;
 
-            // Evaluated after the cache update, so this is false whenever context is set; a reset
-            // here comes only from the resolution check below.
-            var shouldResetBorderDrawing = context != null && context.CurrentMenu != this.currentlyDrawnMenu;
             var drawingSize = this.ResolveDrawingSize();
 
             //When video changes resolution, we need to update clipping test etc.
@@ -111,9 +112,12 @@ namespace RenvoNix.Device.OSD
             }
 
             //update and connect to new video mode
-            foreach (var pipelineOutput in this.pipelineController.LocalVideoOutputs)
+            if (this.pipelineController != null)
             {
-                this.UpdateVideoLinkWith(pipelineOutput);
+                foreach (var pipelineOutput in this.pipelineController.LocalVideoOutputs)
+                {
+                    this.UpdateVideoLinkWith(pipelineOutput);
+                }
             }
             //remove disconnected links
             var videoLinksToRemove = this.VideoLinkList.Where(vl => !vl.IsConnected).ToList();
