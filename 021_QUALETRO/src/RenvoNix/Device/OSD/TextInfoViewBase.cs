@@ -83,13 +83,12 @@ namespace RenvoNix.Device.OSD
             // First pass only places elements and returns the bottom of the lowest one.
             var pageDrawSize = DrawIteration(PlacementAccum);
 
-            // Ceiling of frame height over content height; a zero content height would divide by
-            // zero.
-            this.NbPages = ((int)fullRect.m_oSize.m_uiHeight + pageDrawSize - 1) / pageDrawSize;
+            // Ceiling of content height over frame height.
+            this.NbPages = (pageDrawSize + (int)fullRect.m_oSize.m_uiHeight - 1) / (int)fullRect.m_oSize.m_uiHeight;
             // Clamped to NbPages, not NbPages - 1, so one page past the last stays allowed.
             this.CurPage = Math.Max(0, Math.Min(this.CurPage, this.NbPages));
-            // Negative offset is subtracted in DrawAccum, moving elements down by a page per step.
-            var verticalOffset = -(int)fullRect.m_oSize.m_uiHeight * this.CurPage;
+            // Positive offset is subtracted in DrawAccum, moving elements up by a page per step.
+            var verticalOffset = (int)fullRect.m_oSize.m_uiHeight * this.CurPage;
 
             DrawIteration(DrawAccum, verticalOffset);
 
