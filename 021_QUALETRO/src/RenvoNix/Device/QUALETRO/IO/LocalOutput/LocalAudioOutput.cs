@@ -82,7 +82,7 @@ namespace RenvoNix.Device.QUALETRO.IO.LocalOutput
         public void BeginApplyChanges(PipelineController pipelineCtrl, LocalAudioOut localAudOutModule)
         {
             // Cleared on every apply, so low-latency mode must be requested again afterwards.
-            IsLowLatencyEnabled = false;
+            UpdateLowLatency(false);
             var audSrc = localAudOutModule?.In as IAudioSource;
             AudioVideoSyncGroupIdx = null;
 
