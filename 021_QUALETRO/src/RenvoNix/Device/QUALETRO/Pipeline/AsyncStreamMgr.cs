@@ -84,7 +84,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 Log.Error("OperationCanceledException for: " + action.Method.Name + " on stream " + streamDesc + ", Exception message:" + operationCancEx.Message);
                 // do not rethrow, it's usually a valid situation which is automatically handled here
             }
-            catch(AggregateException aggrEx) 
+            catch(AggregateException aggrEx) when (aggrEx.InnerException is System.Threading.Tasks.TaskCanceledException)
             {
                 if(aggrEx.InnerException is System.Threading.Tasks.TaskCanceledException)
                 {
