@@ -187,7 +187,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                         var copyPlace = new NativeMethods.Xmsl_Rect
                         {
                             m_oPos = srcCached.Position.m_oPos,
-                            m_oSize = clippedRegion.m_oSize
+                            m_oSize = new(Math.Min(clippedRegion.m_oSize.m_uiWidth, srcCached.Position.m_oSize.m_uiWidth), Math.Min(clippedRegion.m_oSize.m_uiHeight, srcCached.Position.m_oSize.m_uiHeight))
                         };
 
                         var copyDst = frame.m_oPos + clippedRegion.m_oPos;
@@ -213,14 +213,14 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 foreach (var cd in cachedDatas)
                 {
                     var p = cd.Position;
-                    var rightPos = p.m_oPos.m_iX + (int) p.m_oSize.m_uiWidth;
+                    var rightPos = origin.m_iX + (int) p.m_oSize.m_uiWidth;
                     // When the entry's right edge reaches the limit, the origin goes back to
                     // column 0 just below the cache.
                     if (rightPos >= limit)
                     {
                         origin.m_iX = 0;
                         origin.m_iY = cache.m_oPos.m_iY + (int) cache.m_oSize.m_uiHeight;
-                        rightPos = p.m_oPos.m_iX + (int) p.m_oSize.m_uiWidth;
+                        rightPos = origin.m_iX + (int) p.m_oSize.m_uiWidth;
                     }
 
                     p = cd.Position;
@@ -329,6 +329,8 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             if (Drawing == null || !Drawing.Parameters.Equals(dp))
             {
                 // The old drawing is released before its replacement is created.
+                videoLink?.Dispose();
+                videoLink = null;
                 Drawing?.Dispose();
                 Drawing = null;
                 Drawing = XSession.Create<IXDrawing, NativeMethods.Xmsl_DrawingParam>(dp, modName);
