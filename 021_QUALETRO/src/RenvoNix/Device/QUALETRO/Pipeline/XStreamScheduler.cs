@@ -93,7 +93,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                     else
                     {
                         // The first failure, or a failure within FallbackStartDelay of the
-                        // previous one, retries the same item. A failure that comes later than
+                        // first one, retries the same item. A failure that comes later than
                         // that switches to the fallback.
                         if (lastFailureTime == DateTime.MinValue ||
                             currTime - lastFailureTime < streamSched.FallbackStartDelay)
@@ -101,16 +101,20 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                             // Retry the failed schedule item.
 
                             CurrContent.OnStoppedOnFailure(eventArgs);
+
+                            // The reference time is the first failure of the run, so the measured
+                            // gap is from that failure.
+                            if (lastFailureTime == DateTime.MinValue)
+                            {
+                                lastFailureTime = currTime;
+                            }
                         }
                         else
                         {
                             // switch to fallback content.
                             StartFallbackContent();
+                            lastFailureTime = DateTime.MinValue;
                         }
-
-                        // Every failure resets the reference time, so the measured gap is always
-                        // between the two latest failures.
-                        lastFailureTime = currTime;
                     }
                 }
             }
@@ -201,16 +205,15 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 currInfo.PlayList = (PlayList)schedItem.StreamItem;
                 currInfo.PlayListIterator = currInfo.PlayList.PlaylistEntries.GetEnumerator();
 
-                // An empty play list leaves media null.
+                // An empty play list leaves media uninitialised.
+                media = new XMediaContent(Media, Resolver);
                 if (currInfo.PlayListIterator.MoveNext())
                 {
-                    media = new XMediaContent(Media, Resolver);
                     media.Init(currInfo.PlayListIterator.Current, schedItem.StartInterval, schedItem.EndInterval);
                 }
             }
 
-            // Throws when media is null, that is, for an empty play list or another stream item
-            // type.
+            // Throws when media is null, that is, for another stream item type.
             Log.Info($"GetInitialContent: IStreamContent={media.StreamContent}" +
                  $" start={media.StartInterval}, end={media.EndInterval}");
 
