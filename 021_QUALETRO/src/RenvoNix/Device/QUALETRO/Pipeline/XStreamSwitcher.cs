@@ -75,6 +75,8 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         public override void Stop()
         {
+            // Ends a pending timed switch; Start takes a new token and arms the next one.
+            Cts.Cancel();
             CurrContent.Stop();
             Started = false;
         }
@@ -239,6 +241,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
             if (xLastContent != null)
             {
                 xLastContent.Destroy();
+                xLastContent.Dispose();
                 xLastContent = null;
             }
         }
