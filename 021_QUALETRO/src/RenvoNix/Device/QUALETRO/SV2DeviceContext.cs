@@ -662,7 +662,7 @@ namespace RenvoNix.Device.QUALETRO
             if (this.settings?.TimeSettings?.NTPServerAddress != timeSettings.NTPServerAddress)
             {
                 this.settings.TimeSettings.NTPServerAddress = timeSettings.NTPServerAddress;
-                this.DateTimeContext.SetNTPServerAddressAsync(timeSettings.NTPServerAddress).ConfigureAwait(false);
+                this.DateTimeContext.SetNTPServerAddressAsync(timeSettings.NTPServerAddress).Wait();
                 hasChanged = true;
             }
             if (!hasChanged)
