@@ -9,7 +9,8 @@ namespace RenvoNix.Device
         public TimeSpan GetWeekTimeInterval()
         {
             var utcToday = DateTime.Today.ToUniversalTime();
-            var firstDayOfTheWeek = utcToday.AddDays(-(int)utcToday.DayOfWeek);
+            // Intervals count from Monday 00:00 local time (see ScheduleItem).
+            var firstDayOfTheWeek = utcToday.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
             var diff = UtcNow - firstDayOfTheWeek;
             return diff;
         }
