@@ -68,14 +68,14 @@ namespace RenvoNix.Device.Utils
             // The cast drops inputs that are not VideoPanel, along with null entries.
             var panels = layout.Ins.Select(p => p as VideoPanel).Where(p => p != null);
             // The seed is null so the first panel's rectangle starts the union. With no panels the
-            // result stays null.
+            // result stays null and the default rectangle is used.
             var aggregatedRect = panels.Aggregate((RectangleDouble)null, (accum, elem) =>
             {
                 // A panel without a layout rectangle counts as the default rectangle.
                 var rect = elem.Settings.LayoutRect ?? RectangleDouble.Default;
                 return accum == null ? rect : accum.Union(rect);
             });
-            return ScaleRectangleInPixel(aggregatedRect);
+            return ScaleRectangleInPixel(aggregatedRect ?? RectangleDouble.Default);
         }
 
         /// <summary>
