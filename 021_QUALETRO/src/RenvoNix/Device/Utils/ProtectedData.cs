@@ -83,7 +83,12 @@ namespace RenvoNix.Device.Utils
             using CryptoStream cs = new CryptoStream(ms, cryptoTransform, CryptoStreamMode.Read);
             var result = new byte[originalFileSize];
 
-            var unencryptedBytes = cs.Read(result, 0, originalFileSize);
+            var unencryptedBytes = 0;
+            int read;
+            while (unencryptedBytes < originalFileSize && (read = cs.Read(result, unencryptedBytes, originalFileSize - unencryptedBytes)) > 0)
+            {
+                unencryptedBytes += read;
+            }
             if (unencryptedBytes != originalFileSize)
             {
                 throw new EndOfStreamException("Crypted message seems truncated.");
