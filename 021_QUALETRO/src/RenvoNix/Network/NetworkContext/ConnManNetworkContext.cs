@@ -216,9 +216,9 @@ namespace RenvoNix.Network.NetworkContext
                 networkSettings = new ServiceAdapter(networkInterface);
 
                 var ipv4Method = networkSettings.IPv4?.Method;
-                var ipv4ConfigMethod = networkSettings.IPv4Configuration.Method;
+                var ipv4ConfigMethod = networkSettings.IPv4Configuration?.Method;
 
-                ok = ipv4ConfigMethod.Equals(ipv4Method);
+                ok = ipv4Method != null && Equals(ipv4ConfigMethod, ipv4Method);
                 if (!ok)
                 {
                     tries -= 1;
