@@ -141,6 +141,8 @@ namespace RenvoNix.Tests
 
             // Only the default admin may make the first admin, who replaces it.
             Assert.Equal(HttpStatusCode.Forbidden, Send(HttpMethod.Put, "api/first_admin", new FirstAdminUserRequest { UserName = "chief", Password = "Chief-Pass1" }, TestHost.OperatorName, TestHost.OperatorPassword).Status);
+            // A name that is taken makes no admin, so the default admin stays.
+            Assert.False(Read<AggregateResult>(Send(HttpMethod.Put, "api/first_admin", new FirstAdminUserRequest { UserName = TestHost.OperatorName, Password = "Chief-Pass1" }, "defaultAdmin", TestHost.AdminPassword)).IsSuccess);
             var first = Read<AggregateResult>(Send(HttpMethod.Put, "api/first_admin", new FirstAdminUserRequest { UserName = "chief", Password = "Chief-Pass1" }, "defaultAdmin", TestHost.AdminPassword));
             Assert.True(first.IsSuccess, first.Details);
             users = Read<GetUsersResponse>(Send(HttpMethod.Get, "api/users", user: "chief", password: "Chief-Pass1")).Users;

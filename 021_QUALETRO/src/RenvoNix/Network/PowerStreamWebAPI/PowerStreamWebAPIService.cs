@@ -540,7 +540,7 @@ namespace RenvoNix.Network.PowerStreamWebAPI
 
 			var repo = TryResolve<IUserAuthRepository>();
 			var adminAccountResult = repo.GetUserAuthByUserName(request.UserName);
-			newAdminCreated = adminAccountResult != null;
+			newAdminCreated = adminAccountResult != null && aggregateResult[0].IsSuccess;
 			if(newAdminCreated)
 			{
 
