@@ -91,11 +91,13 @@ namespace Utilities.Device
 
             System.Runtime.Caching.ObjectCache cache = System.Runtime.Caching.MemoryCache.Default;
 
+            object cachedValue = cache[cacheKey];
+
             try
             {
                 // A cached value of another type throws here and is reported as failure rather
                 // than reloaded from disk.
-                protectedData = (T)cache[cacheKey];
+                protectedData = cachedValue == null ? default : (T)cachedValue;
             }
             catch (InvalidCastException)
             {
@@ -103,9 +105,8 @@ namespace Utilities.Device
                 return false;
             }
 
-            // For value types T this is never true, so a cached entry is always taken as found; a
-            // missing entry casts null and throws instead.
-            if (protectedData == null)
+            // A missing cache entry is loaded from disk; any cached entry is taken as found.
+            if (cachedValue == null)
             {
                 System.Runtime.Caching.CacheItemPolicy policy = new System.Runtime.Caching.CacheItemPolicy();
                 List<string> filePaths = new List<string>() { filePath };
