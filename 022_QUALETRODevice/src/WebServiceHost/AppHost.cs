@@ -23,7 +23,7 @@ namespace QUALETRO.Device.WebServiceHost
             UserDatabase.InitDatabase(Plugins, container);
             UserDatabase.CreateDefaultAdminIfNeeded(container);
 
-            Plugins.Add(new CorsFeature((System.Collections.Generic.ICollection<string>)null, "GET, POST, PUT, DELETE, PATCH, OPTIONS", "Content-Type, Allow, Authorization", true));
+            Plugins.Add(new CorsFeature((System.Collections.Generic.ICollection<string>)null, "GET, POST, PUT, DELETE, PATCH, OPTIONS", "Content-Type, Allow, Authorization", false));
 
             System.Action<ServiceStack.Web.IRequest, ServiceStack.Web.IResponse> preRequestFilter = (httpReq, httpRes) => {
 
