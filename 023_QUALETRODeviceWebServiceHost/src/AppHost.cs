@@ -25,7 +25,7 @@ namespace QUALETRO.Device.WebServiceHost
             UserDatabase.InitDatabase(Plugins, container);
             UserDatabase.CreateDefaultAdminIfNeeded(container);
 
-            Plugins.Add(new CorsFeature((ICollection<string>)null, "GET, POST, PUT, DELETE, PATCH, OPTIONS", "Content-Type, Allow, Authorization", true, null, null));
+            Plugins.Add(new CorsFeature((ICollection<string>)null, "GET, POST, PUT, DELETE, PATCH, OPTIONS", "Content-Type, Allow, Authorization", false, null, null));
 
             /*
              * Add Cross-Origin-Resource-Sharing to accommodate requests from all
