@@ -70,6 +70,8 @@ namespace Matrox.Watchdog
         /// </summary>
         public void Start()
         {
+            exiting = false;
+
             // Watchdogs are created once; a later Start reuses the same objects instead of reading
             // the configuration again.
             if (!watchdogCreated)

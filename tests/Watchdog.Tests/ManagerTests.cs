@@ -63,6 +63,10 @@ namespace Watchdog.Tests
 				Assert.Equal(started, Children.Pid(child));
 				Children.Kill(child);
 				Assert.True(Children.WaitFor(() => Children.Pid(child).HasValue && Children.Pid(child) != started, 3));
+
+				// A stop after the reset stops it as the first one did.
+				manager.Stop();
+				Assert.True(Children.WaitFor(() => !Children.Pid(child).HasValue, 3));
 			}
 		}
 
