@@ -7,7 +7,7 @@ namespace QUALETRO.WebServiceModel
     /// <summary>
     /// Request to create a user
     /// </summary>
-    [Route("/api/users/{UserName}", "PUT")]
+    [Route("/api/users/{Name}", "PUT")]
     public class UserRequest : IReturn<Result>
     {
         /// <summary>
