@@ -507,7 +507,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
                 if (selectedPanel == null)
                     return;
 
-                foreach (var output in LocalVideoOutputs.Where(p => p.VideoOut != null && selectedLayout.Outs.Contains(p.VideoOut)))
+                foreach (var output in LocalVideoOutputs.Where(p => p.VideoOut != null && selectedLayout.Outs?.Contains(p.VideoOut) == true))
                 {
                     var connection = medias.SelectMany(p => p.VideoConnections).FirstOrDefault(p => p.Output == output && p.VideoPanel == selectedPanel);
                     if (connection != null)
