@@ -83,8 +83,8 @@ namespace QUALETRO.Types.Decoder
     /// <inheritdoc/>
     public override int GetHashCode()
     {
-      // Returns the per-instance value set in the constructor, not one derived from contents.
-      return hash;
+      // Depends only on the runtime type, as Equals does, so equal instances hash alike.
+      return GetType().GetHashCode();
     }
 
     /// <inheritdoc/>
