@@ -71,9 +71,9 @@ namespace QUALETRO.Types.Decoder
                 return false;
             }
 
-            // StreamContent is compared with the interface == operator, which is reference
-            // identity. Two separately cloned contents are therefore unequal.
-            return StreamContent == other.StreamContent && Duration == other.Duration;
+            // StreamContent is compared with its own Equals, so a deep clone with the same content
+            // compares equal.
+            return object.Equals(StreamContent, other.StreamContent) && Duration == other.Duration;
         }
 
         public override int GetHashCode()
