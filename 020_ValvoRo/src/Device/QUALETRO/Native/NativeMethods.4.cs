@@ -77,6 +77,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 // on the array length.
                 if (this.m_bUseIPv6)
                 {
+                    if (this.m_auiMcastAddrIPv6 != null)
                     foreach (var eMIdx in this.m_auiMcastAddrIPv6)
                     {
                         hashCode = ((hashCode << 2) | (hashCode >> 30)) + eMIdx.GetHashCode();
@@ -84,6 +85,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 }
                 else
                 {
+                    if (this.m_auiMcastAddr != null)
                     foreach (var eMIdx in this.m_auiMcastAddr)
                     {
                         hashCode = ((hashCode << 2) | (hashCode >> 30)) + eMIdx.GetHashCode();
@@ -125,6 +127,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 string mcastAddrStr = string.Empty;
                 if (this.m_bUseIPv6)
                 {
+                    if (this.m_auiMcastAddrIPv6 != null)
                     foreach (var eMIdx in this.m_auiMcastAddrIPv6)
                     {
                         // The separator goes before every element except the first, so the output
@@ -138,6 +141,7 @@ namespace ValvoRo.Device.QUALETRO.Native
                 }
                 else
                 {
+                    if (this.m_auiMcastAddr != null)
                     foreach (var eMIdx in this.m_auiMcastAddr)
                     {
                         if (mcastAddrStr.Length > 0)
