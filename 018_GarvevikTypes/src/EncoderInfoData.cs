@@ -134,7 +134,7 @@ namespace Garvevik.Types
             hash = hash * 23 + DelayedRecordingInProgress.GetHashCode();
             hash = hash * 23 + Result.GetHashCode();
 
-            if( StreamAddress != null )
+            if( !string.IsNullOrEmpty( StreamAddress ) )
             {
                 hash = hash * 23 + StreamAddress.GetHashCode();
             }

@@ -620,10 +620,10 @@ namespace Garvevik.Types
             //Increases chances of a collision, but speed is the goal.
             hash = hash * 23 + DeviceType.GetHashCode();
 
-            if (FirmwareRevision != null)
+            if (!String.IsNullOrEmpty(FirmwareRevision))
                 hash = hash * 23 + FirmwareRevision.GetHashCode();
 
-            if (SerialNumber != null)
+            if (!String.IsNullOrEmpty(SerialNumber))
                 hash = hash * 23 + SerialNumber.GetHashCode();
 
             // The EDID part of the hash needs at least 16 bytes because four bytes are read from

@@ -101,14 +101,13 @@ namespace QUALETRO.Types
         }
 
         /// <summary>
-        /// Null hashes to 0 but empty does not, so a null name and an empty name are equal while
-        /// their hashes can differ. Keep both strings non-null so they stay usable as keys.
+        /// Null and empty both hash to 0, as Equals treats them alike.
         /// </summary>
         public override int GetHashCode()
         {
-            int hash = UserName?.GetHashCode() ?? 0;
+            int hash = string.IsNullOrEmpty(UserName) ? 0 : UserName.GetHashCode();
             hash = (hash << 2) | (hash >> 30);
-            hash += Password?.GetHashCode() ?? 0;
+            hash += string.IsNullOrEmpty(Password) ? 0 : Password.GetHashCode();
             return hash;
         }
         #endregion
