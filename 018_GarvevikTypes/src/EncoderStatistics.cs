@@ -36,6 +36,11 @@ namespace Garvevik.Types
             return Equals(obj as EncoderStatistics);
         }
 
+        public override bool Equals(DeviceStatistics other)
+        {
+            return Equals(other as EncoderStatistics);
+        }
+
         public bool Equals(EncoderStatistics other)
         {
             if (Object.ReferenceEquals(other, null))
