@@ -57,9 +57,13 @@ namespace Garvevik.WebServices.Tests
 			return Send(HttpMethod.Post, "/auth/credentials", new { UserName = userName, Password = password }).StatusCode;
 		}
 
-		public HttpResponseMessage Send(HttpMethod method, string path, object body = null)
+		public HttpResponseMessage Send(HttpMethod method, string path, object body = null, string accept = null)
 		{
 			var request = new HttpRequestMessage(method, BaseUrl + path);
+			if (accept != null)
+			{
+				request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(accept));
+			}
 			if (body != null)
 			{
 				request.Content = new StringContent(JsonSerializer.SerializeToString(body, body.GetType()), Encoding.UTF8, "application/json");

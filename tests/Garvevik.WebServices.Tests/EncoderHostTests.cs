@@ -250,6 +250,11 @@ namespace Garvevik.WebServices.Tests
 				Assert.True(answer.Result.IsSuccess);
 				Assert.Equal(PartitionSelect.FirmwareUpdate, admin.Get<BootPartitionRequestResponse>("/api/context/settings/boot_partition_select").Partition);
 				admin.CallProtobuf<BootPartitionRequestResponse>(HttpMethod.Put, "/api/context/settings/boot_partition_select", new SetBootPartitionRequest { Partition = PartitionSelect.Normal });
+
+				// The settings answer has a protobuf form as well.
+				HttpResponseMessage answered = admin.Send(HttpMethod.Get, "/api/encoder/context/settings", accept: "application/x-protobuf");
+				Assert.Equal(HttpStatusCode.OK, answered.StatusCode);
+				Assert.Equal("application/x-protobuf", answered.Content.Headers.ContentType.MediaType);
 			}
 
 			using (var http = new HttpClient())
@@ -264,6 +269,8 @@ namespace Garvevik.WebServices.Tests
 				Assert.Equal("http://panel.example", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
 				Assert.Contains("PUT", response.Headers.GetValues("Access-Control-Allow-Methods").Single());
 				Assert.Contains("Authorization", response.Headers.GetValues("Access-Control-Allow-Headers").Single());
+				// The origin is answered, but not with the caller's credentials.
+				Assert.False(response.Headers.Contains("Access-Control-Allow-Credentials"));
 			}
 		}
 
