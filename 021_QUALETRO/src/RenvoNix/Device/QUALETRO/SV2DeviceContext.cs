@@ -149,10 +149,10 @@ namespace RenvoNix.Device.QUALETRO
             {
                 // m_uiPcbRev holds the major revision in bits 8–15 and the minor in bits 0–7. For
                 // example, 0x0203 is shown as "2.3".
-                int num1 = (int)(this.lowLevelFrontEnd.DeviceInformation.m_uiPcbRev >> 8) & (int)byte.MaxValue;
-                int num2 = (int)this.lowLevelFrontEnd.DeviceInformation.m_uiPcbRev & (int)byte.MaxValue;
+                int pcbRevisionMajor = (int)(this.lowLevelFrontEnd.DeviceInformation.m_uiPcbRev >> 8) & (int)byte.MaxValue;
+                int pcbRevisionMinor = (int)this.lowLevelFrontEnd.DeviceInformation.m_uiPcbRev & (int)byte.MaxValue;
                 PerformanceStatistics performanceStatistics = this.devicePerformance?.PerformanceStatistics;
-                global::QUALETRO.Types.Decoder.ContextDetails.Thermometer[] array = this.deviceTemperature.Thermometers.Select(p => new global::QUALETRO.Types.Decoder.ContextDetails.Thermometer()
+                global::QUALETRO.Types.Decoder.ContextDetails.Thermometer[] thermometers = this.deviceTemperature.Thermometers.Select(p => new global::QUALETRO.Types.Decoder.ContextDetails.Thermometer()
                 {
                     Id = p.Id,
                     Name = p.Name,
@@ -167,7 +167,7 @@ namespace RenvoNix.Device.QUALETRO
                     DeviceID = this.lowLevelFrontEnd?.DeviceInformation.m_uiDeviceId ?? 0,
                     SubsystemID = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiSubSystemId ?? 0U),
                     PCBNumber = this.lowLevelFrontEnd?.DeviceInformation.m_szPcbNumber ?? string.Empty,
-                    PCBRevision = string.Format("{0}.{1}", (object)num1, (object)num2),
+                    PCBRevision = string.Format("{0}.{1}", pcbRevisionMajor, pcbRevisionMinor),
                     LocalMemorySize = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiLocalMemorySize ?? 0U),
                     SystemMemorySize = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiSystemMemorySize ?? 0U),
                     AVProcCount = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiChipCount ?? 0U),
@@ -176,7 +176,7 @@ namespace RenvoNix.Device.QUALETRO
                     TotalBytesInLocalPhysicalLow = performanceStatistics.TotalBytesInLocalPhysicalLow,
                     TotalBytesInLocalPhysicalHigh = performanceStatistics.TotalBytesInLocalPhysicalHigh,
                     TotalBytesOnDisk = performanceStatistics.TotalBytesOnDisk,
-                    Thermometers = array
+                    Thermometers = thermometers
                 };
                 this.StaticInformation = staticInformation;
                 // Event monitoring starts last, after StaticInformation is set.
@@ -204,23 +204,23 @@ namespace RenvoNix.Device.QUALETRO
         {
             if ((object)settingValue != null && settingValue.Equals((object)newValue))
                 return;
-            SV2DeviceContext.Log.Debug((object)string.Format("Changing {0}: {1}", (object)description, (object)newValue));
-            bool flag = false;
+            SV2DeviceContext.Log.Debug(string.Format("Changing {0}: {1}", description, newValue));
+            bool applied = false;
             try
             {
-                flag = applySetting(newValue);
+                applied = applySetting(newValue);
             }
             catch (Exception ex)
             {
-                flag = false;
+                applied = false;
                 exceptions.Add(ex);
             }
-            if (flag)
+            if (applied)
                 settingSet(newValue);
             else
             {
-                auditText.AppendLine(string.Format("[Audit] {0} : From \"{1}\" to \"{2}\" [Failure]", (object)description, (object)settingValue, (object)newValue));
-                exceptions.Add((Exception)new LowLevelException(string.Format("Failed to set new {0} to {1}", (object)description, (object)newValue), LowLevelReturnCode.Fail));
+                auditText.AppendLine(string.Format("[Audit] {0} : From \"{1}\" to \"{2}\" [Failure]", description, settingValue, newValue));
+                exceptions.Add(new LowLevelException(string.Format("Failed to set new {0} to {1}", description, newValue), LowLevelReturnCode.Fail));
             }
         }
 
@@ -253,27 +253,27 @@ namespace RenvoNix.Device.QUALETRO
                         // for the same thread, so this does not deadlock.
                         SV2DeviceContext.TryApplySetting<PowerRecoveryPolicy>(this.Settings.PowerRecoveryPolicy, (Action<PowerRecoveryPolicy>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] PowerRecoveryPolicy : From \"{0}\" to \"{1}\" [Success]", (object)this.Settings.PowerRecoveryPolicy, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] PowerRecoveryPolicy : From \"{0}\" to \"{1}\" [Success]", this.Settings.PowerRecoveryPolicy, p));
                             this.Settings.PowerRecoveryPolicy = p;
                         }), value.PowerRecoveryPolicy, "PowerRecoveryPolicy", (Func<PowerRecoveryPolicy, bool>)(p => this.lowLevelFrontEnd.SetPowerRecoveryPolicy(p)), exceptions, auditText);
                         SV2DeviceContext.TryApplySetting<bool>(this.Settings.DisablePowerButton, (Action<bool>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] DisablePowerButton : From \"{0}\" to \"{1}\" [Success]", (object)this.Settings.DisablePowerButton, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] DisablePowerButton : From \"{0}\" to \"{1}\" [Success]", this.Settings.DisablePowerButton, p));
                             this.Settings.DisablePowerButton = p;
                         }), value.DisablePowerButton, "DisablePowerButton", (Func<bool, bool>)(p => this.lowLevelFrontEnd.SetPowerButtonState(!p)), exceptions, auditText);
                         SV2DeviceContext.TryApplySetting<bool>(this.Settings.EnableWakeOnLan, (Action<bool>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] EnableWakeOnLan : From \"{0}\" to \"{1}\" [Success]", (object)this.Settings.EnableWakeOnLan, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] EnableWakeOnLan : From \"{0}\" to \"{1}\" [Success]", this.Settings.EnableWakeOnLan, p));
                             this.Settings.EnableWakeOnLan = p;
                         }), value.EnableWakeOnLan, "EnableWakeOnLan", (Func<bool, bool>)(p => this.lowLevelFrontEnd.SetWakeOnLanState(p)), exceptions, auditText);
                         SV2DeviceContext.TryApplySetting<bool>(this.Settings.AllowForceReboot, (Action<bool>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] AllowForceReboot : From \"{0}\" to \"{1}\" [Success]", (object)this.Settings.AllowForceReboot, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] AllowForceReboot : From \"{0}\" to \"{1}\" [Success]", this.Settings.AllowForceReboot, p));
                             this.Settings.AllowForceReboot = p;
                         }), value.AllowForceReboot, "AllowForceReboot", (Func<bool, bool>)(p => this.SetAllowForceRebootAsync(p).Result), exceptions, auditText);
                         SV2DeviceContext.TryApplySetting<bool>(this.Settings.EnableHDCP, (Action<bool>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] EnableHDCP : From \"{0}\" to \"{1}\" [Success]", (object)this.Settings.EnableHDCP, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] EnableHDCP : From \"{0}\" to \"{1}\" [Success]", this.Settings.EnableHDCP, p));
                             this.Settings.EnableHDCP = p;
                         }), value.EnableHDCP, "EnableHDCP", (Func<bool, bool>)(p =>
                         {
@@ -285,7 +285,7 @@ namespace RenvoNix.Device.QUALETRO
                     if (value.TimeSettings != null)
                         SV2DeviceContext.TryApplySetting<global::QUALETRO.Types.Decoder.ContextDetails.TimeSettings>(this.settings.TimeSettings, (Action<global::QUALETRO.Types.Decoder.ContextDetails.TimeSettings>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] TimeSettings : From \"{0}\" to \"{1}\" [Success]", (object)this.settings.TimeSettings, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] TimeSettings : From \"{0}\" to \"{1}\" [Success]", this.settings.TimeSettings, p));
                             this.settings.TimeSettings = p;
                         }), value.TimeSettings, "TimeSettings", (Func<global::QUALETRO.Types.Decoder.ContextDetails.TimeSettings, bool>)(p =>
                         {
@@ -297,7 +297,7 @@ namespace RenvoNix.Device.QUALETRO
                     if ((PipelineBase)value.Pipeline != (PipelineBase)this.settings.Pipeline)
                         SV2DeviceContext.TryApplySetting<global::QUALETRO.Types.Decoder.Pipeline>(this.settings.Pipeline, (Action<global::QUALETRO.Types.Decoder.Pipeline>)(p =>
                         {
-                            auditText.AppendLine(string.Format("[Audit] Pipeline : From \"{0}\" to \"{1}\" [Success]", (object)this.settings.Pipeline, (object)p));
+                            auditText.AppendLine(string.Format("[Audit] Pipeline : From \"{0}\" to \"{1}\" [Success]", this.settings.Pipeline, p));
                             this.settings.Pipeline = p?.DeepCloneInferred<global::QUALETRO.Types.Decoder.Pipeline>();
                             this.SettingsContext.Pipeline = p;
                         }), value.Pipeline, "Pipeline", (Func<global::QUALETRO.Types.Decoder.Pipeline, bool>)(p =>
@@ -314,7 +314,7 @@ namespace RenvoNix.Device.QUALETRO
                 {
                     Task.Run((Func<Task>)(async () =>
                     {
-                        SV2DeviceContext.Log.Debug((object)"Needs a reboot to apply new settings... rebooting!");
+                        SV2DeviceContext.Log.Debug("Needs a reboot to apply new settings... rebooting!");
                         await Task.Delay(1000).ConfigureAwait(false);
                         DeviceHelper.ExecuteProcess("/bin/sync", string.Empty, ProcessStartType.Launch);
                         DeviceHelper.ExecuteProcess("/usr/local/bin/SolvitraReboot", string.Empty, ProcessStartType.Launch);
@@ -360,7 +360,7 @@ namespace RenvoNix.Device.QUALETRO
             {
                 // Loopback and unknown interfaces are excluded. Sorting by MAC address keeps index
                 // 0 on the same adapter between calls.
-                NetworkInterface[] array = NetworkInterface.GetAllNetworkInterfaces().Where(p => p.NetworkInterfaceType != NetworkInterfaceType.Loopback && p.NetworkInterfaceType != NetworkInterfaceType.Unknown).OrderBy(p => p.GetPhysicalAddress().ToString()).ToArray();
+                NetworkInterface[] networkInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(p => p.NetworkInterfaceType != NetworkInterfaceType.Loopback && p.NetworkInterfaceType != NetworkInterfaceType.Unknown).OrderBy(p => p.GetPhysicalAddress().ToString()).ToArray();
                 // The list is null without a pipeline controller. A stream with no statistics is
                 // reported as Stopped, with pixel format -1 and null measurements.
                 ActiveStreamInformation[] activeStreams = this.pipelineController?.ActiveStreams?.Select(p =>
@@ -386,7 +386,7 @@ namespace RenvoNix.Device.QUALETRO
                         OutputPortsUsed = p.OutputUsed.Data
                     };
                 })?.ToArray();
-                DiscoveredStreamInformation[] array2 = new List<IEnumerable<DiscoveredStreamInformation>>()
+                DiscoveredStreamInformation[] discoveredStreams = new List<IEnumerable<DiscoveredStreamInformation>>()
                 {
                     this.MediaFinderContext.USBMedias.Select(p => new DiscoveredStreamInformation()
                     {
@@ -414,7 +414,7 @@ namespace RenvoNix.Device.QUALETRO
                 StreamInformation entity = new StreamInformation()
                 {
                     ActiveStreamInformationList = activeStreams,
-                    DiscoveredStreamInformationList = array2
+                    DiscoveredStreamInformationList = discoveredStreams
                 };
                 IEnumerable<OutputInformation> outputsInformation = this.pipelineController?.OutputsInformation;
                 Context context = new Context()
@@ -435,7 +435,7 @@ namespace RenvoNix.Device.QUALETRO
                         {
                             CPUConfiguration = this.lowLevelFrontEnd?.CPUConfiguration ?? CPUConfiguration.LocalCPUOnly,
                             MaximumApertureSize = (int)(this.lowLevelFrontEnd?.DeviceInformation.m_uiMaxApertureSize ?? 0U),
-                            EthernetInterface1 = array.Count() > 0 ? this.GetNetWorkInterface(0, array) : (EthernetInterfaceInformation)null,
+                            EthernetInterface1 = networkInterfaces.Count() > 0 ? this.GetNetWorkInterface(0, networkInterfaces) : (EthernetInterfaceInformation)null,
                             MaximumTemperature = this.deviceTemperature?.MaximumTemperature ?? 0.0
                         },
                         PipelineInformation = new PipelineInformation()
@@ -453,14 +453,14 @@ namespace RenvoNix.Device.QUALETRO
                 };
                 context.UpdateFrom(this.logsContext);
                 PerformanceStatistics performanceStatistics = this.devicePerformance?.PerformanceStatistics;
-                bool flag1 = false;
-                bool flag2 = false;
+                bool videoProcessingOverloaded = false;
+                bool videoDecodingOverloaded = false;
                 if (performanceStatistics != null)
                 {
                     // Both thresholds are strict. Usage must exceed 0.98, so exactly 0.98 is not
                     // overloaded.
-                    flag1 = performanceStatistics.VideoProcessUsage > VideoProcessingOverloadedThreshold;
-                    flag2 = performanceStatistics.DecodingProcessUsage > VideoDecodingOverloadedThreshold;
+                    videoProcessingOverloaded = performanceStatistics.VideoProcessUsage > VideoProcessingOverloadedThreshold;
+                    videoDecodingOverloaded = performanceStatistics.DecodingProcessUsage > VideoDecodingOverloadedThreshold;
                     context.Statistics.CPUUsage = performanceStatistics.CPUUsage;
                     context.Statistics.VideoDecoding = performanceStatistics.DecodingProcessUsage;
                     context.Statistics.VideoProcessing = performanceStatistics.VideoProcessUsage;
@@ -471,7 +471,7 @@ namespace RenvoNix.Device.QUALETRO
                 }
                 // The flags are mutually exclusive, and at most one is true. Decoding overload
                 // takes precedence, then processing overload, then source slower than realtime.
-                if (flag2)
+                if (videoDecodingOverloaded)
                 {
                     context.Statistics.IsVideoDecodingOverloaded = true;
                     context.Statistics.IsVideoProcessingOverloaded = false;
@@ -480,19 +480,19 @@ namespace RenvoNix.Device.QUALETRO
                 else
                 {
                     context.Statistics.IsVideoDecodingOverloaded = false;
-                    if (flag1)
+                    if (videoProcessingOverloaded)
                     {
                         context.Statistics.IsVideoProcessingOverloaded = true;
                         context.Statistics.IsSourceSlowerThanRealtime = false;
                     }
                     else
                     {
-                        bool flag3 = this.pipelineController?.HasSourceSlowerThanRealtime ?? false;
-                        bool flag4 = this.pipelineController?.HasOverloadedOutputs ?? false;
-                        context.Statistics.IsSourceSlowerThanRealtime = flag3;
+                        bool sourceSlowerThanRealtime = this.pipelineController?.HasSourceSlowerThanRealtime ?? false;
+                        bool hasOverloadedOutputs = this.pipelineController?.HasOverloadedOutputs ?? false;
+                        context.Statistics.IsSourceSlowerThanRealtime = sourceSlowerThanRealtime;
                         // Overloaded outputs count as processing overload only when the source is
                         // not already slower than realtime.
-                        context.Statistics.IsVideoProcessingOverloaded = !flag3 & flag4;
+                        context.Statistics.IsVideoProcessingOverloaded = !sourceSlowerThanRealtime & hasOverloadedOutputs;
                     }
                 }
                 if (this.deviceTemperature != null)
@@ -546,7 +546,7 @@ namespace RenvoNix.Device.QUALETRO
             // Force reboot counts as allowed only when the unit file is enabled and the unit is
             // active. Without a systemd context, it is false.
             bool allowForceReboot = unitFileState.Contains("enabled") && activeState.Equals("active");
-            SV2DeviceContext.Log.Debug((object)string.Format("AllowForceRebootAsync is {0}", (object)allowForceReboot));
+            SV2DeviceContext.Log.Debug(string.Format("AllowForceRebootAsync is {0}", allowForceReboot));
             return allowForceReboot;
         }
 
@@ -554,12 +554,12 @@ namespace RenvoNix.Device.QUALETRO
         {
             if (this.SystemdContext == null)
             {
-                SV2DeviceContext.Log.Debug((object)string.Format("Fail to set AllowForceRebootAsync to {0}", (object)rebootOnWOL));
+                SV2DeviceContext.Log.Debug(string.Format("Fail to set AllowForceRebootAsync to {0}", rebootOnWOL));
                 return false;
             }
             RenvoNix.Network.SystemdContext.DBus.ISystemD1Unit unit = await ((RenvoNix.Network.SystemdContext.DBus.ISystemD1Manager)this.SystemdContext).GetUnitAsync(ResetOnLanExeService);
             string unitFileState = await unit.GetAsync<string>("UnitFileState");
-            bool flag = false;
+            bool succeeded = false;
             // Only a unit whose file state contains "enabled" can be switched. Otherwise false is
             // returned, and the caller records a failure.
             if (unitFileState.Contains("enabled"))
@@ -591,13 +591,13 @@ namespace RenvoNix.Device.QUALETRO
                     }
                 }
                 while (tryCount > 0 && !isActive);
-                flag = rebootOnWOL ? isActive : !isActive;
+                succeeded = rebootOnWOL ? isActive : !isActive;
                 if (isActive)
-                    SV2DeviceContext.Log.Debug((object)string.Format("set AllowForceRebootAsync to {0}", (object)rebootOnWOL));
+                    SV2DeviceContext.Log.Debug(string.Format("set AllowForceRebootAsync to {0}", rebootOnWOL));
                 else
-                    SV2DeviceContext.Log.Debug((object)string.Format("Fail to set AllowForceRebootAsync to {0}", (object)rebootOnWOL));
+                    SV2DeviceContext.Log.Debug(string.Format("Fail to set AllowForceRebootAsync to {0}", rebootOnWOL));
             }
-            return flag;
+            return succeeded;
         }
 
         private void WriteResetOnLanFile(bool enable)
@@ -623,7 +623,7 @@ namespace RenvoNix.Device.QUALETRO
             this.lastDeviceRefreshTime = DateTime.UtcNow;
             if (this.DateTimeService == null)
             {
-                SV2DeviceContext.Log.Warn((object)"Warning: DateTimeContext unavailable!");
+                SV2DeviceContext.Log.Warn("Warning: DateTimeContext unavailable!");
                 // Without a date/time service, the settings fall back to a fixed time zone and an
                 // empty NTP server.
                 this.settings.TimeSettings.TimeZone = DeviceTimeZone.America_New_York;
@@ -717,8 +717,8 @@ namespace RenvoNix.Device.QUALETRO
                     int result;
                     if (!int.TryParse(Environment.GetEnvironmentVariable("WATCHDOG_USEC"), out result))
                         result = 10000000;
-                    SV2DeviceContext.Log.Debug((object)string.Format("Health monitoring thread is started: WATCHDOG_USEC={0}, service={1}", (object)result, (object)streamWebApiService));
-                    bool flag = true;
+                    SV2DeviceContext.Log.Debug(string.Format("Health monitoring thread is started: WATCHDOG_USEC={0}, service={1}", result, streamWebApiService));
+                    bool wasHealthy = true;
                     // The loop runs only if the web API service resolved. If it did not, the
                     // thread exits straight away and never sends WATCHDOG=1.
                     while (streamWebApiService != null)
@@ -731,12 +731,12 @@ namespace RenvoNix.Device.QUALETRO
                         {
                             if (RenvoNix.Device.QUALETRO.SystemD.NativeMethods.IsAvaillable)
                                 RenvoNix.Device.QUALETRO.SystemD.NativeMethods.sd_notify(0, "WATCHDOG=1");
-                            flag = true;
+                            wasHealthy = true;
                         }
-                        else if (flag)
+                        else if (wasHealthy)
                         {
-                            SV2DeviceContext.Log.Debug((object)("Health monitoring thread received a non-healthy response: " + response.ToJson<GetHealthStatusResponse>()));
-                            flag = false;
+                            SV2DeviceContext.Log.Debug("Health monitoring thread received a non-healthy response: " + response.ToJson<GetHealthStatusResponse>());
+                            wasHealthy = false;
                         }
                         // Sleeps half the watchdog interval so systemd gets two keep-alives per
                         // period. WATCHDOG_USEC is in microseconds, and dividing by 2000 gives
@@ -748,7 +748,7 @@ namespace RenvoNix.Device.QUALETRO
             }
             catch (Exception ex)
             {
-                SV2DeviceContext.Log.Debug((object)string.Format("Health monitoring thread died with exception {0}", (object)ex));
+                SV2DeviceContext.Log.Debug(string.Format("Health monitoring thread died with exception {0}", ex));
             }
         }
 
