@@ -926,8 +926,8 @@ namespace ValvoRo.Device.QUALETRO.Native
             {
                 // The flag is printed as a phrase rather than True or False to make logs read
                 // directly.
-                string s1 = m_bEnter ? "Enter Passthrough Mode" : "Exit Passthrough Mode";
-                return FormattableString.Invariant($"module handle = {m_hModule}, InputIndex={m_uiInputIndex}, {s1}.");
+                string modeText = m_bEnter ? "Enter Passthrough Mode" : "Exit Passthrough Mode";
+                return FormattableString.Invariant($"module handle = {m_hModule}, InputIndex={m_uiInputIndex}, {modeText}.");
             }
             #endregion // ==, !=, Equals, GetHashCode & ToString
 

@@ -209,9 +209,8 @@ namespace RenvoNix.Network.NetworkContext
                     return (null, null);
 
                 var networkInterface = services[index];
-                var (service, item2) = networkInterface;
+                var (service, properties) = networkInterface;
                 dbusService = service;
-                IDictionary<string, object> properties = item2;
 
                 networkSettings = new ServiceAdapter(networkInterface);
 
