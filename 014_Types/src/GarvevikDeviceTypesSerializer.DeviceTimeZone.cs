@@ -20,10 +20,10 @@ public sealed partial class GarvevikDeviceTypesSerializer : TypeModel
             ProtoWriter.ThrowEnumException(pProtoWriter, (object)pValue);
         }
     }
-    static private Garvevik.Types.DeviceTimeZone Read(Garvevik.Types.DeviceTimeZone pValue, ProtoReader pPrototReader) 
+    static private Garvevik.Types.DeviceTimeZone Read(Garvevik.Types.DeviceTimeZone pValue, ProtoReader pProtoReader) 
     {
         Garvevik.Types.DeviceTimeZone result = default(Garvevik.Types.DeviceTimeZone);
-        int num = pPrototReader.ReadInt32();
+        int num = pProtoReader.ReadInt32();
         // Only 0 to 89, the 90 known zones, are cast; anything else raises an error.
         if (num >= 0 && num <= 89)
         {
@@ -31,7 +31,7 @@ public sealed partial class GarvevikDeviceTypesSerializer : TypeModel
         }
         else
         {
-            pPrototReader.ThrowEnumException(typeof(Garvevik.Types.DeviceTimeZone), num);
+            pProtoReader.ThrowEnumException(typeof(Garvevik.Types.DeviceTimeZone), num);
         }
         return result;
     }
