@@ -83,12 +83,8 @@ namespace RenvoNix.Device.Utils
             using CryptoStream cs = new CryptoStream(ms, cryptoTransform, CryptoStreamMode.Read);
             var result = new byte[originalFileSize];
 
-            var unencryptedBytes = 0;
-            int read;
-            while (unencryptedBytes < originalFileSize && (read = cs.Read(result, unencryptedBytes, originalFileSize - unencryptedBytes)) > 0)
-            {
-                unencryptedBytes += read;
-            }
+            // CryptoStream may return fewer bytes per Read, so read until the size or the end.
+            var unencryptedBytes = cs.ReadAtLeast(result, originalFileSize, throwOnEndOfStream: false);
             if (unencryptedBytes != originalFileSize)
             {
                 throw new EndOfStreamException("Crypted message seems truncated.");
