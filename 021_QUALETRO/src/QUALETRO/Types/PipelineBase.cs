@@ -446,14 +446,7 @@ namespace QUALETRO.Types
 
       if (downstreamModule is IInModule inModule)
       {
-        if (inModule.In != null)
-        {
-          var err =
-            $"Downstream {inModule.GetType().Name} #{inModule.ModuleID} already has {inModule.In.GetType().Name}" +
-            $" #{inModule.In.ModuleID} connected to its input. Disconnect before attempting to connect {upstreamModule.GetType().Name}" +
-            $" # {upstreamModule.ModuleID}.";  
-          throw new InvalidOperationException(err);
-        }
+        // An occupied input was refused at the top, before the upstream side was written.
         inModule.In = upstreamModule;
       }
       else if (downstreamModule is IInModules inModuleList)
