@@ -276,7 +276,7 @@ namespace Matrox.Watchdog
                 globalStopRequestWaitHandle.Dispose();
                 cleanupDoneWaitHandle.Dispose();
 
-                monitoredProcess.Dispose();
+                monitoredProcess?.Dispose();
             }
         }
 
@@ -375,10 +375,10 @@ namespace Matrox.Watchdog
             bool WaitHandleExitedSuccessfully = cleanupDoneWaitHandle.WaitOne(Config.ExitTimeout);
 
             // If we timed out then kill the process
-            if (!WaitHandleExitedSuccessfully)
+            if (!WaitHandleExitedSuccessfully && !monitoredProcess.HasExited)
             {
                 // Killed only when the process has not signalled CleanupDone within ExitTimeout
-                // milliseconds.
+                // milliseconds and is still running: Kill throws on a process that has exited.
                 monitoredProcess.Kill();
             }
         }

@@ -71,6 +71,27 @@ namespace Watchdog.Tests
 		}
 
 		[Fact]
+		public void AResetAfterTheWatchedProcessEndedStillWatchesIt()
+		{
+			string child = Children.Script("sleep 1\necho ended");
+			using (SolvitraWatchdogManager manager = StartManager(Children.Config(child, 1, 5000, 3000, 200)))
+			{
+				Assert.True(Children.WaitFor(() => Children.Pid(child).HasValue, 3));
+				// It ends on its own, before the Timeout (3 s) that would start it again.
+				Assert.True(Children.WaitFor(() => !Children.Pid(child).HasValue, 3));
+
+				// Program's reset. Killing the ended process after ExitTimeout threw on the
+				// monitoring thread, which then never ended its loop, and Start ran no new one.
+				manager.Stop();
+				manager.Start();
+
+				Assert.True(Children.WaitFor(() => Children.Pid(child).HasValue, 3));
+				int started = Children.Pid(child).Value;
+				Assert.True(Children.WaitFor(() => Children.Pid(child).HasValue && Children.Pid(child) != started, 6));
+			}
+		}
+
+		[Fact]
 		public void DrainsTheOutputOfAChattyProcess()
 		{
 			string marker = Path.Combine("/tmp/WatchdogTests", Guid.NewGuid().ToString("N") + ".done");
