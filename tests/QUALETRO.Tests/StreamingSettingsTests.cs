@@ -85,6 +85,14 @@ namespace QUALETRO.Tests
 		}
 
 		[Fact]
+		public void TheSrtSummaryTellsOfThePassphraseWithoutShowingIt()
+		{
+			var srt = new SRTSettings { Encryption = AES.AES128, Passphrase = "stream secret 1" };
+			Assert.Contains("AES = AES128, Latency = 40, Passphrase = ", srt.ToString());
+			Assert.DoesNotContain("stream secret 1", srt.ToString());
+		}
+
+		[Fact]
 		public void EachProtocolStartsWithItsOwnDefaults()
 		{
 			var rtsp = new RTSPSettings();

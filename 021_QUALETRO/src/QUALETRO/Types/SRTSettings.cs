@@ -214,10 +214,10 @@ namespace QUALETRO.Types
             properties += ", AES = " + Encryption.ToString();
             properties += ", Latency = " + Latency.ToString();
 
-            // The passphrase appears in the summary text whenever encryption is enabled.
+            // The summary text only tells that a passphrase protects the stream; it never shows it.
             if (Encryption != AES.NoAES)
             {
-                properties += ", Passphrase = " + Passphrase;
+                properties += ", Passphrase = ********";
             }
 
             properties += ", ConnectionMode = " + SrtConnectionMode.ToString();
