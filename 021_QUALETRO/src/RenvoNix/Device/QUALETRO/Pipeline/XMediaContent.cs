@@ -63,8 +63,8 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         private static readonly NativeProtocol[] NetChannelProtocols =
         {
-            NativeProtocol.XmslProtocol_Rtsp, NativeProtocol.XmslProtocol_Rtsp,
-            NativeProtocol.XmslProtocol_Rtsp
+            NativeProtocol.XmslProtocol_RtpNetChannel, NativeProtocol.XmslProtocol_RtspNetChannel,
+            NativeProtocol.XmslProtocol_TsNetChannel
         };
 
         // ==========================================================
@@ -998,7 +998,7 @@ namespace RenvoNix.Device.QUALETRO.Pipeline
 
         private void CleanupScaling()
         {
-            if (ExternalModuleLink.IsConnected)
+            if (ExternalModuleLink != null && ExternalModuleLink.IsConnected)
                 ExternalModuleLink.Disconnect();
         }
 
